@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class AvatarCollidesSG : MonoBehaviour {
+
+	public LayerMask obstacleLayerMask;
+	public AvatarControllerSG avatarController;
+
+	void OnTriggerEnter(Collider coll) 
+	{
+		// hit an obstacle in the mask
+        int coll_layer_value = 1 << coll.gameObject.layer;
+        if ((obstacleLayerMask.value & coll_layer_value) > 0 ) 
+		{
+			avatarController.StopsRunningAndMeetObstacle(coll.gameObject.tag,coll.gameObject);
+            return;
+        }
+	}
+
+    void OnTriggerExit(Collider coll)
+    {
+        int colliderMask = 1 << coll.gameObject.layer;
+        // Only obstacle layers report an exit, matching the enter check.
+        if ((obstacleLayerMask.value & colliderMask) > 0)
+        {
+            avatarController.SetExitFromTrigger(coll.gameObject);
+        }
+    }
+}

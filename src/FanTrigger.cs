@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class FanTrigger : MonoBehaviour
+{
+	private const string PLAYER_TAG = "Player";
+
+	public Animator mAnimator;
+
+	private bool collided;
+
+	private void OnTriggerEnter(Collider coll)
+	{
+		if (!collided && coll.gameObject.tag.Equals("Player"))
+		{
+			collided = true;
+			mAnimator.SetTrigger("Hurt");
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty asset type.
+/// </summary>
+public class GameData : ScriptableObject {
+}

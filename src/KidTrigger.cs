@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class KidTrigger : MonoBehaviour
+{
+	private const string PLAYER_TAG = "Player";
+
+	public Animator mAnimator;
+
+	private bool collided;
+
+	private void Awake()
+	{
+		mAnimator.applyRootMotion = false;
+	}
+
+	private void OnTriggerEnter(Collider coll)
+	{
+		if (!collided && coll.gameObject.tag.Equals("Player"))
+		{
+			collided = true;
+			mAnimator.SetTrigger("Hurt");
+		}
+	}
+}

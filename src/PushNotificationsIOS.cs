@@ -1,0 +1,10 @@
+using UnityEngine;
+
+using UnityEngine.iOS;
+
+/// <summary>
+/// This class has no members, so attaching it adds no behaviour.
+/// </summary>
+public class PushNotificationsIOS : MonoBehaviour {
+
+}

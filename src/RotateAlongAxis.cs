@@ -1,0 +1,55 @@
+using UnityEngine;
+
+public class RotateAlongAxis : MonoBehaviour
+{
+	public float rotationSpeed;
+
+	public RotationType currentRotation;
+
+	private Rigidbody mRigidbody;
+
+	private Vector3 upVector;
+
+	private Vector3 forwardVector;
+
+	private Quaternion deltaRotation;
+
+	private Vector3 eulerAngleVelocity;
+
+	private void Awake()
+	{
+		mRigidbody = GetComponent<Rigidbody>();
+		// Axes are read once in Awake, so later changes to rotation or speed are not picked up.
+		upVector = mRigidbody.transform.up;
+		forwardVector = mRigidbody.transform.forward;
+		switch (currentRotation)
+		{
+		// X leaves the velocity at zero, so nothing spins.
+		case RotationType.X:
+			break;
+		case RotationType.Y:
+			// The local up vector is added to the speed, so the real rate differs a little from
+			// rotationSpeed.
+			eulerAngleVelocity = upVector + new Vector3(0f, rotationSpeed, 0f);
+			break;
+		case RotationType.Z:
+			eulerAngleVelocity = forwardVector + new Vector3(0f, 0f, rotationSpeed);
+			break;
+		}
+	}
+
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+		Rotate();
+	}
+
+	private void Rotate()
+	{
+		deltaRotation = Quaternion.Euler(eulerAngleVelocity * Time.deltaTime);
+		mRigidbody.MoveRotation(mRigidbody.rotation * deltaRotation);
+	}
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Runner movement and price tuning, stored as double.
+/// </summary>
+public class RunnerData : ScriptableObject
+{
+	public double Speed = 20f;
+    public double FastForwardSpeed = 20f;
+
+    public double SwitchLaneSpeed = 15f;
+    public double FastForwardSwitchLaneSpeed = 15f;
+
+    public double SwitchLaneSpeedInAir = 15f;
+    public double FastForwardSwitchLaneSpeedInAir = 15f;
+
+
+	public double Gravity = 12f;
+	public double JumpTime = 0.30f;
+	public double JumpForce = 20f;
+    public double FallTime = 0.15f;
+    public double SlideMinimumDuration = 0.5f;
+    
+    /// <summary>
+    /// Starting prices for retry and complete.
+    /// </summary>
+    public int InitialRetryPrice = 5;
+    public int InitialCompletePrice = 25;
+    public int nbGoldWhenPerfect = 5;
+    public int adsDisplayedEvery = 3;
+
+    /// <summary>
+    /// Curves run from 1 down to 0.3 over normalized time 0 to 1.
+    /// </summary>
+    public AnimationCurve JumpCurves = AnimationCurve.EaseInOut(0, 1, 1, 0.3f);
+    public AnimationCurve FallCurve = AnimationCurve.EaseInOut(0, 1, 1, 0.3f);
+
+    // Version
+    [Space(20)] 
+	public string version = string.Empty;
+}

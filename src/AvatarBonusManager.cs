@@ -1,4 +1,3 @@
-using Soomla.Store;
 using UnityEngine;
 using System;
 

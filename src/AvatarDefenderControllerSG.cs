@@ -1,5 +1,4 @@
 using System.Collections;
-using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SmartLocalization;
 using System.Collections;
 
 /// <summary>

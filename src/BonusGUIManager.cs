@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 

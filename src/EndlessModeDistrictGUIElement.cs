@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Net.Mime;
 using UnityEngine.UI;
 using UnityEngine.Events;
 

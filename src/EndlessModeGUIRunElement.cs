@@ -1,7 +1,6 @@
 using UnityEngine;
 using Prime31;
 using UnityEngine.UI;
-using Soomla;
 
 /// <summary>
 /// One run slot; its look depends on where its index falls against the day's run count.

@@ -215,7 +215,8 @@ public enum ObjectiveType
 	DISTANCE_PERFECT,
 	DESTROY_OBSTACLES,
 	GET_POWER_UPS,
-	GET_SPECIAL_GAMEPLAYS
+	GET_SPECIAL_GAMEPLAYS,
+	NONE
 }
 
 public enum ObstaclePatternDifficultyType
@@ -302,6 +303,18 @@ public enum RunBonusType
 	BALLS_PACK,
 	GOLDEN_BALL,
 	CONTINUE
+}
+
+/// <summary>
+/// State of the daily endless bonus run, saved as an int in PlayerData.dailyEndless_bonusRunStatus:
+/// 0 none, 1 bought (the quick player selection is shown for it), 2 played. A new day brings it
+/// back to NONE.
+/// </summary>
+public enum RunRequirementState
+{
+	NONE,
+	DISPLAY,
+	PLAYED
 }
 
 public enum ShaderTypeProject

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using UnityEngine.iOS;
 
 /// <summary>
 /// This class has no members, so attaching it adds no behaviour.

@@ -2,25 +2,25 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Runner movement and price tuning, stored as double.
+/// Runner movement and price tuning.
 /// </summary>
 public class RunnerData : ScriptableObject
 {
-	public double Speed = 20f;
-    public double FastForwardSpeed = 20f;
+	public float Speed = 20f;
+    public float FastForwardSpeed = 20f;
 
-    public double SwitchLaneSpeed = 15f;
-    public double FastForwardSwitchLaneSpeed = 15f;
+    public float SwitchLaneSpeed = 15f;
+    public float FastForwardSwitchLaneSpeed = 15f;
 
-    public double SwitchLaneSpeedInAir = 15f;
-    public double FastForwardSwitchLaneSpeedInAir = 15f;
+    public float SwitchLaneSpeedInAir = 15f;
+    public float FastForwardSwitchLaneSpeedInAir = 15f;
 
 
-	public double Gravity = 12f;
-	public double JumpTime = 0.30f;
-	public double JumpForce = 20f;
-    public double FallTime = 0.15f;
-    public double SlideMinimumDuration = 0.5f;
+	public float Gravity = 12f;
+	public float JumpTime = 0.30f;
+	public float JumpForce = 20f;
+    public float FallTime = 0.15f;
+    public float SlideMinimumDuration = 0.5f;
     
     /// <summary>
     /// Starting prices for retry and complete.

@@ -1,12 +1,5 @@
 using UnityEngine;
 
-public enum ShopPackType : int
-{ 
-	Balls=0,
-	Traveler=1,
-	Personnal=2
-}
-
 /// <summary>
 /// Bundle granting balls, gold, items and characters.
 /// </summary>

@@ -1,14 +1,5 @@
 using UnityEngine;
 
-public enum TimeItemType
-{
-    Score,
-    Gold,
-    Coldstart,
-    Power,
-	TricksCooldown
-}
-
 /// <summary>
 /// Shop item worth percentageValue percent; cooldown items reduce character hurt time.
 /// </summary>

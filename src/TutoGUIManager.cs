@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using SWS;
 
 /// <summary>
 /// Shows a swipe hint or a localized tip while slowing the game to slowScale. The last Awake to run

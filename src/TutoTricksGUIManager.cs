@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using SWS;
 
 /// <summary>
 /// Repeats a downward swipe with the arrow stepping across four offsets until StopDisplayTuto. The

@@ -1,0 +1,223 @@
+// Stand-in for Unity's rendering, audio, animation and particle classes: plain objects that record
+// what they are told and draw or play nothing. An Animator state's length is a fixed plain value.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Texture : Object { public int width = 1, height = 1; }
+    public class Texture2D : Texture { }
+    public class Sprite : Object { public Texture2D texture = new Texture2D(); public Rect rect; }
+    public class Mesh : Object { }
+    public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
+    public class AudioClip : Object { public float length = 1f; }
+    public class AnimationClip : Object { public float length = 1f; }
+    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips = new AnimationClip[0]; }
+    public class Avatar : Object { }
+
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public AnimationClip this[string name]
+        {
+            get { AnimationClip c; return clips.TryGetValue(name, out c) ? c : null; }
+            set { clips[name] = value; }
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        string content = "";
+        public TextAsset() { }
+        public TextAsset(string text) { content = text; }
+        public string text { get { return content; } }
+        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        public Color color = Color.white;
+        public Texture mainTexture;
+        public Shader shader;
+        public Material() { }
+        public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; shader = source.shader; }
+        public Material(Shader shader) { this.shader = shader; }
+        public void SetColor(string prop, Color c) { values[prop] = c; if (prop == "_Color") color = c; }
+        public Color GetColor(string prop) { object v; return values.TryGetValue(prop, out v) ? (Color)v : prop == "_Color" ? color : Color.white; }
+        public void SetFloat(string prop, float f) { values[prop] = f; }
+        public float GetFloat(string prop) { object v; return values.TryGetValue(prop, out v) ? (float)v : 0f; }
+        public void SetTexture(string prop, Texture t) { values[prop] = t; }
+        public void SetVector(string prop, Vector4 v) { values[prop] = v; }
+        public bool HasProperty(string prop) { return true; }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material material = new Material();
+        public Material sharedMaterial { get { return material; } set { material = value; } }
+        public Material[] materials = new Material[0];
+        public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
+        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+    }
+    public class MeshRenderer : Renderer { }
+    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; public SkinQuality quality; public Transform[] bones = new Transform[0]; public Transform rootBone; }
+    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
+    public class LineRenderer : Renderer { }
+    public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
+
+    public class TextMesh : Component
+    {
+        public string text = "";
+        public Color color = Color.white;
+        public int fontSize;
+    }
+
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
+        public bool orthographic;
+        public Color backgroundColor;
+        public CameraClearFlags clearFlags;
+        public int cullingMask = -1;
+        public static Camera main { get { return GameObject.FindWithTag("MainCamera") != null ? GameObject.FindWithTag("MainCamera").GetComponent<Camera>() : Object.FindObjectOfType<Camera>(); } }
+        public Vector3 WorldToScreenPoint(Vector3 p)
+        {
+            Vector3 l = transform.InverseTransformPoint(p);
+            float s = l.z > 0.01f ? Screen.height / (2f * l.z * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2)) : 1f;
+            return new Vector3(Screen.width / 2f + l.x * s, Screen.height / 2f + l.y * s, l.z);
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 p)
+        {
+            float s = p.z > 0.01f ? (2f * p.z * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2)) / Screen.height : 1f;
+            return transform.TransformPoint(new Vector3((p.x - Screen.width / 2f) * s, (p.y - Screen.height / 2f) * s, p.z));
+        }
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            Vector3 s = WorldToScreenPoint(p);
+            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
+        }
+        public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
+        public Ray ScreenPointToRay(Vector3 p)
+        {
+            return new Ray(transform.position, ScreenToWorldPoint(new Vector3(p.x, p.y, 1)) - transform.position);
+        }
+    }
+
+    public class Light : Behaviour { public float intensity = 1f; public Color color = Color.white; }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f, pitch = 1f, time, spatialBlend, minDistance = 1f, maxDistance = 500f, spread, panStereo;
+        public AudioRolloffMode rolloffMode;
+        public bool loop, mute, playOnAwake = true;
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Play(ulong delay) { isPlaying = true; }
+        public void PlayOneShot(AudioClip c) { }
+        public void PlayOneShot(AudioClip c, float volumeScale) { }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
+    }
+
+    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+    public enum SkinQuality { Auto, Bone1, Bone2 = 2, Bone4 = 4 }
+
+    public struct AnimatorStateInfo
+    {
+        internal int hash;
+        public float length { get { return 1f; } }
+        public float normalizedTime;
+        public bool IsName(string name) { return Animator.StringToHash(name) == hash; }
+        public int shortNameHash { get { return hash; } }
+        public int nameHash { get { return hash; } }
+    }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+        int state;
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public Avatar avatar;
+        public float speed = 1f;
+        public bool applyRootMotion;
+        public AnimatorCullingMode cullingMode;
+        public void ForceStateNormalizedTime(float t) { }
+        public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
+        public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
+        public void SetTrigger(int id) { parameters[id] = true; }
+        public void ResetTrigger(string name) { parameters.Remove(StringToHash(name)); }
+        public void ResetTrigger(int id) { parameters.Remove(id); }
+        public void SetBool(string name, bool v) { parameters[StringToHash(name)] = v; }
+        public void SetBool(int id, bool v) { parameters[id] = v; }
+        public bool GetBool(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) && (bool)v; }
+        public bool GetBool(int id) { object v; return parameters.TryGetValue(id, out v) && (bool)v; }
+        public void SetFloat(string name, float v) { parameters[StringToHash(name)] = v; }
+        public void SetFloat(int id, float v) { parameters[id] = v; }
+        public float GetFloat(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) ? (float)v : 0f; }
+        public void SetInteger(string name, int v) { parameters[StringToHash(name)] = v; }
+        public void SetInteger(int id, int v) { parameters[id] = v; }
+        public int GetInteger(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) ? (int)v : 0; }
+        public void Play(string name) { state = StringToHash(name); }
+        public void Play(string name, int layer) { state = StringToHash(name); }
+        public void Play(string name, int layer, float normalizedTime) { state = StringToHash(name); }
+        public void Play(int hash) { state = hash; }
+        public void Play(int hash, int layer) { state = hash; }
+        public void CrossFade(string name, float duration) { state = StringToHash(name); }
+        public void CrossFade(string name, float duration, int layer) { state = StringToHash(name); }
+        public void CrossFade(int hash, float duration) { state = hash; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { hash = state }; }
+        public void SetLayerWeight(int layer, float w) { }
+        public void Rebind() { }
+        public void Update(float dt) { }
+    }
+
+    public class Animation : Behaviour
+    {
+        public AnimationClip clip;
+        public bool isPlaying { get; private set; }
+        public bool Play() { isPlaying = true; return true; }
+        public bool Play(string name) { isPlaying = true; return true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public bool playOnAwake = true, loop;
+        public float duration = 1f, startDelay, startLifetime = 1f, startSpeed = 1f, startSize = 1f;
+        public Color startColor = Color.white;
+        public bool enableEmission = true;
+        public void Play() { isPlaying = true; }
+        public void Play(bool withChildren) { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public void Stop(bool withChildren) { isPlaying = false; }
+        public void Clear() { }
+        public void Clear(bool withChildren) { }
+        public void Emit(int count) { }
+        public void Simulate(float t) { }
+    }
+
+    public class ParticleEmitter : Component { public bool emit; public void ClearParticles() { } public void Emit() { } }
+
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args) { }
+        public T Call<T>(string method, params object[] args) { return default(T); }
+        public void Call(string method, params object[] args) { }
+        public T GetStatic<T>(string field) { return default(T); }
+        public T Get<T>(string field) { return default(T); }
+        public void Dispose() { }
+    }
+    public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
+}

@@ -1,0 +1,116 @@
+// Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems) and the
+// immediate-mode GUI: components that hold what the game sets; a Button's onClick and GUI.Button
+// answer the host's clicks. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    public class CanvasGroup : Component
+    {
+        public float alpha = 1f;
+        public bool interactable = true, blocksRaycasts = true;
+    }
+
+    public class Canvas : Behaviour { }
+
+    /// <summary>Immediate-mode GUI: GUI.Button answers true for the label the host clicked.</summary>
+    public static class GUI
+    {
+        static string clicked;
+        /// <summary>The host clicks a GUI.Button by its label; it answers true during the next OnGUI.</summary>
+        public static void Click(string label) { clicked = label; }
+        public static bool Button(Rect r, string label) { return label == clicked; }
+        public static void Label(Rect r, string text) { }
+        internal static void RunOnGUI(List<MonoBehaviour> live)
+        {
+            foreach (MonoBehaviour mb in live)
+                if (mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.activeInHierarchy) Engine.Call(mb, "OnGUI");
+            clicked = null;
+        }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction a) { listeners.Add(a); }
+        public void RemoveListener(UnityAction a) { listeners.Remove(a); }
+        public void RemoveAllListeners() { listeners.Clear(); }
+        public void Invoke() { foreach (UnityAction a in listeners.ToList()) a(); }
+    }
+    public delegate void UnityAction();
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData { }
+    public class PointerEventData : BaseEventData
+    {
+        public Vector2 position;
+        public GameObject pointerPress;
+    }
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+}
+
+namespace UnityEngine.UI
+{
+    public enum CanvasUpdate { Prelayout, Layout, PostLayout, PreRender, LatePreRender, MaxUpdateValue }
+
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+        public Material material;
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+        public int fontSize = 14;
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite, overrideSprite;
+        public float fillAmount = 1f;
+        public bool preserveAspect;
+    }
+
+    public class RawImage : Graphic { public Texture texture; }
+
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, disabledColor;
+        public float colorMultiplier, fadeDuration;
+    }
+
+    public class Selectable : Behaviour
+    {
+        public bool interactable = true;
+        public Graphic targetGraphic;
+        public ColorBlock colors;
+        public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class ScrollRect : Behaviour
+    {
+        public RectTransform content, viewport;
+        public bool horizontal = true, vertical = true;
+        public Vector2 normalizedPosition;
+        public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition.x = value; } }
+        public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition.y = value; } }
+        public void Rebuild(CanvasUpdate executing) { }
+    }
+}

@@ -108,6 +108,7 @@ namespace UnityEngine
         public static void FillPlaceholders(Component c)
         {
             if (c.GetType().Assembly == typeof(Engine).Assembly) return;
+            SerializedDefaults(c);
             for (Type k = c.GetType(); k != null && k.Assembly != typeof(Engine).Assembly; k = k.BaseType)
                 foreach (FieldInfo f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -123,6 +124,29 @@ namespace UnityEngine
                         f.SetValue(c, t == typeof(GameObject) ? (object)go : typeof(Transform).IsAssignableFrom(t) ? go.transform : go.AddComponent(t));
                     }
                     else f.SetValue(c, Resources.Placeholder(t, f.Name));
+                }
+        }
+
+        /// <summary>
+        /// What Unity's serializer gives the fields it keeps: an empty string, array or list, and a
+        /// new instance of a serializable class, never null.
+        /// </summary>
+        public static void SerializedDefaults(object o)
+        {
+            for (Type k = o.GetType(); k != null && k.Assembly != typeof(Engine).Assembly; k = k.BaseType)
+                foreach (FieldInfo f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type t = f.FieldType;
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsNotSerialized || f.GetValue(o) != null) continue;
+                    if (t == typeof(string)) f.SetValue(o, "");
+                    else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(t));
+                    else if (t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null && !t.IsAbstract && t != k)
+                    {
+                        object v = Activator.CreateInstance(t);
+                        f.SetValue(o, v);
+                        SerializedDefaults(v);
+                    }
                 }
         }
 
@@ -384,9 +408,10 @@ namespace UnityEngine
             if (go != null)
             {
                 if (go.activeInHierarchy) ActivationChanged(go, false);
-                foreach (Transform t in go.GetComponentsInChildren<Transform>(true).Reverse())
+                Transform[] tree = go.GetComponentsInChildren<Transform>(true);
+                foreach (Transform t in tree.Reverse())
                     foreach (Component c in t.gameObject.Live().ToList()) DestroyComponent(c, false);
-                foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) { t.gameObject.destroyed = true; all.Remove(t.gameObject); }
+                foreach (Transform t in tree) { t.gameObject.destroyed = true; all.Remove(t.gameObject); }
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
                 roots.Remove(go);
                 return;

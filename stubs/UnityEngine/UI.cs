@@ -95,7 +95,12 @@ namespace UnityEngine.UI
         public bool interactable = true;
         public Graphic targetGraphic;
         public ColorBlock colors;
-        public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
+        // A button's graphic, as the editor adds one with every button.
+        public Image image
+        {
+            get { return (targetGraphic = targetGraphic as Image ?? GetComponent<Image>() ?? gameObject.AddComponent<Image>()) as Image; }
+            set { targetGraphic = value; }
+        }
     }
 
     public class Button : Selectable

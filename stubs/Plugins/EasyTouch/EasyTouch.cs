@@ -1,11 +1,11 @@
 // Stand-in for the EasyTouch touch-gesture library: the EasyTouch component with its static swipe
 // and drag events, SetEnableAutoSelect, and the Gesture it passes. It reads one finger from
 // UnityEngine.Input (mouse button 0 / the touch) each frame. When the finger first moves, a drag
-// starts if auto-select is on and the press was over a collider (ray from Camera.main, through
-// pickableLayers); otherwise a swipe starts. Start and one update are raised on that frame, an
-// update on each later frame the finger moves, and the end when it lifts.
-// The component is created (hidden, kept across scene loads) as soon as an event gets a handler,
-// so scenes do not need to hold one; only one instance raises events.
+// starts if auto-select is on, the press was over a collider (ray from Camera.main, through
+// pickableLayers) and something listens to the drag events; otherwise a swipe starts. Start and one
+// update are raised on that frame, an update on each later frame the finger moves, and the end
+// when it lifts. The component is created (a "~EasyTouch" object kept across scene loads) as soon
+// as an event gets a handler, so scenes need not hold one; only one instance raises events.
 using UnityEngine;
 
 public class EasyTouch : MonoBehaviour
@@ -41,6 +41,7 @@ public class EasyTouch : MonoBehaviour
     {
         if (instance != null) return;
         GameObject go = new GameObject("~EasyTouch");
+        go.hideFlags = HideFlags.HideInHierarchy;
         DontDestroyOnLoad(go);
         instance = go.AddComponent<EasyTouch>();
     }
@@ -65,7 +66,7 @@ public class EasyTouch : MonoBehaviour
             pressed = true;
             moving = false;
             startPosition = lastPosition = pos;
-            pickObject = autoSelect ? Pick(pos) : null;
+            pickObject = autoSelect && (dragStart != null || drag != null || dragEnd != null) ? Pick(pos) : null;
             return;
         }
         if (!pressed) return;

@@ -2,7 +2,8 @@
 // moveLocalX/Y, scale, rotate, rotateLocal, rotateAround(Local), alpha, textAlpha, value) with
 // delay, ease, loops, ping-pong, from values, onUpdate/onComplete, pause and cancel. Tweens run
 // for real: a hidden object kept across scene loads advances them every frame in scaled time
-// (Time.deltaTime) and writes the value to the target. A tween whose target GameObject was destroyed is dropped.
+// (Time.deltaTime) and writes the value to the target. A tween whose target GameObject was
+// destroyed is dropped.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -319,6 +320,7 @@ public static class LeanTween
         if (runner == null)
         {
             GameObject go = new GameObject("~LeanTween");
+            go.hideFlags = HideFlags.HideInHierarchy;
             UnityEngine.Object.DontDestroyOnLoad(go);
             runner = go.AddComponent<LeanTweenRunner>();
         }

@@ -112,16 +112,21 @@ public class Commands
     {
         string[] parts = path.Split('.');
         Type t = Resources.FindType(parts[0]);
-        object o = UnityEngine.Object.FindObjectOfType(t);
-        if (o == null) throw new ArgumentException("no active " + parts[0]);
-        foreach (string p in parts.Skip(1)) o = Member(o, p);
+        object o = null;
+        if (typeof(UnityEngine.Object).IsAssignableFrom(t))
+        {
+            o = UnityEngine.Object.FindObjectOfType(t);
+            if (o == null) throw new ArgumentException("no active " + parts[0]);
+        }
+        foreach (string p in parts.Skip(1)) { o = Member(o, t, p); t = o != null ? o.GetType() : null; }
         return o;
     }
 
-    static object Member(object o, string name)
+    /// <summary>A field, property or parameterless method of an object (or, with no object, a static one of the type).</summary>
+    static object Member(object o, Type t, string name)
     {
         if (o is IList && int.TryParse(name, out int i)) return ((IList)o)[i];
-        Type t = o.GetType();
+        if (t == null) throw new ArgumentException("null has no member " + name);
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
         for (Type k = t; k != null; k = k.BaseType)
         {
@@ -138,11 +143,12 @@ public class Commands
     static void Set(string path, string value)
     {
         int dot = path.LastIndexOf('.');
-        object o = Get(path.Substring(0, dot));
-        string name = path.Substring(dot + 1);
-        FieldInfo f = o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+        string owner = path.Substring(0, dot), name = path.Substring(dot + 1);
+        object o = owner.Contains('.') || typeof(UnityEngine.Object).IsAssignableFrom(Resources.FindType(owner)) ? Get(owner) : null;
+        Type t = o != null ? o.GetType() : Resources.FindType(owner);
+        FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
         if (f != null) { f.SetValue(o, Parse(value, f.FieldType)); return; }
-        PropertyInfo p = o.GetType().GetProperty(name);
+        PropertyInfo p = t.GetProperty(name);
         if (p == null) throw new ArgumentException("no field " + path);
         p.SetValue(o, Parse(value, p.PropertyType));
     }

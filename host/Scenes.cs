@@ -127,7 +127,7 @@ public static partial class Scenes
             gui.itemData = items[i];
             gui.hasLevels = items[i] is ShopSkillData;
             gui.levels = Enumerable.Range(0, 5).Select(l => Add<Image>("Level" + l, gui.transform)).ToArray();
-            gui.localeTexts = Labels(gui.transform, items[i].name, items[i].name.TrimEnd(']') + "-DESCRIPTION]", "[SHOP-ITEM-VALUE]");
+            gui.localeTexts = Labels(gui.transform, items[i].name, items[i].name, "[SHOP-ITEM-VALUE]");
             gui.itemName = gui.localeTexts[0].text;
             gui.itemDescription = gui.localeTexts[1].text;
         }

@@ -1,0 +1,38 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs the host as the README starts it: a save folder of its own, commands on standard input.</summary>
+public static class HostRun
+{
+    public static string NewSave()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    public static string Run(string save, params string[] commands) { return RunScene(save, null, commands); }
+
+    public static string RunScene(string save, string scene, params string[] commands)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"" + (scene != null ? " " + scene : ""))
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            WorkingDirectory = AppContext.BaseDirectory, UseShellExecute = false,
+        };
+        start.Environment["GAME_SAVE_DIR"] = save;
+        using (Process p = Process.Start(start))
+        {
+            p.StandardInput.Write(string.Join("\n", commands) + "\n");
+            p.StandardInput.Close();
+            string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+            p.WaitForExit();
+            Assert.DoesNotContain("Exception:", output);
+            return output;
+        }
+    }
+}

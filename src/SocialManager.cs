@@ -1,11 +1,9 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Lives on the persistent boot object; other scripts reach it through
-/// DataManager.GetSocialManager(). Rewarded videos, sharing and local notifications are services
-/// with no real provider here: a video is always available and counts as watched as soon as it is
-/// asked for, sharing does nothing, and planned notifications are only kept in a list.
+/// DataManager.GetSocialManager(). Rewarded videos, sharing and local notifications go through
+/// their services (RewardedVideo, NativeShare, LocalNotifications).
 /// </summary>
 public class SocialManager : MonoBehaviour {
 
@@ -19,16 +17,12 @@ public class SocialManager : MonoBehaviour {
 	/// </summary>
 	private const int RUN_SERIE_NOTIFICATION_ID = -1;
 
-	private Dictionary<int, PlannedNotification> plannedNotifications = new Dictionary<int, PlannedNotification>();
 	private int nbRuns;
 
-	private class PlannedNotification
-	{
-		public string title;
-		public string message;
-		public LocalNotificationTimeType timeType;
-		public float delay;
-	}
+	/// <summary>
+	/// What the share button posts.
+	/// </summary>
+	public string shareText = "";
 
 	//===========================================================
 	// LOCAL NOTIFICATIONS
@@ -39,7 +33,7 @@ public class SocialManager : MonoBehaviour {
 	/// </summary>
 	public void InitLocalNotifications()
 	{
-		plannedNotifications.Clear();
+		LocalNotifications.CancelAll();
 	}
 
 	/// <summary>
@@ -49,17 +43,13 @@ public class SocialManager : MonoBehaviour {
 	/// </summary>
 	public void SendLocalNotificationPlan(CharacterData data, string title, string message, LocalNotificationTimeType timeType, float delay)
 	{
-		PlannedNotification notification = new PlannedNotification();
-		notification.title = title;
-		notification.message = message;
-		notification.timeType = timeType;
-		notification.delay = delay;
-		plannedNotifications[data != null ? data.id : RUN_SERIE_NOTIFICATION_ID] = notification;
+		double seconds = timeType == LocalNotificationTimeType.DAY ? delay * 86400.0 : delay;
+		LocalNotifications.Schedule(data != null ? data.id : RUN_SERIE_NOTIFICATION_ID, title, message, seconds);
 	}
 
 	public void CancelLocalNotif(int id)
 	{
-		plannedNotifications.Remove(id);
+		LocalNotifications.Cancel(id);
 	}
 
 	//===========================================================
@@ -80,7 +70,7 @@ public class SocialManager : MonoBehaviour {
 
 	public bool IsVideoAvailable()
 	{
-		return true;
+		return RewardedVideo.IsReady();
 	}
 
 	/// <summary>
@@ -92,6 +82,11 @@ public class SocialManager : MonoBehaviour {
 		if (!IsVideoAvailable())
 			return;
 
+		RewardedVideo.Show(watched => { if (watched) OnFreeBallsVideoWatched(listener); });
+	}
+
+	private void OnFreeBallsVideoWatched(MainMenuManager listener)
+	{
 		PlayerDataManager playerDataManager = PlayerDataManager.GetInstance();
 		if (playerDataManager != null)
 			playerDataManager.SaveVideoEarned(freeBallsVideoReward);
@@ -117,9 +112,12 @@ public class SocialManager : MonoBehaviour {
 		if (!IsVideoAvailable())
 			return;
 
-		PlayerDataManager playerDataManager = PlayerDataManager.GetInstance();
-		if (character != null && playerDataManager != null)
-			playerDataManager.BuyRetrievePlayer(character, 0, MoneyType.FREE);
+		RewardedVideo.Show(watched =>
+		{
+			PlayerDataManager playerDataManager = PlayerDataManager.GetInstance();
+			if (watched && character != null && playerDataManager != null)
+				playerDataManager.BuyRetrievePlayer(character, 0, MoneyType.FREE);
+		});
 	}
 
 	/// <summary>
@@ -131,9 +129,12 @@ public class SocialManager : MonoBehaviour {
 		if (!IsVideoAvailable())
 			return;
 
-		QuickPlayersSelectionManager quickSelectManager = FindObjectOfType<QuickPlayersSelectionManager>();
-		if (quickSelectManager != null)
-			quickSelectManager.VideoForFreeRunComplete();
+		RewardedVideo.Show(watched =>
+		{
+			QuickPlayersSelectionManager quickSelectManager = FindObjectOfType<QuickPlayersSelectionManager>();
+			if (watched && quickSelectManager != null)
+				quickSelectManager.VideoForFreeRunComplete();
+		});
 	}
 
 	//===========================================================
@@ -142,10 +143,11 @@ public class SocialManager : MonoBehaviour {
 
 	public bool IsShareAvailable()
 	{
-		return true;
+		return NativeShare.IsAvailable();
 	}
 
 	public void Share()
 	{
+		NativeShare.Share(shareText);
 	}
 }

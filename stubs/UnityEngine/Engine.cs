@@ -18,6 +18,7 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
+        internal int yieldFrame;
         internal bool done;
     }
 
@@ -268,6 +269,7 @@ namespace UnityEngine
                 if (!more) { co.stack.Pop(); continue; }
                 object y = top.Current;
                 if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
+                co.yieldFrame = Time.frameCount;
                 if (y is WaitForSeconds) co.waitingFor = Time.time + ((WaitForSeconds)y).seconds;
                 else co.waitingFor = y;
                 return;
@@ -280,7 +282,7 @@ namespace UnityEngine
         {
             object w = co.waitingFor;
             if (w is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame) return false;
+            if (endOfFrame || Time.frameCount <= co.yieldFrame) return false;
             if (w is float) return Time.time >= (float)w;
             if (w is Coroutine) return ((Coroutine)w).done;
             if (w is AsyncOperation) return ((AsyncOperation)w).isDone;

@@ -9,6 +9,9 @@ public static class Program
 {
     public static int Main(string[] args)
     {
+        // The game's types are looked up by name (content, commands): load its assemblies first.
+        System.Reflection.Assembly.Load("Game");
+        System.Reflection.Assembly.Load("Plugins");
         Scenes.Register();
         Scenes.Start(args.Length > 0 ? args[0] : null);
         Commands commands = new Commands();

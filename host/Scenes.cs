@@ -17,6 +17,9 @@ public static partial class Scenes
     {
         Engine.RegisterScene(Boot, () => { Object.Instantiate(Resources.Load<GameObject>("Boot")); New("FakeLoader", typeof(FakeLoader)); });
         Engine.RegisterScene("MainMenu", MainMenu);
+        Engine.RegisterScene("TestLauncher", TestLauncher);
+        Engine.RegisterScene("VideoVisualizer", VideoVisualizer);
+        Engine.RegisterScene("UnbiasedTimeTest", UnbiasedTimeTest);
     }
 
     /// <summary>Loads scene 0; with a scene name, only the boot object is made and that scene loads instead.</summary>

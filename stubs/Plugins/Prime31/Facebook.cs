@@ -1,16 +1,22 @@
 // Stand-in for Prime31's Facebook plugin (FacebookCombo, Facebook, FacebookManager): the service is
-// not rebuilt. Calls do nothing and no event is ever raised, as if the player never signs in.
+// not rebuilt. A login opens a session at once and raises sessionOpenedEvent; no other event is
+// ever raised.
 using System;
 using System.Collections.Generic;
 
-#pragma warning disable 67 // the events are never raised
+#pragma warning disable 67 // the events but the session are never raised
 
 namespace Prime31
 {
     public static class FacebookCombo
     {
         public static void init() { }
-        public static void loginWithPublishPermissions(string[] permissions) { }
+        public static bool isSessionValid { get; private set; }
+        public static void loginWithPublishPermissions(string[] permissions)
+        {
+            isSessionValid = true;
+            FacebookManager.OpenSession();
+        }
     }
 
     public class Facebook
@@ -40,5 +46,7 @@ namespace Prime31
         public static event Action<string> shareDialogSucceededEvent;
         public static event Action<P31Error> gameDialogFailedEvent;
         public static event Action<Dictionary<string, object>> gameDialogSucceededEvent;
+
+        internal static void OpenSession() { if (sessionOpenedEvent != null) sessionOpenedEvent(); }
     }
 }

@@ -1,9 +1,10 @@
 // Stand-in for Prime31's PlayHaven plugin (Playhaven, PlayhavenManager, PlayhavenLogLevel): the ad
-// service is not rebuilt. Requests do nothing and no event is ever raised, as if no content came.
+// service is not rebuilt. An app-open request succeeds at once; preloads are kept by placement and
+// no content ever comes.
 using System;
 using System.Collections.Generic;
 
-#pragma warning disable 67 // the events are never raised
+#pragma warning disable 67 // the events but the app-open success are never raised
 
 namespace Prime31
 {
@@ -16,8 +17,9 @@ namespace Prime31
     {
         public static void init(string token, string secret) { }
         public static void setLogLevel(PlayhavenLogLevel level) { }
-        public static void requestAppOpen() { }
-        public static void preloadContentRequest(string placement) { }
+        public static readonly List<string> preloaded = new List<string>();
+        public static void requestAppOpen() { PlayhavenManager.AppOpened(); }
+        public static void preloadContentRequest(string placement) { preloaded.Add(placement); }
         public static void sendContentRequest(string placement, bool showsOverlayImmediately, bool shouldAnimate, Dictionary<string, string> customParameters) { }
     }
 
@@ -31,5 +33,7 @@ namespace Prime31
         public static event Action<string, string> contentRequestFailedEvent;
         public static event Action<string> contentPreloadSucceededEvent;
         public static event Action<string, string> contentPreloadFailedEvent;
+
+        internal static void AppOpened() { if (openRequestSucceededEvent != null) openRequestSucceededEvent(new Dictionary<string, object>()); }
     }
 }

@@ -56,9 +56,11 @@ public class Commands
         Component c = Find(target.Substring(0, dot));
         string name = target.Substring(dot + 1);
         MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-            .Where(x => x.Name == name && x.GetParameters().Length == args.Length).FirstOrDefault();
+            .Where(x => x.Name == name && x.GetParameters().Length >= args.Length && x.GetParameters().Count(p => !p.IsOptional) <= args.Length)
+            .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
         if (m == null) throw new ArgumentException("no method " + target + " with " + args.Length + " arguments");
-        object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
+        // Optional parameters left out take their default values, as a C# call that omits them.
+        object[] values = m.GetParameters().Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         object r = m.Invoke(m.IsStatic ? null : c, values);
         if (r is IEnumerator && c is MonoBehaviour) ((MonoBehaviour)c).StartCoroutine((IEnumerator)r);
         else if (m.ReturnType != typeof(void)) Console.WriteLine(target + " -> " + Show(r));
@@ -70,6 +72,8 @@ public class Commands
         if (s == "null") return null;
         if (t == typeof(string)) return s.Trim('"');
         if (t.IsEnum) return Enum.Parse(t, s);
+        // "@PATH" is an asset, as in the content: what the inspector would drag in.
+        if (s.StartsWith("@") && typeof(UnityEngine.Object).IsAssignableFrom(t)) return Resources.Load(s.Substring(1), t);
         if (t == typeof(GameObject)) return GameObject.Find(s);
         if (typeof(Component).IsAssignableFrom(t))
         {
@@ -140,17 +144,15 @@ public class Commands
         throw new ArgumentException("no member " + name + " on " + t.Name);
     }
 
+    /// <summary>What the inspector would set: a serialized field of an object in the scene.</summary>
     static void Set(string path, string value)
     {
         int dot = path.LastIndexOf('.');
-        string owner = path.Substring(0, dot), name = path.Substring(dot + 1);
-        object o = owner.Contains('.') || typeof(UnityEngine.Object).IsAssignableFrom(Resources.FindType(owner)) ? Get(owner) : null;
-        Type t = o != null ? o.GetType() : Resources.FindType(owner);
-        FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-        if (f != null) { f.SetValue(o, Parse(value, f.FieldType)); return; }
-        PropertyInfo p = t.GetProperty(name);
-        if (p == null) throw new ArgumentException("no field " + path);
-        p.SetValue(o, Parse(value, p.PropertyType));
+        object o = Get(path.Substring(0, dot));
+        string name = path.Substring(dot + 1);
+        FieldInfo f = o == null ? null : o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (f == null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) throw new ArgumentException("no inspector field " + path);
+        f.SetValue(o, Parse(value, f.FieldType));
     }
 
     static string Show(object o)

@@ -7,8 +7,9 @@ public static partial class Scenes
 {
     /// <summary>
     /// The main menu: MainMenuManager with its tabs, shop panels (a ShopItemGUI per item of
-    /// DataManager.shopItems, under its tab) and labels, the Android back key, the endless-mode
-    /// panel and its quick character selection, and the in-app purchases.
+    /// DataManager.shopItems, under its tab; the main shop's five tabs, the packs shop's two) and
+    /// labels, the Android back key, the endless-mode panel and its quick character selection, and
+    /// the in-app purchases.
     /// </summary>
     static void MainMenu()
     {
@@ -25,14 +26,16 @@ public static partial class Scenes
         Transform shop = New("ShopPanel", root).transform, packs = New("ShopPanel_Packs", root).transform;
         menu.shopPanel = shop.gameObject;
         menu.shopPanel_packs = packs.gameObject;
-        ShopItemData[][] tabs = { menu.shopItemsData, menu.shopSkillsData, menu.shopSpecialData };
+        // The main shop has the five tabs that SelectTab(4) expects (after a gold shortage, and
+        // from the Map's golden balls button): items, skills, specials, then the two pack tabs.
         ShopItemData[][] packTabs = { menu.shopPacksData_divers, menu.shopPacksData };
+        ShopItemData[][] tabs = { menu.shopItemsData, menu.shopSkillsData, menu.shopSpecialData, packTabs[0], packTabs[1] };
         menu.tabs_texts = tabs.Select((t, i) => Add<Button>("Tab" + (i + 1), shop)).ToArray();
         menu.tabs_images = menu.tabs_texts.Select(b => b.gameObject.AddComponent<Image>()).ToArray();
         menu.tabs_panels = tabs.Select((t, i) => ShopTab("TabPanel" + (i + 1), shop, t)).ToArray();
-        menu.tabs_texts_packs = packTabs.Select((t, i) => Add<Button>("Tab" + (i + 4), packs)).ToArray();
+        menu.tabs_texts_packs = packTabs.Select((t, i) => Add<Button>("PacksTab" + (i + 4), packs)).ToArray();
         menu.tabs_images_packs = menu.tabs_texts_packs.Select(b => b.gameObject.AddComponent<Image>()).ToArray();
-        menu.tabs_panels_packs = packTabs.Select((t, i) => ShopTab("TabPanel" + (i + 4), packs, t)).ToArray();
+        menu.tabs_panels_packs = packTabs.Select((t, i) => ShopTab("PacksTabPanel" + (i + 4), packs, t)).ToArray();
         menu.freeBallsVideoButton = new[] { Add<Button>("FreeBallsVideo1", shop), Add<Button>("FreeBallsVideo2", packs) };
 
         New("MainMenuAndroid", typeof(MainMenuAndroid));
@@ -45,6 +48,10 @@ public static partial class Scenes
         selection.playerTypes = new[] { PlayerType.ATTACK, PlayerType.DEFENSE, PlayerType.MIDDLE, PlayerType.GOAL_KEEPER };
         quick.playersGUI = selection.playersGUI = ChoiceSlots(selection.transform);
         Join();
+        // Hidden until the menu shows them: the social panel, the credits, the refund logo and the
+        // reward amount.
+        foreach (GameObject go in new[] { menu.panelSocialShit, menu.creditsGameObject, menu.logoRefund.gameObject, menu.rewardQtyTtext.gameObject })
+            go.SetActive(false);
     }
 
     /// <summary>A character board's slots: as many as the largest squad of one player type.</summary>
@@ -64,9 +71,15 @@ public static partial class Scenes
             gui.itemData = items[i];
             gui.hasLevels = items[i] is ShopSkillData;
             gui.levels = Enumerable.Range(0, 5).Select(l => Add<Image>("Level" + l, gui.transform)).ToArray();
-            gui.localeTexts = Labels(gui.transform, items[i].name, items[i].name, "[SHOP-ITEM-VALUE]");
+            // A balls pack's first label is the free tag; only time items and skills show a value,
+            // and skills a price to finish their upgrade.
+            string key = items[i].name;
+            gui.localeTexts = Labels(gui.transform, items[i] is ShopBallsPackData ? new[] { "[SHOP-PACK-FREE]", key }
+                : items[i] is ShopPackData ? new[] { key, key }
+                : new[] { key, key, "[SHOP-ITEM-VALUE]", "[SHOP-UPGRADE-COMPLETE]" }.Take(gui.hasLevels ? 4 : 3).ToArray());
             gui.itemName = gui.localeTexts[0].text;
             gui.itemDescription = gui.localeTexts[1].text;
+            if (gui.hasLevels) gui.completeUpgradeText = gui.localeTexts[3].text;
         }
         return panel;
     }

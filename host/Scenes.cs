@@ -17,6 +17,9 @@ public static partial class Scenes
     {
         Engine.RegisterScene(Boot, () => { Object.Instantiate(Resources.Load<GameObject>("Boot")); New("FakeLoader", typeof(FakeLoader)); });
         Engine.RegisterScene("MainMenu", MainMenu);
+        Engine.RegisterScene("Intro", Intro);
+        Engine.RegisterScene("Map", Map);
+        Engine.RegisterScene("Runner", Runner);
         Engine.RegisterScene("TestLauncher", TestLauncher);
         Engine.RegisterScene("VideoVisualizer", VideoVisualizer);
         Engine.RegisterScene("UnbiasedTimeTest", UnbiasedTimeTest);

@@ -1,34 +1,97 @@
 using UnityEngine;
+using System.Linq;
+using Soomla.Store;
 
 /// <summary>
-/// Real-money purchases of shop packs. Billing has no store behind it here and answers unpaid:
-/// a purchase fails, nothing is granted and nothing is restored.
+/// Real-money purchases of shop packs through the store (SoomlaStore). A bought or restored item is
+/// handed to PlayerDataManager.BuyLocalProduct; a failed purchase grants nothing.
 /// </summary>
 public class InAppManager : MonoBehaviour {
 
-	/// <summary>
-	/// Called when a screen that lists in-app packs opens. With no store, no product details are
-	/// fetched.
-	/// </summary>
-	public void InitProducts()
+	void OnEnable()
 	{
+		SoomlaStore.OnMarketPurchase += OnMarketPurchase;
+		SoomlaStore.OnMarketPurchaseFailed += OnMarketPurchaseFailed;
+		SoomlaStore.OnRestoreTransactionsFinished += OnRestoreTransactionsFinished;
+	}
+
+	void OnDisable()
+	{
+		SoomlaStore.OnMarketPurchase -= OnMarketPurchase;
+		SoomlaStore.OnMarketPurchaseFailed -= OnMarketPurchaseFailed;
+		SoomlaStore.OnRestoreTransactionsFinished -= OnRestoreTransactionsFinished;
+	}
+
+	void Start()
+	{
+		InitProducts();
 	}
 
 	/// <summary>
-	/// The purchase is refused, so the pack is not granted.
+	/// Puts the shop's real-money items on sale, by their product id. Screens that list in-app
+	/// packs call it again when they open.
 	/// </summary>
+	public void InitProducts()
+	{
+		SoomlaStore.Initialize(DataManager.GetInstance().shopItems.Where(i => i.moneyType == MoneyType.REAL_MONEY).Select(i => ProductId(i)));
+	}
+
 	public void Buy(ShopItemData item)
 	{
 		if (item == null)
 			return;
 
-		Debug.Log("Purchase of " + item.editorName + " not completed: billing answered unpaid");
+		SoomlaStore.BuyMarketItem(ProductId(item), item.isConsummable);
+	}
+
+	public void OnRestoreInApps()
+	{
+		SoomlaStore.RestoreTransactions();
+	}
+
+	private static string ProductId(ShopItemData item)
+	{
+		return Application.platform == RuntimePlatform.IPhonePlayer ? item.iosSKU : item.androidSKU;
+	}
+
+	private void OnMarketPurchase(string productId)
+	{
+		Grant(productId, false);
+	}
+
+	private void OnMarketPurchaseFailed(string productId, string reason)
+	{
+		Debug.Log("Purchase of " + productId + " not completed: " + reason);
+	}
+
+	private void OnRestoreTransactionsFinished(string[] productIds)
+	{
+		Debug.Log("Restored purchases: " + productIds.Length);
+		foreach (string productId in productIds)
+			Grant(productId, true);
 	}
 
 	/// <summary>
-	/// No purchase is found to restore.
+	/// Gives the item, then refreshes the main menu's counters; an owned premium or all-stars pack
+	/// can be neither bought nor restored again.
 	/// </summary>
-	public void OnRestoreInApps()
+	private void Grant(string productId, bool restores)
 	{
+		ShopItemData item = DataManager.GetInstance().shopItems.FirstOrDefault(i => i.moneyType == MoneyType.REAL_MONEY && ProductId(i) == productId);
+		if (item == null)
+			return;
+
+		PlayerDataManager.GetInstance().BuyLocalProduct(item, false, restores);
+		Debug.Log((restores ? "Restored " : "Bought ") + item.editorName);
+
+		MainMenuManager menu = MainMenuManager.GetInstance();
+		if (menu == null)
+			return;
+		menu.RefreshCurrentPlayerData();
+		ShopPackData pack = item as ShopPackData;
+		if (pack != null && pack.packType == ShopPackType.PREMIUM)
+			menu.OnRestoreTransaction_premiumPack_completed();
+		if (pack != null && pack.packType == ShopPackType.ALL_STARS)
+			menu.OnRestoreTransaction_allStars_completed();
 	}
 }

@@ -1307,9 +1307,10 @@ public class MainMenuManager : MonoBehaviour {
 		LeanTween.alpha(this.confirmBoxBlackBGRect, transparentColorForBlackBg.a, 0.2f).setFromColor(plainColorForBlackBg).setOnComplete(OnCompleteFadeFromBlack_confirmBox);
 		LeanTween.scale(this.confirmBoxGameObject, Vector3.zero, 0.3f).setFrom(new Vector3(1f, 1f, 1f));
 		
-		// Any pending second purchase is dropped when the box closes, whether it was confirmed or
-		// cancelled.
+		// Any pending second purchase, and a pending upgrade completion, is dropped when the box
+		// closes, whether it was confirmed or cancelled.
 		nextShopItem = null;
+		currentBuyingIsUpgrade = false;
 		
 		if (this.pressOptions) {
 			androidMenuListener.AddNewMenuEvent(MenuWindowType.OPTIONS_MAIN);
@@ -1518,10 +1519,11 @@ public class MainMenuManager : MonoBehaviour {
 
 				bool foundOne = true;
 
-				// The loop stops at the first price the player can afford, so a skill adds at most
-				// one to the counters. Example: prices {10, 20}, 15 balls, level -1: j=0 matches
-				// and the skill is counted once, not twice.
-				for( int j=0; (( j<shopSkillsData[i].prices.Length ) && foundOne && ( j >= levelItem )) ; j++){
+				// The loop starts at the next level's price (level + 1, the one a purchase takes)
+				// and stops at the first price the player can afford, so a skill adds at most one
+				// to the counters. Example: prices {10, 20}, 15 balls, level -1: j=0 matches and
+				// the skill is counted once, not twice.
+				for( int j=levelItem+1; (( j<shopSkillsData[i].prices.Length ) && foundOne) ; j++){
 
 
 
@@ -1552,7 +1554,7 @@ public class MainMenuManager : MonoBehaviour {
 				
 				// Same rule as the skills loop: each special item is counted at most once, at its
 				// first affordable price.
-				for( int j=0; (( j<shopSpecialData[i].prices.Length ) && foundOne && ( j >= levelItem )) ; j++){
+				for( int j=levelItem+1; (( j<shopSpecialData[i].prices.Length ) && foundOne) ; j++){
 					
 					
 					

@@ -212,7 +212,7 @@ public class RunnerController : MonoBehaviour
 							break;
 						}
 						
-						switch (dataManager.GetCurrentLadderZone().ladderWorldId)
+						switch ((dataManager.LadderMode ? dataManager.GetCurrentLadderZone() : dataManager.GetCurrentLevelData().zoneData).ladderWorldId)
 						{
 							
 						case 0:

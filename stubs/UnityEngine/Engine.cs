@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop: the objects of the running scenes, the life cycle in component
-// order (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke,
+// order (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke,
 // SendMessage, deferred Destroy, scene loading and frames. The host calls Engine.Frame() once a frame.
 using System;
 using System.Collections;
@@ -51,6 +51,7 @@ namespace UnityEngine
         static readonly List<string> sceneOrder = new List<string>();
         static readonly Dictionary<Tuple<Type, string>, MethodInfo> methods = new Dictionary<Tuple<Type, string>, MethodInfo>();
         static string pendingScene;
+        static float fixedTime;
         static AsyncOperation pendingOp;
         static int building;
         static readonly List<Component> awaiting = new List<Component>();
@@ -116,7 +117,8 @@ namespace UnityEngine
                     Type t = f.FieldType;
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(HideInInspector), false)
                         || f.IsNotSerialized || t.Assembly != typeof(Engine).Assembly || !typeof(Object).IsAssignableFrom(t)
-                        || t.IsAbstract || t == typeof(Object) || !ReferenceEquals(f.GetValue(c), null)) continue;
+                        || t.IsAbstract || t == typeof(Object) || !ReferenceEquals(f.GetValue(c), null)
+                        || Resources.Nulls.Contains(Tuple.Create((object)c, f))) continue;
                     if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                     {
                         GameObject go = new GameObject(f.Name) { isAsset = c.gameObject.isAsset };
@@ -264,7 +266,7 @@ namespace UnityEngine
                 IEnumerator top = co.stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
-                catch (Exception e) { Debug.LogException(e); more = false; co.stack.Clear(); }
+                catch (Exception e) { Debug.LogException(e); co.stack.Clear(); break; }
                 if (co.done) return;
                 if (!more) { co.stack.Pop(); continue; }
                 object y = top.Current;
@@ -466,11 +468,21 @@ namespace UnityEngine
         {
             Time.Advance(FrameTime);
             Input.BeginFrame();
-            Physics.Step();
             List<MonoBehaviour> live = AllObjects().Where(g => g.activeInHierarchy)
                 .SelectMany(g => g.Live().OfType<MonoBehaviour>()).ToList();
             foreach (MonoBehaviour mb in live)
                 if (!mb.started && mb.awoken && mb.enabledFlag && !mb.destroyed && mb.gameObject.activeInHierarchy) { mb.started = true; Call(mb, "Start"); }
+            // Trigger messages come after Start, as in Unity's physics step.
+            Physics.Step();
+            // FixedUpdate once per Time.fixedDeltaTime of game time this frame covers; Time.deltaTime is that step inside it.
+            float frameDelta = Time.deltaTime;
+            for (fixedTime += frameDelta; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime)
+            {
+                Time.deltaTime = Time.fixedDeltaTime;
+                foreach (MonoBehaviour mb in live)
+                    if (mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "FixedUpdate");
+            }
+            Time.deltaTime = frameDelta;
             foreach (MonoBehaviour mb in live)
                 if (mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "Update");
             RunCoroutines(false);

@@ -145,7 +145,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+        Dictionary<int, object> parameters = new Dictionary<int, object>();
         int state;
         public RuntimeAnimatorController runtimeAnimatorController;
         public Avatar avatar;
@@ -154,7 +154,11 @@ namespace UnityEngine
         public AnimatorCullingMode cullingMode;
         public void ForceStateNormalizedTime(float t) { }
         public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
-        public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
+        /// <summary>The triggers set by name, in order: what the animations were told to play.</summary>
+        public List<string> triggers = new List<string>();
+        // A copy made by Instantiate starts with its own parameters.
+        internal override void ResetCopy() { parameters = new Dictionary<int, object>(parameters); triggers = new List<string>(); }
+        public void SetTrigger(string name) { parameters[StringToHash(name)] = true; triggers.Add(name); }
         public void SetTrigger(int id) { parameters[id] = true; }
         public void ResetTrigger(string name) { parameters.Remove(StringToHash(name)); }
         public void ResetTrigger(int id) { parameters.Remove(id); }

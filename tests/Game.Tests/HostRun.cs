@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Soomla.Store;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -34,5 +36,29 @@ public static class HostRun
             Assert.DoesNotContain("Exception:", output);
             return output;
         }
+    }
+
+    /// <summary>
+    /// Runs the game inside the test process, where the test itself can make the billing stand-in
+    /// answer paid. The engine's state lives as long as the process: one such run per test process.
+    /// </summary>
+    public static string RunPaid(string save, params string[] commands)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", save);
+            System.Reflection.Assembly.Load("Game");
+            Scenes.Register();
+            Scenes.Start(null);
+            SoomlaStore.AnswerPaidForTest();
+            Commands run = new Commands();
+            foreach (string command in commands) run.Run(command);
+        }
+        finally { Console.SetOut(console); }
+        Assert.DoesNotContain("Exception:", output.ToString());
+        return output.ToString();
     }
 }

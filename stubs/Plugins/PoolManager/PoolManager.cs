@@ -2,7 +2,8 @@
 // SpawnPool component and PrefabPool. Spawn reuses a despawned instance of the prefab or
 // instantiates a new one, places it under the pool's object at the given position and rotation,
 // activates it and broadcasts "OnSpawned" to it and its children; Despawn broadcasts "OnDespawned",
-// puts the instance back under the pool's object and deactivates it.
+// puts the instance back under the pool's object and deactivates it. With dontReparent, instances
+// stay where they are (a new one at the scene's root).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -51,7 +52,7 @@ namespace PathologicalGames
                 inst = Make();
             }
             spawned.Add(inst);
-            inst.SetParent(spawnPool.transform, false);
+            if (!spawnPool.dontReparent) inst.SetParent(spawnPool.transform, false);
             inst.position = position;
             inst.rotation = rotation;
             inst.gameObject.SetActive(true);
@@ -64,7 +65,7 @@ namespace PathologicalGames
             spawned.Remove(inst);
             if (despawned.Contains(inst)) return;
             inst.gameObject.BroadcastMessage("OnDespawned", SendMessageOptions.DontRequireReceiver);
-            inst.SetParent(spawnPool.transform, false);
+            if (!spawnPool.dontReparent) inst.SetParent(spawnPool.transform, false);
             inst.gameObject.SetActive(false);
             despawned.Add(inst);
         }
@@ -74,7 +75,7 @@ namespace PathologicalGames
             for (int i = despawned.Count + spawned.Count; i < preloadAmount; i++)
             {
                 Transform inst = Make();
-                inst.SetParent(spawnPool.transform, false);
+                if (!spawnPool.dontReparent) inst.SetParent(spawnPool.transform, false);
                 inst.gameObject.SetActive(false);
                 despawned.Add(inst);
             }
@@ -92,6 +93,8 @@ namespace PathologicalGames
     public class SpawnPool : MonoBehaviour
     {
         public string poolName = "";
+        /// <summary>Instances are not put under the pool's object (they keep their own parent).</summary>
+        public bool dontReparent;
         /// <summary>Prefab pools set in the inspector; they are created in Awake.</summary>
         public List<PrefabPool> perPrefabPoolOptions = new List<PrefabPool>();
 

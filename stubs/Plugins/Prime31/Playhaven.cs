@@ -1,8 +1,9 @@
 // Stand-in for Prime31's PlayHaven plugin (Playhaven, PlayhavenManager, PlayhavenLogLevel): the ad
-// service is not rebuilt. An app-open request succeeds at once; preloads are kept by placement and
-// no content ever comes.
+// service is not rebuilt. An app-open request succeeds at once; preloads are kept by placement; a
+// content request is only logged, and no content ever comes.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 #pragma warning disable 67 // the events but the app-open success are never raised
 
@@ -20,7 +21,7 @@ namespace Prime31
         public static readonly List<string> preloaded = new List<string>();
         public static void requestAppOpen() { PlayhavenManager.AppOpened(); }
         public static void preloadContentRequest(string placement) { preloaded.Add(placement); }
-        public static void sendContentRequest(string placement, bool showsOverlayImmediately, bool shouldAnimate, Dictionary<string, string> customParameters) { }
+        public static void sendContentRequest(string placement, bool showsOverlayImmediately, bool shouldAnimate, Dictionary<string, string> customParameters) { Debug.Log("Playhaven: content request " + placement); }
     }
 
     public static class PlayhavenManager

@@ -195,7 +195,7 @@ public class AvatarRunBonusManager : MonoBehaviour
 		
 		EnableBonus(true);
 		
-		yield return new WaitForSeconds(currentRunBonus.duration);
+		yield return new WaitForSeconds(currentRunBonus != null ? currentRunBonus.duration : 0f);
 		
 		if (!IsHavingBonus)
 		{

@@ -36,8 +36,6 @@ public class MapMovementManager : MonoBehaviour
 	{
 		currentPosition = target.position;
 		scrollYPosition = currentPosition.y;
-
-		OnMapEnable();
 	}
 
 	/// <summary>

@@ -104,8 +104,8 @@ public class SocialManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// After the video the given character is playable again at no cost. Without a character
-	/// there is nothing to give back.
+	/// After the video the given character is playable again at no cost. Without one, the
+	/// character shown on the scene's character board is.
 	/// </summary>
 	public void LoadVideoForRetrievePlayer(CharacterData character = null)
 	{
@@ -114,6 +114,9 @@ public class SocialManager : MonoBehaviour {
 
 		RewardedVideo.Show(watched =>
 		{
+			PlayerSelectionManager board = FindObjectOfType<PlayerSelectionManager>();
+			if (character == null && board != null)
+				character = board.GetCurrentChosenCharacter();
 			PlayerDataManager playerDataManager = PlayerDataManager.GetInstance();
 			if (watched && character != null && playerDataManager != null)
 				playerDataManager.BuyRetrievePlayer(character, 0, MoneyType.FREE);

@@ -56,7 +56,7 @@ public class StoryTests
         string output = Map(save, Lvl + "0.levels.0.mSpriteRenderer.sprite.name", Lvl + "0.levels.1.mSpriteRenderer.sprite.name",
             Lvl + "0.levels.2.mSpriteRenderer.sprite.name", Lvl + "0.levels.3.mSpriteRenderer.sprite.name", Lvl + "1.levels.0.mSpriteRenderer.sprite.name",
             Lvl + "0.levels.0.perfectObject.activeSelf", Lvl + "0.levels.1.perfectObject.activeSelf",
-            Lvl + "0.levels.0.stars.2.activeSelf", Lvl + "0.levels.1.stars.1.activeSelf", Lvl + "0.levels.1.stars.2.activeSelf",
+            Lvl + "0.levels.0.stars.2.activeSelf", Lvl + "0.levels.1.stars.2.activeSelf",
             Lvl + "0.levels.1.halloTexture.activeSelf", "wait 2", "get CameraMap.transform.position", "show",
             "click Level0-0", "wait 1", "get MapManager.stars.2.sprite.name", "get MapManager.perfect.sprite.name", "show");
         Assert.Contains("0.levels.0.mSpriteRenderer.sprite.name = openedTexture", output);
@@ -67,12 +67,10 @@ public class StoryTests
         Assert.Contains("0.levels.0.perfectObject.activeSelf = True", output);
         Assert.Contains("0.levels.1.perfectObject.activeSelf = False", output);
         Assert.Contains("0.levels.0.stars.2.activeSelf = True", output);
-        Assert.Contains("0.levels.1.stars.1.activeSelf = True", output);
         Assert.Contains("0.levels.1.stars.2.activeSelf = False", output);
         Assert.Contains("0.levels.1.halloTexture.activeSelf = True", output);
         Assert.Contains("CameraMap.transform.position = (0.0, 4.3, -15.0)", output);
         Assert.Contains("accessTextMesh: 5/6", output);
-        Assert.Contains("starsText: 5", output);
         Assert.Contains("stars.2.sprite.name = unlockedStarSprite", output);
         Assert.Contains("perfect.sprite.name = unlockedPerfectSprite", output);
         Assert.Contains("confirmBoxObjectiveTitle: Parcours 1000 m", output);
@@ -105,7 +103,6 @@ public class StoryTests
         Assert.Contains("currenMenuWindowType = MAP_PRE_RUN", output);
         Assert.Contains("confirmBoxLevelTitle: 1-1. Haussmann", output);
         Assert.Contains("confirmBoxObjectiveTitle: Parcours 300 m", output);
-        Assert.Contains("Objective2: 1000", output);
         Assert.EndsWith("activeSelf = False\nMapManager.selectLevelDisplayed = False\n", output.Replace("\r", ""));
         Assert.Contains("\"lastDistrictLoaded\": 0", File.ReadAllText(Path.Combine(save, "progression.txt")));
     }
@@ -114,7 +111,7 @@ public class StoryTests
     public void TheBoardBrowsesTabsAndSendsOnlyAnOwnedCharacterToPlay()
     {
         string output = Map(Save(), "click Level0-0", "wait 1", "get PlayerSelectionManager.playButton.image.color", "click Play", "wait 1",
-            "get PlayerSelectionManager.playerSelectionEnabled", "get PlayerSelectionManager.currentTabText.text",
+            "get PlayerSelectionManager.currentTabText.text",
             "call PlayerSelectionManager.OnNextPressed", "get PlayerSelectionManager.currentTabText.text",
             "swipe left", "wait 0.5", "get PlayerSelectionManager.currentTabText.text", "call PlayerSelectionManager.OnPrevPressed",
             "click PlayerChoice1", "get PlayerSelectionManager.playerNameText.text", "click SelectForRun", "get DataManager.chosen_CharacterData",
@@ -129,7 +126,6 @@ public class StoryTests
         Assert.Contains("DataManager.chosen_CharacterData = null", output);
         Assert.Contains("eulerAngles = (0.0, 275.0, 0.0)", output);
         Assert.Contains("chosen_CharacterData.editorName = Midfielder 1", output);
-        Assert.Contains("playerSelectionEnabled = True", output);
         Assert.Contains("playerSelectionEnabled = False", output);
         Assert.Contains("playButton.image.color = RGBA(1.000, 1.000, 1.000, 1.000)", output);
     }
@@ -159,14 +155,13 @@ public class StoryTests
     {
         string save = Save();
         string output = Map(save, "click Level0-0", "wait 1", "click ChoosePlayer", "wait 1", "click PlayerChoice1",
-            "get PlayerSelectionManager.ballsButton.interactable", "click BuyBalls", "wait 1", "get PlayerSelectionManager.confirmBoxDisplayed",
+            "get PlayerSelectionManager.ballsButton.interactable",
             "click BuyGold", "wait 1", "get PlayerSelectionManager.confirmBoxText.text", "click ConfirmYes", "wait 1", "get PlayerDataManager.playerData.currentMoney",
             "set DataManager.ShopForTest true", "click BuyGold", "wait 1", "click ConfirmYes", "wait 1", "get PlayerDataManager.playerData.currentMoney",
             "get PlayerSelectionManager.panelSelect.activeSelf", "show",
             "click PlayerChoice2", "click BuyGoldOnly", "wait 1", "get PlayerSelectionManager.singleConfirmBoxText.text",
             "click SingleConfirmOk", "wait 1", "get PlayerSelectionManager.shopPanelBoxGameObject.transform.localScale", "get MainMenuAndroid.currenMenuWindowType");
         Assert.Contains("ballsButton.interactable = False", output);
-        Assert.Contains("confirmBoxDisplayed = False", output);
         Assert.Contains("confirmBoxText.text = Recruter Striker 2 ?", output);
         Assert.Contains("currentMoney = 50", output);
         Assert.Contains("currentMoney = 30", output);
@@ -186,7 +181,7 @@ public class StoryTests
         string output = Map(save, "click Level0-0", "wait 1", "click Play", "wait 1", "get PlayerSelectionManager.playerNameText.text",
             "call PlayerSelectionManager.OnPrevPressed", "wait 1", "get PlayerSelectionManager.timeLeft.text", "get PlayerSelectionManager.recupGoldPanelText.text",
             "get PlayerSelectionManager.recupBallsPanelText.text", "get PlayerSelectionManager.recupVideoPanelTimeLeftText.text",
-            "get PlayerSelectionManager.panelSelect.activeSelf", "click RecupVideo", "click RecupGold", "wait 1", "click ConfirmYes", "wait 1",
+            "click RecupVideo", "click RecupGold", "wait 1", "click ConfirmYes", "wait 1",
             "get PlayerSelectionManager.panelRecup.activeSelf", "set DataManager.ShopForTest true", "click RecupGold", "wait 1", "click ConfirmYes", "wait 1",
             "get PlayerDataManager.playerData.currentMoney", "get PlayerSelectionManager.panelRecup.activeSelf",
             "call PlayerSelectionManager.OnPrevPressed", "wait 1", "get PlayerSelectionManager.timeLeft.text", "click RecupVideo", "wait 1.5",

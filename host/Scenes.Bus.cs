@@ -1,0 +1,96 @@
+// The Bus scene: the team bus where the squad sits.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    /// <summary>
+    /// The team bus: BusGUIManager (its top bar a MapGUIManager, its buttons joined as in the inspector),
+    /// BusMovementManager with one BusCheckpointData per row, BusManager, a seat (CharacterSelector with
+    /// CharacterBusSlotData) per character of the squad, row by busIndex, strikers and midfielders on the
+    /// left, defenders and keepers on the right; BusLandscapeScroller, the Android back key, the in-app purchases.
+    /// </summary>
+    static void Bus()
+    {
+        New("MainMenuAndroid", typeof(MainMenuAndroid));
+        New("InAppManager", typeof(InAppManager));
+        New("Landscape", typeof(BusLandscapeScroller));
+        MapGUIManager hud = Add<MapGUIManager>("TopHud");
+        hud.freeBallsVideoButton = new[] { Add<Button>("FreeBallsVideo1", hud.transform), Add<Button>("FreeBallsVideo2", hud.transform) };
+        BusGUIManager g = Add<BusGUIManager>("BusGUI");
+        Transform r = g.transform;
+        g.topHud = hud;
+        g.localeTexts = Labels(r, "[MENU-TEAM]");
+        g.shopPacksData = DataManager.GetInstance().shopItems.OfType<ShopBallsPackData>().ToArray();
+        g.skillIcons = Enumerable.Range(0, 4).Select(i => Resources.Load<Sprite>("skill_icon_" + i)).ToArray();
+        g.gpsIcons = Enumerable.Range(0, 4).Select(i => Resources.Load<Sprite>("gps_icon_" + i)).ToArray();
+        g.possessedBlock = New("possessedBlock", r);
+        g.quickBuyBlock = New("quickBuyBlock", r);
+        g.playerName_possessed_SelectedText = Add<Text>("playerName_possessed_SelectedText", g.possessedBlock.transform);
+        g.playerName_toBuy_SelectedText = Add<Text>("playerName_toBuy_SelectedText", g.quickBuyBlock.transform);
+        g.ballText = Add<Text>("ballText", g.quickBuyBlock.transform);
+        g.goldText = Add<Text>("goldText", g.quickBuyBlock.transform);
+        g.possessedBlock.SetActive(false);
+        g.quickBuyBlock.SetActive(false);
+        UnityAction low = g.OnPressBuyWithLowCurrency, high = g.OnPressBuyWithHighCurrency;
+        g.ballButton = Btn("ballButton", g.quickBuyBlock.transform, low);
+        g.goldButton = Btn("goldButton", g.quickBuyBlock.transform, high);
+        g.goldButtonOnly = Btn("goldButtonOnly", g.quickBuyBlock.transform, high);
+        g.ballsButton = Btn("ballsButton", r, low);
+        g.goldButtonSelectPanel = Btn("goldButtonSelectPanel", r, high);
+        g.goldButtonOnlyOnSelect = Btn("goldButtonOnlyOnSelect", r, high);
+        g.recupGoldPanel = Btn("recupGoldPanel", r, () => g.OnRetriveCharacter(true)).gameObject;
+        g.recupGoldBigButton = Btn("recupGoldBigButton", r, () => g.OnRetriveCharacter(true)).gameObject;
+        g.recupBallsPanel = Btn("recupBallsPanel", r, () => g.OnRetriveCharacter(false)).gameObject;
+        g.recupBallsBigButton = Btn("recupBallsBigButton", r, () => g.OnRetriveCharacter(false)).gameObject;
+        g.recupVideoPanel = Btn("recupVideoPanel", r, g.OnWatchVideo).gameObject;
+        g.recupVideoBigButton = Btn("recupVideoBigButton", r, g.OnWatchVideo).gameObject;
+        Btn("DetailsButton", g.possessedBlock.transform, g.OnDetailsButtonPressed);
+        Btn("DetailsButtonToBuy", g.quickBuyBlock.transform, g.OnDetailsButtonPressed);
+        Btn("ClosePlayerBoard", r, g.OnClosePlayerBoard);
+        Btn("ConfirmYes", r, g.OnConfirmDialogBox);
+        Btn("ConfirmNo", r, g.OnCloseConfirmBox);
+        Btn("SingleConfirmOk", r, g.OnCloseSingleConfirmBox);
+        Btn("BuyGoldenBalls", r, g.OnBuyGoldenBallsPressed);
+        Btn("CloseShop", r, g.OnCloseShopPanel);
+        Btn("HomeButton", hud.transform, hud.OnPressHomeButton);
+        foreach (Button b in hud.freeBallsVideoButton) b.onClick.AddListener(g.OnGetFreeBall);
+        for (int i = 0; i < g.shopPacksData.Length; i++) { int k = i; Btn("Pack" + i, r, () => g.OnBuyPack_Pressed(k)); }
+
+        BusMovementManager move = Add<BusMovementManager>("BusRig");
+        move.rightEulerAngles = new Vector3(0, 90, 0);
+        move.leftEulerAngles = new Vector3(0, -90, 0);
+        CharacterData[] squad = CharacterCollectionManager.GetInstance().characterGlobalCollection.ToArray();
+        move.checkpoints = Enumerable.Range(0, squad.Max(c => c.busIndex) + 1).Select(i =>
+        {
+            BusCheckpointData p = Add<BusCheckpointData>("Checkpoint" + i);
+            p.transform.position = new Vector3(0, 1.5f, 2 * i);
+            return p;
+        }).ToArray();
+        Add<BusManager>("BusManager");
+        foreach (CharacterData c in squad)
+        {
+            bool left = c.playerType == PlayerType.ATTACK || c.playerType == PlayerType.MIDDLE;
+            CharacterSelector s = New("Seat" + c.name, typeof(CharacterBusSlotData), typeof(CharacterSelector)).GetComponent<CharacterSelector>();
+            s.busSlot = s.GetComponent<CharacterBusSlotData>();
+            s.busSlot.characterData = c;
+            s.busSlot.checkpoint = move.checkpoints[c.busIndex];
+            s.busSlot.rotateType = left ? BusRotationType.LEFT : BusRotationType.RIGHT;
+            s.busSlot.pos = left ? 1 : 0;
+            s.transform.position = s.busSlot.checkpoint.transform.position + new Vector3(left ? -1 : 1, -0.5f, c.playerType == PlayerType.ATTACK || c.playerType == PlayerType.DEFENSE ? 0 : 0.8f);
+            s.headRenderer = Add<MeshRenderer>("Head", s.transform);
+            s.bodyRenderer = Add<MeshRenderer>("Body", s.transform);
+        }
+        Join();
+    }
+
+    /// <summary>A button under a parent, its onClick joined to an action as in the inspector.</summary>
+    static Button Btn(string name, Transform parent, UnityAction action)
+    {
+        Button b = Add<Button>(name, parent);
+        b.onClick.AddListener(action);
+        return b;
+    }
+}

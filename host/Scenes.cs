@@ -19,6 +19,7 @@ public static partial class Scenes
         Engine.RegisterScene("MainMenu", MainMenu);
         Engine.RegisterScene("Intro", Intro);
         Engine.RegisterScene("Map", Map);
+        Engine.RegisterScene("Bus", Bus);
         Engine.RegisterScene("Runner", Runner);
         Engine.RegisterScene("TestLauncher", TestLauncher);
         Engine.RegisterScene("VideoVisualizer", VideoVisualizer);

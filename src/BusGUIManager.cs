@@ -301,7 +301,7 @@ public class BusGUIManager : MonoBehaviour
 
             ballsButtonText.text = string.Empty + currentSelectedCharacter.ballsPrice;
 
-            goldButtonOnlyOnSelect.interactable = currentSelectedCharacter.goldPrice > 0 && currentSelectedCharacter.ballsPrice > 0 && playerDataManager.HasEnoughCredits(MoneyType.GOLD, currentSelectedCharacter.goldPrice);
+            goldButtonSelectPanel.interactable = currentSelectedCharacter.goldPrice > 0 && currentSelectedCharacter.ballsPrice > 0 && playerDataManager.HasEnoughCredits(MoneyType.GOLD, currentSelectedCharacter.goldPrice);
 
             goldButtonText.text = string.Empty + currentSelectedCharacter.goldPrice;
 

@@ -61,6 +61,14 @@ public class BusManager : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// The character of the seat last tapped, or null once deselected (a rewarded video heals it).
+	/// </summary>
+	public CharacterData GetCurrentCharacter()
+	{
+		return GetCharacterData(currentSelector);
+	}
+
+	/// <summary>
 	/// An owned character wears its own head material and its gabarit's body material, loaded
 	/// from the same folders as in the runner; a character not owned wears lockedMaterial.
 	/// </summary>

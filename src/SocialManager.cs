@@ -105,7 +105,7 @@ public class SocialManager : MonoBehaviour {
 
 	/// <summary>
 	/// After the video the given character is playable again at no cost. Without one, the
-	/// character shown on the scene's character board is.
+	/// character shown on the scene's character board or chosen in the bus is.
 	/// </summary>
 	public void LoadVideoForRetrievePlayer(CharacterData character = null)
 	{
@@ -117,6 +117,9 @@ public class SocialManager : MonoBehaviour {
 			PlayerSelectionManager board = FindObjectOfType<PlayerSelectionManager>();
 			if (character == null && board != null)
 				character = board.GetCurrentChosenCharacter();
+			BusManager bus = FindObjectOfType<BusManager>();
+			if (character == null && bus != null)
+				character = bus.GetCurrentCharacter();
 			PlayerDataManager playerDataManager = PlayerDataManager.GetInstance();
 			if (watched && character != null && playerDataManager != null)
 				playerDataManager.BuyRetrievePlayer(character, 0, MoneyType.FREE);

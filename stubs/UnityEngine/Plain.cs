@@ -42,7 +42,11 @@ namespace UnityEngine
         public Texture mainTexture;
         public Shader shader;
         public Material() { }
-        public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; shader = source.shader; }
+        public Material(Material source)
+        {
+            name = source.name; color = source.color; mainTexture = source.mainTexture; shader = source.shader;
+            values = new Dictionary<string, object>(source.values);
+        }
         public Material(Shader shader) { this.shader = shader; }
         public void SetColor(string prop, Color c) { values[prop] = c; if (prop == "_Color") color = c; }
         public Color GetColor(string prop) { object v; return values.TryGetValue(prop, out v) ? (Color)v : prop == "_Color" ? color : Color.white; }
@@ -56,8 +60,15 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material material = new Material();
-        public Material sharedMaterial { get { return material; } set { material = value; } }
+        Material shared = new Material(), own;
+        // As in Unity, reading material gives this renderer its own copy of the shared one.
+        public Material material
+        {
+            get { if (own == null && shared != null) own = new Material(shared); return own; }
+            set { shared = own = value; }
+        }
+        public Material sharedMaterial { get { return shared; } set { shared = value; own = null; } }
+        internal override void ResetCopy() { if (own != null) shared = own; own = null; }
         public Material[] materials = new Material[0];
         public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }

@@ -21,6 +21,8 @@ public static partial class Scenes
         Engine.RegisterScene("Map", Map);
         Engine.RegisterScene("Bus", Bus);
         Engine.RegisterScene("Runner", Runner);
+        Engine.RegisterScene("Runner-TestEasy", Runner);
+        Engine.RegisterScene("Runner-Test-Medium", Runner);
         Engine.RegisterScene("TestLauncher", TestLauncher);
         Engine.RegisterScene("VideoVisualizer", VideoVisualizer);
         Engine.RegisterScene("UnbiasedTimeTest", UnbiasedTimeTest);

@@ -10,6 +10,19 @@ public static partial class Scenes
         Join();
     }
 
+    /// <summary>A test run: the Runner scene on a level of that district, with an owned character, as the test scene chose them.</summary>
+    static System.Action RunnerTest(int district, int level)
+    {
+        return () =>
+        {
+            DataManager data = DataManager.GetInstance();
+            data.SetNewLevelToRun(data.districts[district].levels[level], data.districts[district]);
+            if (data.chosen_CharacterData == null)
+                data.chosen_CharacterData = CharacterCollectionManager.GetInstance().characterGlobalCollection.Find(c => c.playerCharacterData.possessed);
+            Runner();
+        };
+    }
+
     static void VideoVisualizer()
     {
         VideoVisualizer player = Add<VideoVisualizer>("VideoVisualizer");

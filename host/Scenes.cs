@@ -21,8 +21,8 @@ public static partial class Scenes
         Engine.RegisterScene("Map", Map);
         Engine.RegisterScene("Bus", Bus);
         Engine.RegisterScene("Runner", Runner);
-        Engine.RegisterScene("Runner-TestEasy", Runner);
-        Engine.RegisterScene("Runner-Test-Medium", Runner);
+        Engine.RegisterScene("Runner-TestEasy", RunnerTest(0, 1));
+        Engine.RegisterScene("Runner-Test-Medium", RunnerTest(1, 1));
         Engine.RegisterScene("TestLauncher", TestLauncher);
         Engine.RegisterScene("VideoVisualizer", VideoVisualizer);
         Engine.RegisterScene("UnbiasedTimeTest", UnbiasedTimeTest);

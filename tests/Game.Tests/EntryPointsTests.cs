@@ -3,6 +3,19 @@ using Xunit;
 public class EntryPointsTests
 {
     [Fact]
+    public void TheTestLauncherStartsTheEasyAndMediumRuns()
+    {
+        string easy = HostRun.RunScene(HostRun.NewSave(), "TestLauncher", "wait 1", "click \"Level EASY\"", "wait 4",
+            "get Application.loadedLevelName", "key Return", "wait 3", "show");
+        Assert.Contains("Application.loadedLevelName = Runner-TestEasy", easy);
+        Assert.Matches("distanceText: [1-9][0-9]* M", easy);
+        string medium = HostRun.RunScene(HostRun.NewSave(), "TestLauncher", "wait 1", "click \"Level MEDIUM\"", "wait 4",
+            "get Application.loadedLevelName", "get LDChecker.currentZone.name");
+        Assert.Contains("Application.loadedLevelName = Runner-Test-Medium", medium);
+        Assert.Contains("LDChecker.currentZone.name = Montmartre", medium);
+    }
+
+    [Fact]
     public void TheMoviePlayerPlaysEachMovieThenLoadsItsScene()
     {
         string output = HostRun.RunScene(HostRun.NewSave(), "VideoVisualizer", "wait 1", "get Application.loadedLevelName");

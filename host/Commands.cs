@@ -74,18 +74,27 @@ public class Commands
         if (t.IsEnum) return Enum.Parse(t, s);
         // "@PATH" is an asset, as in the content: what the inspector would drag in.
         if (s.StartsWith("@") && typeof(UnityEngine.Object).IsAssignableFrom(t)) return Resources.Load(s.Substring(1), t);
-        if (t == typeof(GameObject)) return GameObject.Find(s);
+        if (t == typeof(GameObject)) return Named(s);
         if (typeof(Component).IsAssignableFrom(t))
         {
-            GameObject go = GameObject.Find(s);
+            GameObject go = Named(s);
             return go != null ? go.GetComponent(t) : null;
         }
         return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
     }
 
+    /// <summary>An active object by name; "NAME#N" is the Nth (from 0) of the active objects of that name, as copies of one prefab are.</summary>
+    static GameObject Named(string s)
+    {
+        int h = s.LastIndexOf('#');
+        if (h > 0 && int.TryParse(s.Substring(h + 1), out int n))
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == s.Substring(0, h)).ElementAtOrDefault(n);
+        return GameObject.Find(s);
+    }
+
     void Click(string name)
     {
-        GameObject go = GameObject.Find(name);
+        GameObject go = Named(name);
         if (go == null) { GUI.Click(name); Frames(1); return; }
         Button b = go.GetComponent<Button>();
         if (b != null && b.enabled && b.interactable) b.onClick.Invoke();

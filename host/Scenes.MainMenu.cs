@@ -47,6 +47,7 @@ public static partial class Scenes
         selection.EndlessMode = true;
         selection.playerTypes = new[] { PlayerType.ATTACK, PlayerType.DEFENSE, PlayerType.MIDDLE, PlayerType.GOAL_KEEPER };
         quick.playersGUI = selection.playersGUI = ChoiceSlots(selection.transform);
+        EndlessPanel(endless, quick);
         Join();
         // Hidden until the menu shows them: the social panel, the credits, the refund logo and the
         // reward amount.

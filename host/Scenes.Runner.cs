@@ -93,6 +93,9 @@ public static partial class Scenes
             fxs.perPrefabPoolOptions.Add(new PrefabPool(prefab.transform));
         }
         score.ballsPool = fxs;
+        Tricks(tricks);
+        GameOverScreens();
+        SpecialGamePlays(sg, score, cam.GetComponent<Camera>());
         Join();
         // Panels the inspector left hidden.
         TutoGUIManager tuto = hud.GetComponentInChildren<TutoGUIManager>();

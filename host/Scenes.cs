@@ -21,6 +21,7 @@ public static partial class Scenes
         Engine.RegisterScene("Map", Map);
         Engine.RegisterScene("Bus", Bus);
         Engine.RegisterScene("Runner", Runner);
+        Engine.RegisterScene("Runner-Ladder", RunnerLadder);
         Engine.RegisterScene("Runner-TestEasy", RunnerTest(0, 1));
         Engine.RegisterScene("Runner-Test-Medium", RunnerTest(1, 1));
         Engine.RegisterScene("TestLauncher", TestLauncher);

@@ -57,8 +57,8 @@ public class AvatarBonusManager : MonoBehaviour {
 	private void Start () {
 		if(avatarPowerUpManager == null){
 			avatarPowerUpManager = AvatarPowerUpManager.GetInstance();
-			avatarSpecialGamePlayManager = AvatarSpecialGamePlayManager.GetInstance();
 		}
+		avatarSpecialGamePlayManager = AvatarSpecialGamePlayManager.GetInstance();
 	}
 
 	/// <summary>

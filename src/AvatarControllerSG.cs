@@ -5,7 +5,9 @@ using System.Collections;
 /// Singleton avatar of the special gameplay phases (tackle, dribble, shoot, goalkeeper) on the
 /// rotating field. AvatarSpecialGamePlayManager pauses the runner and calls
 /// LoadSpecialGamePlaySequence; the phase's SpecialGamePlay component then runs until
-/// StopSpecialGamePlay, which hands the game back to the runner.
+/// StopSpecialGamePlay, which hands the game back to the runner. Loading puts the character's
+/// model on the field's player spot and switches to the field's camera and the phase's ambiance;
+/// the way back restores the runner's camera and the zone's ambiance.
 /// Activated is true from the load to the stop. IsLoadingComplete turns true once the phase has
 /// started and false again once the way back is over; LoadingBack is true during the way back.
 /// The four SpecialGamePlay components stay disabled outside their phase, because their Update
@@ -30,7 +32,11 @@ public class AvatarControllerSG : MonoBehaviour {
 	public AvatarGoalKeeperControllerSG goalKeeperGamePlay;
 
 	public Animator animPool;
-	public Animator animPoolBall;
+	private Animator animPoolBall;
+
+	public Camera mainCamera;
+	public Camera specialGamePlayCamera;
+	public LayerMask obstacleLayer;
 
 	public ParticleSystem redConfetti;
 	public ParticleSystem greenConfetti;
@@ -59,6 +65,7 @@ public class AvatarControllerSG : MonoBehaviour {
 	private SpecialGamePlayData currentData;
 	private SpecialGamePlay currentGamePlay;
 	private CharacterData currentCharacter;
+	private GameObject currentAvatarObject;
 
 	private bool activated;
 	private bool isLoadingComplete;
@@ -189,6 +196,11 @@ public class AvatarControllerSG : MonoBehaviour {
 		if (inputManager == null)
 			inputManager = InputManager.GetInstance();
 
+		LoadAvatar();
+		SetAmbiance(currentData.ambiance);
+		mainCamera.enabled = false;
+		specialGamePlayCamera.enabled = true;
+
 		if (animPool != null)
 		{
 			if (currentData.animController != null)
@@ -200,6 +212,8 @@ public class AvatarControllerSG : MonoBehaviour {
 		{
 			if (currentData.ballAnimController != null)
 				animPoolBall.runtimeAnimatorController = currentData.ballAnimController;
+			// A ball inside the player follows its lanes and dives; otherwise it stays on the field's spot.
+			animPoolBall.transform.SetParent(currentData.ballInsidePlayer ? mTransform : mTransform.parent, false);
 			animPoolBall.gameObject.SetActive(currentData.hasBall);
 		}
 
@@ -209,6 +223,9 @@ public class AvatarControllerSG : MonoBehaviour {
 
 		if (objectivesManager != null)
 			objectivesManager.ResetCurrentState(currentData);
+		// Back in the middle lane, unmirrored, before the field places the player.
+		mTransform.localPosition = Vector3.zero;
+		mTransform.localScale = Vector3.one;
 		if (fieldManager != null)
 			fieldManager.StartRotation(currentData, currentGamePlay);
 
@@ -216,6 +233,10 @@ public class AvatarControllerSG : MonoBehaviour {
 		currentLane = 0;
 		laneOriginX = mTransform.localPosition.x;
 		lastLaneChangeTime = float.NegativeInfinity;
+
+		Transform cam = specialGamePlayCamera.transform;
+		cam.position = mTransform.position - mTransform.forward * currentData.cameraFollowDistance + Vector3.up * currentData.cameraFollowHeight;
+		cam.LookAt(mTransform);
 
 		currentGamePlay.StartGamePlay();
 		SetGamePlayEnabled(currentGamePlay, true);
@@ -229,6 +250,12 @@ public class AvatarControllerSG : MonoBehaviour {
 
 		// One frame for the view to switch back to the runner.
 		yield return null;
+
+		specialGamePlayCamera.enabled = false;
+		mainCamera.enabled = true;
+		DataManager dataManager = DataManager.GetInstance();
+		ZoneData zone = dataManager.LadderMode ? dataManager.GetCurrentLadderZone() : dataManager.GetCurrentLevelData().zoneData;
+		SetAmbiance(zone.ambiance);
 
 		isLoadingComplete = false;
 		loadingBack = false;
@@ -254,6 +281,69 @@ public class AvatarControllerSG : MonoBehaviour {
 		if (objectivesManager != null)
 			objectivesManager.OnStop();
 		currentGamePlay = null;
+	}
+
+	/// <summary>
+	/// Puts the character's gabarit under this object, as AvatarController does for the runner:
+	/// its animator, a trigger capsule with a kinematic body and the AvatarCollidesSG that reports
+	/// the field's obstacles; the ball goes beside it. Done again only for another character.
+	/// </summary>
+	private void LoadAvatar()
+	{
+		if (currentAvatarObject != null && currentAvatarObject.name == currentCharacter.editorName)
+			return;
+		if (currentAvatarObject != null)
+			Destroy(currentAvatarObject);
+
+		GameObject avatar = Instantiate(Resources.Load<GameObject>("DynamicData/Players/Gabarits/" + currentCharacter.gabarit.prefabName));
+		avatar.name = currentCharacter.editorName;
+		avatar.transform.parent = mTransform;
+		avatar.transform.localPosition = Vector3.zero;
+		avatar.tag = "Player";
+		avatar.layer = LayerMask.NameToLayer("Player");
+
+		animPool = avatar.GetComponent<Animator>();
+		animPool.applyRootMotion = false;
+
+		CapsuleCollider collider = avatar.AddComponent<CapsuleCollider>();
+		collider.center = new Vector3(0, currentCharacter.gabarit.runColliderYCenter, 0);
+		collider.radius = 0.2f;
+		collider.height = currentCharacter.gabarit.runColliderHeight;
+		collider.isTrigger = true;
+
+		Rigidbody rigidbody = avatar.AddComponent<Rigidbody>();
+		rigidbody.isKinematic = true;
+		rigidbody.useGravity = false;
+
+		AvatarCollidesSG avatarCollides = avatar.AddComponent<AvatarCollidesSG>();
+		avatarCollides.avatarController = this;
+		avatarCollides.obstacleLayerMask = obstacleLayer;
+
+		defenderGamePlay.capsuleCollider = middleGamePlay.capsuleCollider = strikerGamePlay.capsuleCollider = goalKeeperGamePlay.capsuleCollider = collider;
+
+		if (animPoolBall == null)
+		{
+			GameObject ball = Instantiate(Resources.Load<GameObject>("DynamicData/Players/Gabarits/Ball"));
+			ball.transform.parent = mTransform;
+			ball.transform.localPosition = Vector3.zero;
+			animPoolBall = ball.GetComponent<Animator>();
+		}
+
+		currentAvatarObject = avatar;
+	}
+
+	private void SetAmbiance(AmbianceIdentityData ambiance)
+	{
+		if (ambiance == null)
+			return;
+		RenderSettings.skybox = Resources.Load<Material>("Skyboxes/" + ambiance.skyboxMaterialName);
+		RenderSettings.fog = ambiance.fogActivated;
+		RenderSettings.fogMode = ambiance.fogMode;
+		RenderSettings.fogColor = ambiance.fogColor;
+		RenderSettings.fogDensity = ambiance.fogDensity;
+		RenderSettings.fogStartDistance = ambiance.fogStart;
+		RenderSettings.fogEndDistance = ambiance.fogEnd;
+		RenderSettings.ambientLight = ambiance.ambientLight;
 	}
 
 	private SpecialGamePlay GetGamePlay(BonusType type)

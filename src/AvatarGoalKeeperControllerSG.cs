@@ -39,6 +39,7 @@ public class AvatarGoalKeeperControllerSG : SpecialGamePlay
 		dataManager = DataManager.GetInstance ();
 		
 		_isActivated = true;
+		isStopped = false;
 	}
 	
 	/// <summary>
@@ -48,6 +49,7 @@ public class AvatarGoalKeeperControllerSG : SpecialGamePlay
 		isStopped = true;
 		Time.timeScale = 1;
 		StopCoroutine("WaitForEndOfStrike");
+		isTryingToStopBall = false;
 		fieldManager.StopCurrentGamePlay();
 	}
 	

@@ -34,6 +34,7 @@ public class AvatarStrikerControllerSG : SpecialGamePlay
 		dataManager = DataManager.GetInstance ();
 		scoreManager = ScoreManager.GetInstance();
 		_isActivated = true;
+		isStopped = false;
 	}
 	
 	/// <summary>
@@ -45,6 +46,7 @@ public class AvatarStrikerControllerSG : SpecialGamePlay
 		StopCoroutine("WaitAndGoalSound");
 		StopCoroutine("WaitAnndShootSound");
 		StopCoroutine("WaitForEndOfStrike");
+		isStricking = false;
 		Time.timeScale = 1;		
 	}
 	

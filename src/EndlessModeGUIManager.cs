@@ -102,14 +102,13 @@ public class EndlessModeGUIManager : MonoBehaviour
     private EndlessModeGUIRunElement foundElement;
 
 	/// <summary>
-	/// totalReset destroys the old slots first; with false, new slots are added beside the existing
-	/// ones and the list keeps growing.
+	/// The old slots are rebuilt; totalReset also resets the district tiles and selection.
 	/// </summary>
 	public void Init (bool totalReset)
 	{
         scrollContent.gameObject.SetActive(true);
 
-        if (totalReset && endlessModeTries != null)
+        if (endlessModeTries != null)
         {
             for (int i = 0; i < endlessModeTries.Count; i++)
             {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Prime31;
 
 /// <summary>
 /// Keeps the player's best endless score of each world on the device, in scores.txt under
@@ -42,7 +43,8 @@ public class GameCenterLocalManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Keeps the score only when it beats the world's best.
+	/// Keeps the score only when it beats the world's best, and reports it to the world's
+	/// leaderboard.
 	/// </summary>
 	public void PushScore(int score, int worldId)
 	{
@@ -51,6 +53,7 @@ public class GameCenterLocalManager : MonoBehaviour {
 
 		bestScores[worldId] = score;
 		ES2.Save<int>(score, GetSaveFile() + "?tag=bestScore" + worldId, PlayerDataManager.es2Settings);
+		PlayGameServices.submitScore("world" + worldId, score);
 	}
 
 	/// <summary>

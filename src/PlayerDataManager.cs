@@ -353,8 +353,7 @@ public class PlayerDataManager : MonoBehaviour {
         else
             playerData.dailyEndless_bonusRunStatus = 0;
 
-        // A new day allocates 5 slots, but a plain load allocates one slot per character plus one.
-        // Run indexes must stay below whichever length is in effect.
+        // One slot per character plus the bonus run, as a new day allocates.
         playerData.dailyRuns = new PlayerEndlessModeTry[characters.Count + 1];
         for(int i = 0; i < playerData.dailyRuns.Length; i++)
         {
@@ -414,11 +413,12 @@ public class PlayerDataManager : MonoBehaviour {
         playerData.dailyEndless_bonusRunStatus = 0;
         playerData.lastDailyRunReset = now;
         ES2.Save<long>(playerData.lastDailyRunReset.ToBinary(), saveFileRuns + "?tag=lastDailyRunReset", es2Settings);
-        playerData.dailyRuns = new PlayerEndlessModeTry[5];
+        playerData.dailyRuns = new PlayerEndlessModeTry[characters.Count + 1];
         for (int i = 0; i < playerData.dailyRuns.Length; i++)
         {
             PlayerEndlessModeTry data = new PlayerEndlessModeTry();
             data.index = -1;
+            data.characterId = -1;
             playerData.dailyRuns[i] = data;
         }
         if (socialManager != null)
@@ -502,9 +502,6 @@ public class PlayerDataManager : MonoBehaviour {
 			// The reload rebuilds the star total from disk and also re-runs refund detection.
 			LoadPlayerData();
 		}
-        // This adds to the total just rebuilt from disk. The in-memory count runs above the saved
-        // sum until the next load; for example, 3 saved stars plus 3 more shows 6 until reload.
-        playerData.currentNbStars += nbStars;
         saveFile = GlobalSavePath + "/products.txt";
         // Reads playerData rebuilt by LoadPlayerData, so the perfect gold is paid only the first
         // time per level.

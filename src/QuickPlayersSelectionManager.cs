@@ -274,7 +274,7 @@ public class QuickPlayersSelectionManager : MonoBehaviour
 		
 		if (androidMenuListener)
 		{
-			androidMenuListener.AddNewMenuEvent(MenuWindowType.QUICK_SELECT_CONFIRM_SINGLE_BOX);
+			androidMenuListener.AddNewMenuEvent(MenuWindowType.QUICK_SELECT_CONFIRM_BOX);
 		}
 	}
 	
@@ -326,7 +326,7 @@ public class QuickPlayersSelectionManager : MonoBehaviour
 
         if (androidMenuListener != null)
         {
-            androidMenuListener.AddNewMenuEvent(MenuWindowType.QUICK_SELECT_CONFIRM_BOX);
+            androidMenuListener.AddNewMenuEvent(MenuWindowType.QUICK_SELECT_CONFIRM_SINGLE_BOX);
         }
     }
 

@@ -122,7 +122,7 @@ public class ScoreGUIManager : MonoBehaviour
 		{
 			gameCenter = GameCenterLocalManager.GetInstance();
 			bestScoreLocale = localizationManager.GetText("[HIGH-SCORE-TO-BEAT]");
-			bestScore = gameCenter.GetBestScoreForWorld(dataManager.GetCurrentLadderZone().ladderWorldId);
+			bestScore = gameCenter.GetBestScoreForWorld(dataManager.GetCurrentLadderZone().ladderDistrictData.id);
 			ladderHighScoreToBeat.text = bestScoreLocale.Replace("%X%",string.Empty+bestScore).Replace("%Y%",string.Empty+bestScore);
 		}
 	}

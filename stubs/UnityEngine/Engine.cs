@@ -18,7 +18,7 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
-        internal int yieldFrame;
+        internal int yieldFrame, waitOrder;
         internal bool done;
     }
 
@@ -272,7 +272,7 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
                 co.yieldFrame = Time.frameCount;
-                if (y is WaitForSeconds) co.waitingFor = Time.time + ((WaitForSeconds)y).seconds;
+                if (y is WaitForSeconds) { co.waitingFor = Time.time + ((WaitForSeconds)y).seconds; co.waitOrder = ++waits; }
                 else co.waitingFor = y;
                 return;
             }
@@ -291,12 +291,15 @@ namespace UnityEngine
             return true;
         }
 
+        static int waits;
         static void RunCoroutines(bool endOfFrame)
         {
-            foreach (GameObject go in AllObjects())
-                foreach (MonoBehaviour mb in go.Live().OfType<MonoBehaviour>().ToList())
-                    foreach (Coroutine co in mb.coroutines.ToList())
-                        if (!co.done && !mb.destroyed && Ready(co, endOfFrame)) Step(co);
+            List<Coroutine> all = AllObjects().SelectMany(go => go.Live().OfType<MonoBehaviour>().ToList()).SelectMany(mb => mb.coroutines.ToList()).ToList();
+            // Waits for seconds end in the order of their end time, the first begun first, as Unity's
+            // delayed calls do, whatever objects they run on; the others keep their places.
+            Queue<Coroutine> timed = new Queue<Coroutine>(all.Where(c => c.waitingFor is float).OrderBy(c => (float)c.waitingFor).ThenBy(c => c.waitOrder));
+            foreach (Coroutine co in all.Select(c => c.waitingFor is float ? timed.Dequeue() : c).ToList())
+                if (!co.done && !co.owner.destroyed && Ready(co, endOfFrame)) Step(co);
         }
 
         // --- Invoke ---

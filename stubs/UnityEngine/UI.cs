@@ -37,7 +37,7 @@ namespace UnityEngine.Events
 {
     public class UnityEvent
     {
-        readonly List<UnityAction> listeners = new List<UnityAction>();
+        internal readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction a) { listeners.Add(a); }
         public void RemoveListener(UnityAction a) { listeners.Remove(a); }
         public void RemoveAllListeners() { listeners.Clear(); }
@@ -107,6 +107,8 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
+        // A copy made by Instantiate gets its own click event, with the listeners it had.
+        internal override void ResetCopy() { ButtonClickedEvent e = new ButtonClickedEvent(); e.listeners.AddRange(onClick.listeners); onClick = e; }
     }
 
     public class ScrollRect : Behaviour

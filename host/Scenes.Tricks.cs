@@ -9,7 +9,6 @@ public static partial class Scenes
     {
         tricks.gestureData = Resources.Load<TextAsset>("Data/Tricks/Gestures");
         tricks.duration = 20f;
-        tricks.trickDuration = 5f;
         tricks.percentOfTimeForSpecialTrick = 60f;
         TrickData[] all = Resources.LoadAll<TrickData>("Data/Tricks"), pack = Resources.LoadAll<TrickData>("Data/Tricks/Pack");
         System.Func<TrickData[], TrickPositionType, TrickData[]> tier = (l, p) => l.Where(t => t.positionType == p).ToArray();

@@ -79,63 +79,74 @@ public class SpecialGamePlayTests
             Assert.Equal("Skybox_Stadium (Material)", h.Get("RenderSettings.skybox"));
             Assert.Equal(1010, h.Vec("AvatarControllerSG.transform.position")[1]);
             Assert.Equal("15", h.Get("FieldManager.targets.Count"));
-            Assert.Equal("0 / 10", h.Get(Hud));
+            Assert.Equal("0 / 3", h.Get(Hud));
             float balls = h.Num("ScoreManager.GetCurrentScore");
-            // To the first target's lane; a shot inside it scores once the ball is in.
+            // To the first target's lane, where a shot before the target misses and one inside it
+            // scores once the ball is in.
             float x = h.Vec("FieldManager.targets.First.Value.localPosition")[0];
-            if (x != 0) h.Do(x > 0 ? "swipe right" : "swipe left");
-            h.Until(() => h.Get("AvatarStrikerControllerSG.currentTarget") != "null");
+            h.Do(x > 0 ? "swipe right" : x < 0 ? "swipe left" : "wait 0.1", "swipe up");
+            Assert.EndsWith("Reprise-Fail]", h.Get("AvatarControllerSG.animPool.triggers"));
+            h.Until(() => h.Get("AvatarStrikerControllerSG.currentTarget") != "null" && h.Get("AvatarStrikerControllerSG.isStricking") == "False");
             h.Do("swipe up", "wait 3");
             Assert.Equal("1", h.Get("AvatarControllerSG.goalsCount"));
-            Assert.Equal("1 / 10", h.Get(Hud));
+            Assert.Equal("1 / 3", h.Get(Hud));
             Assert.Equal("1", h.Get(Done));
             Assert.True(h.Num("ScoreManager.GetCurrentScore") >= balls + 3);
-            // A shot with no target in front misses; one at the very end leaves the next phase free to shoot and move.
-            h.Until(() => h.Get("AvatarStrikerControllerSG.currentTarget") == "null" && h.Get("AvatarStrikerControllerSG.isStricking") == "False");
-            h.Do("swipe up", "wait 2.5");
-            Assert.Equal("1", h.Get("AvatarControllerSG.goalsCount"));
+            // A shot at the very end leaves the next phase free to shoot and move.
             h.Until(() => h.Elapsed() > 9.3f);
             h.Do("swipe up");
             h.Until(() => h.Get(On) == "False");
+            h.Do("wait 0.1");
             Assert.Equal("0", h.Get(Speed));
             Assert.Equal("True", h.Get("ScoreGUIManager.mainCam.enabled"));
             Assert.Equal("Skybox_City (Material)", h.Get("RenderSettings.skybox"));
             Assert.Equal("False", h.Get("SpecialGamePlayObjectivesHud.hudBloc.activeSelf"));
             h.Do("key Return", "wait 0.5");
             Assert.Equal("20", h.Get(Speed));
-            h.Do("key T", "wait 0.2", "swipe right", "wait 0.5", "swipe up");
+            h.Do("key T", "wait 0.2", "swipe right", "swipe up", "wait 0.3");
             Assert.EndsWith("Reprise-Fail]", h.Get("AvatarControllerSG.animPool.triggers"));
             Assert.Equal(2.5f, h.Vec(Lane)[0]);
         }
     }
 
     [Fact]
-    public void TheDefenderTacklesDummiesBySlidingAndOneMetStandingEndsThePhase()
+    public void TheDefenderTacklesTheDummiesBySlidingUpToThePhaseObjectiveAndItsGoldBall()
     {
         using (Live h = new Live(Objective("Tackles")))
         {
             h.Do("key A", "wait 0.2");
             Assert.Equal("25", h.Get("FieldManager.dummies.Count"));
-            h.Until(() => h.Vec("Dummy.rootAnimator.transform.position")[2] < 1);
-            h.Do("swipe down");
-            Assert.Equal("0.8", h.Get("AvatarDefenderControllerSG.capsuleCollider.height"));
-            h.Do("wait 1");
-            Assert.Equal("1", h.Get("AvatarControllerSG.taclesCount"));
-            Assert.Equal("1 / 10", h.Get(Hud));
+            // How far round the field (degrees) the nearest dummy not yet met is; its body stands 67 degrees from its root.
+            Func<float> next = () =>
+            {
+                float field = h.Vec("FieldManager.transform.eulerAngles")[0], best = 999;
+                string node = "FieldManager.dummies.First";
+                for (int k = 0; k < 4; k++, node += ".Next")
+                {
+                    float a = (h.Vec(node + ".Value.localEulerAngles")[0] + field + 67) % 360;
+                    if (a > 180) a -= 360;
+                    if (a > 2.8f) best = Math.Min(best, a);
+                }
+                return best;
+            };
+            for (int n = 0; n < 4; n++)
+            {
+                h.Until(() => next() < 4.5f);
+                h.Do("swipe down");
+                Assert.Equal("0.8", h.Get("AvatarDefenderControllerSG.capsuleCollider.height"));
+                h.Do("wait 0.5");
+                Assert.Equal((n + 1).ToString(), h.Get("AvatarControllerSG.taclesCount"));
+            }
+            Assert.Equal("4/4", h.Get(Hud));
+            Assert.Equal("1", h.Get("ScoreManager.GetCurrentGoldenBallsScore"));
             Assert.Equal("1", h.Get(Done));
-            // The next dummy, met standing, ends the phase before its time; the runner waits for a tap.
             h.Until(() => h.Get(On) == "False");
-            Assert.True(h.Elapsed() < 8);
-            Assert.Equal("True", h.Get("AvatarControllerSG.IsDead"));
-            Assert.Equal("-1", h.Get("BonusGUIManager.startTime"));
-            Assert.Equal("True", h.Get("AvatarController.AwaitingEffectNeeded"));
-            h.Do("key Return", "wait 0.5");
-            Assert.Equal("20", h.Get(Speed));
+            Assert.Equal("False", h.Get("AvatarControllerSG.IsDead"));
         }
     }
 
     [Fact]
-    public void TheMidfielderDribblesPastADummyOnItsOpenSide()
+    public void TheMidfielderDribblesPastADummyOnItsOpenSideAndOneMetInTheMiddleEndsThePhase()
     {
         using (Live h = new Live(Objective("Dribbles")))
         {
@@ -145,9 +156,18 @@ public class SpecialGamePlayTests
             h.Do("swipe " + side, "wait 0.3", "swipe " + side, "wait 0.3");
             Assert.Equal(side == "right" ? 2.5f : -2.5f, h.Vec(Lane)[0]);
             h.Until(() => h.Get("AvatarControllerSG.dribblesCount") == "1");
-            Assert.Equal("False", h.Get("AvatarControllerSG.IsDead"));
-            Assert.Equal("1 / 10", h.Get(Hud));
+            Assert.Equal("1 / 4", h.Get(Hud));
             Assert.Equal("1", h.Get(Done));
+            // Back in the middle lane, the next dummy ends the phase before its time; the runner waits for a tap.
+            h.Do("swipe " + (side == "right" ? "left" : "right"));
+            h.Until(() => h.Get(On) == "False");
+            h.Do("wait 0.1");
+            Assert.True(h.Elapsed() < 8);
+            Assert.Equal("True", h.Get("AvatarControllerSG.IsDead"));
+            Assert.Equal("-1", h.Get("BonusGUIManager.startTime"));
+            Assert.Equal("True", h.Get("AvatarController.AwaitingEffectNeeded"));
+            h.Do("key Return", "wait 0.5");
+            Assert.Equal("20", h.Get(Speed));
         }
     }
 
@@ -164,7 +184,7 @@ public class SpecialGamePlayTests
             h.Until(aim);
             h.Do(dives[lit], "wait 3");
             Assert.Equal("1", h.Get("AvatarControllerSG.goalsStoppedCount"));
-            Assert.Equal("1 / 8", h.Get(Hud));
+            Assert.Equal("1 / 2", h.Get(Hud));
             Assert.Equal("1", h.Get(Done));
             // The keeper keeps his spot; a dive away from the lit target (here at the very end) saves nothing.
             Assert.Equal(0, h.Vec(Lane)[0]);

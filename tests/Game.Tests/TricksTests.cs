@@ -15,13 +15,14 @@ public class TricksTests
         Speed = "RunnerController.Speed", Tuto = "TutoTricksGUIManager.tutoGUI.activeSelf", Dist = "DistanceManager.GetCurrentDistance";
 
     // A District0-1 run from the main menu whose first straight is the tricks zone: the two other straights bear its name
-    // until it is spawned (3.6 s after the start at the latest) and get theirs back before its checkpoint spawns the
-    // next section (4.1 s at the earliest). 7.8 s after the start the avatar has stopped in it and the first trick is shown.
+    // (and no obstacles) until it is spawned (3.6 s after the start at the latest) and get theirs back before its checkpoint
+    // spawns the next section (4.1 s at the earliest). 7.8 s after the start the avatar has stopped in it and the first trick is shown.
     static string[] Zone(string[] before, params string[] more)
     {
         return before.Concat(new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/District0-1 @Data/Districts/District0",
             "call LevelLoader.LoadScene Runner", "wait 5", "set DataManager.GodModeOn true", "set DataManager.GetCurrentLevelData.bonusPopChance 0",
-            Lanes + "0.laneName TricksZone_01", Lanes + "1.laneName TricksZone_01", "key Return", "wait 3.8",
+            Lanes + "0.laneName TricksZone_01", Lanes + "1.laneName TricksZone_01", Lanes + "0.obstaclePatterns null", Lanes + "1.obstaclePatterns null",
+            "key Return", "wait 3.8",
             Lanes + "0.laneName Straight_01", Lanes + "1.laneName Straight_02", "wait 4" }).Concat(more).ToArray();
     }
     static readonly string[] None = new string[0];
@@ -41,7 +42,7 @@ public class TricksTests
     {
         string o = Run(HostRun.NewSave(), Zone(None, "get AvatarController.MoveStop", "get " + Speed, "get " + Active, "get " + Trick,
             "get TricksManager.panels", "get TricksManager.screens", "get TricksManager.screenTimers", "get AvatarController.animPool.triggers",
-            "get " + Dist, "wait 1", "get " + Dist, "show"));
+            "get " + Dist, "wait 0.5", "get " + Dist, "show"));
         Assert.Equal("True", One(o, "AvatarController.MoveStop"));
         Assert.Equal("0", One(o, Speed));
         Assert.Equal("True", One(o, Active));
@@ -61,8 +62,8 @@ public class TricksTests
     public void TheShownTrickScoresTheComboAWrongShapeNothingAndTheTimerEndResumesTheRun()
     {
         string o = Run(HostRun.NewSave(), Zone(None, new[] { "get " + Score }.Concat(Draw(Crochet)).Concat(new[] { "get " + Total, "get " + Trick })
-            .Concat(Draw(Jongle)).Concat(new[] { "get " + Total, "get TricksScreenManager.mRenderer.sharedMaterial", "get " + Tuto, "show", "wait 1", "get " + Trick })
-            .Concat(Draw(Genou)).Concat(new[] { "get " + Total, "wait 17", "get " + Active, "get " + Score, "wait 3", "get " + Speed, "get " + Dist,
+            .Concat(Draw(Jongle)).Concat(new[] { "get " + Total, "get TricksScreenManager.mRenderer.sharedMaterial", "show", "wait 1", "get " + Tuto, "get " + Trick })
+            .Concat(Draw(Genou)).Concat(new[] { "get " + Total, "wait 16", "get " + Active, "get " + Score, "wait 3.5", "get " + Speed, "get " + Dist,
             "wait 1", "get " + Dist }).ToArray()));
         Assert.Equal(new[] { 0, 5, 15 }, Ints(o, Total));
         Assert.Equal(new[] { "Jongle (TrickData)", "Genou (TrickData)" }, Got(o, Trick));
@@ -83,10 +84,10 @@ public class TricksTests
     {
         // After the knee (middle) comes the head (top) or a bottom trick: of the three drawn one counts, the next two
         // fall in the result's pause.
-        string o = Run(HostRun.NewSave(), Zone(None, Draw(Jongle).Concat(new[] { "get " + Total, "wait 1" }).Concat(Draw(Genou))
-            .Concat(new[] { "get " + Total, "wait 1" }).Concat(Draw(Tete, Crochet, Jongle)).Concat(new[] { "get " + Total, "wait 1" }).Concat(Draw(Genou))
-            .Concat(new[] { "get " + Total, "get " + Score, "get ScoreManager.multiplyFactor", "wait 14", "get " + Score,
-            "get ScoreManager.multiplyFactor", "wait 2", "get ScoreManager.multiplyFactor" }).ToArray()));
+        string o = Run(HostRun.NewSave(), Zone(None, Draw(Jongle).Concat(new[] { "get " + Total, "wait 1.5" }).Concat(Draw(Genou))
+            .Concat(new[] { "get " + Total, "wait 1.5" }).Concat(Draw(Tete, Crochet, Jongle)).Concat(new[] { "get " + Total, "wait 1.5" }).Concat(Draw(Genou))
+            .Concat(new[] { "get " + Total, "get " + Score, "get ScoreManager.multiplyFactor", "wait 9.4", "get " + Score,
+            "get ScoreManager.multiplyFactor", "wait 6", "get ScoreManager.multiplyFactor" }).ToArray()));
         Assert.Equal(new[] { 5, 15, 30, 50 }, Ints(o, Total));
         int[] score = Ints(o, Score);
         Assert.Equal(score[0] + 50, score[1]);
@@ -118,7 +119,7 @@ public class TricksTests
             "call MainMenuManager.OnBuyPack_Divers_Pressed 0", "call MainMenuManager.OnConfirmDialogBox", "wait 0.5",
             "get DataManager.getPlayerDataManager.playerData.currentMoney", "set DataManager.chosen_CharacterData @Data/Characters/Striker3" },
             "get TricksManager.totalBotTricks", "get TricksManager.totalMidTricks", "get TricksManager.totalTopTricks",
-            "get TricksManager.durationWithBonuses", "show"));
+            "get TricksManager.durationWithBonuses", "wait 0.5", "show"));
         Assert.Equal("20", One(o, "DataManager.getPlayerDataManager.playerData.currentMoney"));
         Assert.Equal("[Crochet (TrickData), Jongle (TrickData), Roulette (TrickData)]", One(o, "TricksManager.totalBotTricks"));
         Assert.Equal("[Genou (TrickData), Talon (TrickData)]", One(o, "TricksManager.totalMidTricks"));

@@ -9,7 +9,9 @@ public class RunnerTests
     // The level set as the Map sets it, the Runner scene loaded, the banner shown.
     static string[] Level(string level, string district, params string[] more)
     {
+        // The tricks zone (issue 10's own tests) is taken off the track: it holds the runner for its whole timer.
         return new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/" + level + " @Data/Districts/" + district,
+            "set DataManager.GetCurrentLevelData.zoneData.straightLanes.2.laneName Straight_01",
             "call LevelLoader.LoadScene Runner", "wait 5" }.Concat(more).ToArray();
     }
 

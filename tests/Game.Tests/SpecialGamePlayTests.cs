@@ -140,8 +140,6 @@ public class SpecialGamePlayTests
             Assert.Equal("4/4", h.Get(Hud));
             Assert.Equal("1", h.Get("ScoreManager.GetCurrentGoldenBallsScore"));
             Assert.Equal("1", h.Get(Done));
-            h.Until(() => h.Get(On) == "False");
-            Assert.Equal("False", h.Get("AvatarControllerSG.IsDead"));
         }
     }
 

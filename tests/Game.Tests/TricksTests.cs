@@ -28,7 +28,7 @@ public class TricksTests
     static readonly string[] None = new string[0];
     // A drawing, then the 0.5 s the recognizer waits for another stroke.
     static string[] Draw(params string[] shapes) { return shapes.SelectMany(s => new[] { s, "wait 0.6" }).ToArray(); }
-    static string Run(string save, string[] commands) { return HostRun.RunScene(save, "MainMenu", commands); }
+    static string Run(string save, string[] commands) { return Menu.RunIn(save, "MainMenu", commands); }
 
     static string[] Got(string output, string key)
     {

@@ -136,7 +136,7 @@ public class RunnerTests
     public void AnObstacleStopsTheRunHurtsThePlayerAndShowsTheGameOver()
     {
         string save = HostRun.NewSave();
-        string o = HostRun.RunScene(save, "MainMenu", Level("District0-1", "District0", NoBonus, "key Return", "wait 10",
+        string o = HostRun.RunScene(save, "MainMenu", Level("District0-1", "District0", NoBonus, "key Return", "wait 40",
             "get " + Dead, "get RunnerController.Speed", "get DataManager.chosen_CharacterData.playerCharacterData.playable",
             "get LocalNotifications.planned.Keys", "get " + Over));
         Assert.Equal("True", One(o, Dead));

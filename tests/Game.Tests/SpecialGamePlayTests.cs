@@ -24,7 +24,9 @@ public class SpecialGamePlayTests
                 { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory, UseShellExecute = false };
             start.Environment["GAME_SAVE_DIR"] = HostRun.NewSave();
             p = Process.Start(start);
-            Do("wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/District0-1 @Data/Districts/District0");
+            // The tricks zone (issue 10) is taken off the track, as the run's tests do.
+            Do("wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/District0-1 @Data/Districts/District0",
+                "set DataManager.GetCurrentLevelData.zoneData.straightLanes.2.laneName Straight_01");
             Do(setup);
             Do("call LevelLoader.LoadScene Runner", "wait 5", "set DataManager.GetCurrentLevelData.bonusPopChance 0", "key Return", "wait 1");
         }

@@ -1,3 +1,4 @@
+// The Curvy spline library's enums, as the first commit held them (moved here from src/ so the Curvy stand-in can use them).
 using System;
 
 public enum CurvyClamping

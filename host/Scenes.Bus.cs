@@ -39,29 +39,29 @@ public static partial class Scenes
         Transform buy = (g.panelBuy = New("panelBuy", g.playerBoardPanel.transform)).transform;
         Transform recup = (g.panelRecup = New("panelRecup", g.playerBoardPanel.transform)).transform;
         UnityAction low = g.OnPressBuyWithLowCurrency, high = g.OnPressBuyWithHighCurrency;
-        g.ballButton = Btn("ballButton", g.quickBuyBlock.transform, low);
-        g.goldButton = Btn("goldButton", g.quickBuyBlock.transform, high);
-        g.goldButtonOnly = Btn("goldButtonOnly", g.quickBuyBlock.transform, high);
-        g.ballsButton = Btn("ballsButton", buy, low);
-        g.goldButtonSelectPanel = Btn("goldButtonSelectPanel", buy, high);
-        g.goldButtonOnlyOnSelect = Btn("goldButtonOnlyOnSelect", buy, high);
-        g.recupGoldPanel = Btn("recupGoldPanel", recup, () => g.OnRetriveCharacter(true)).gameObject;
-        g.recupGoldBigButton = Btn("recupGoldBigButton", recup, () => g.OnRetriveCharacter(true)).gameObject;
-        g.recupBallsPanel = Btn("recupBallsPanel", recup, () => g.OnRetriveCharacter(false)).gameObject;
-        g.recupBallsBigButton = Btn("recupBallsBigButton", recup, () => g.OnRetriveCharacter(false)).gameObject;
-        g.recupVideoPanel = Btn("recupVideoPanel", recup, g.OnWatchVideo).gameObject;
-        g.recupVideoBigButton = Btn("recupVideoBigButton", recup, g.OnWatchVideo).gameObject;
-        Btn("DetailsButton", g.possessedBlock.transform, g.OnDetailsButtonPressed);
-        Btn("DetailsButtonToBuy", g.quickBuyBlock.transform, g.OnDetailsButtonPressed);
-        Btn("ClosePlayerBoard", g.playerBoardPanel.transform, g.OnClosePlayerBoard);
-        Btn("ConfirmYes", r, g.OnConfirmDialogBox);
-        Btn("ConfirmNo", r, g.OnCloseConfirmBox);
-        Btn("SingleConfirmOk", r, g.OnCloseSingleConfirmBox);
-        Btn("BuyGoldenBalls", r, g.OnBuyGoldenBallsPressed);
-        Btn("CloseShop", r, g.OnCloseShopPanel);
-        Btn("HomeButton", hud.transform, hud.OnPressHomeButton);
+        g.ballButton = Tap("ballButton", g.quickBuyBlock.transform, low);
+        g.goldButton = Tap("goldButton", g.quickBuyBlock.transform, high);
+        g.goldButtonOnly = Tap("goldButtonOnly", g.quickBuyBlock.transform, high);
+        g.ballsButton = Tap("ballsButton", buy, low);
+        g.goldButtonSelectPanel = Tap("goldButtonSelectPanel", buy, high);
+        g.goldButtonOnlyOnSelect = Tap("goldButtonOnlyOnSelect", buy, high);
+        g.recupGoldPanel = Tap("recupGoldPanel", recup, () => g.OnRetriveCharacter(true)).gameObject;
+        g.recupGoldBigButton = Tap("recupGoldBigButton", recup, () => g.OnRetriveCharacter(true)).gameObject;
+        g.recupBallsPanel = Tap("recupBallsPanel", recup, () => g.OnRetriveCharacter(false)).gameObject;
+        g.recupBallsBigButton = Tap("recupBallsBigButton", recup, () => g.OnRetriveCharacter(false)).gameObject;
+        g.recupVideoPanel = Tap("recupVideoPanel", recup, g.OnWatchVideo).gameObject;
+        g.recupVideoBigButton = Tap("recupVideoBigButton", recup, g.OnWatchVideo).gameObject;
+        Tap("DetailsButton", g.possessedBlock.transform, g.OnDetailsButtonPressed);
+        Tap("DetailsButtonToBuy", g.quickBuyBlock.transform, g.OnDetailsButtonPressed);
+        Tap("ClosePlayerBoard", g.playerBoardPanel.transform, g.OnClosePlayerBoard);
+        Tap("ConfirmYes", r, g.OnConfirmDialogBox);
+        Tap("ConfirmNo", r, g.OnCloseConfirmBox);
+        Tap("SingleConfirmOk", r, g.OnCloseSingleConfirmBox);
+        Tap("BuyGoldenBalls", r, g.OnBuyGoldenBallsPressed);
+        Tap("CloseShop", r, g.OnCloseShopPanel);
+        Tap("HomeButton", hud.transform, hud.OnPressHomeButton);
         foreach (Button b in hud.freeBallsVideoButton) b.onClick.AddListener(g.OnGetFreeBall);
-        for (int i = 0; i < g.shopPacksData.Length; i++) { int k = i; Btn("Pack" + i, r, () => g.OnBuyPack_Pressed(k)); }
+        for (int i = 0; i < g.shopPacksData.Length; i++) { int k = i; Tap("Pack" + i, r, () => g.OnBuyPack_Pressed(k)); }
 
         BusMovementManager move = Add<BusMovementManager>("BusRig");
         move.rightEulerAngles = new Vector3(0, 90, 0);
@@ -88,13 +88,5 @@ public static partial class Scenes
             s.bodyRenderer = Add<MeshRenderer>("Body", s.transform);
         }
         Join();
-    }
-
-    /// <summary>A button under a parent, its onClick joined to an action as in the inspector.</summary>
-    static Button Btn(string name, Transform parent, UnityAction action)
-    {
-        Button b = Add<Button>(name, parent);
-        b.onClick.AddListener(action);
-        return b;
     }
 }

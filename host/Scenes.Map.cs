@@ -18,8 +18,8 @@ public static partial class Scenes
     {
         DataManager data = DataManager.GetInstance();
         MapManager map = Add<MapManager>("Map");
-        map.stars = Enumerable.Range(0, 3).Select(i => Add<Image>("Star" + i, map.transform)).ToArray();
-        map.numericObjectives = Enumerable.Range(0, 3).Select(i => Add<Text>("Objective" + i, map.transform)).ToArray();
+        map.stars = Many<Image>("Star", map.transform, 3);
+        map.numericObjectives = Many<Text>("Objective", map.transform, 3);
         map.districts = data.districts.Select((d, i) =>
         {
             DistrictNodeGUI node = Add<DistrictNodeGUI>("District" + d.id);

@@ -62,7 +62,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 30f;
 
         // --- registry ---
-        internal static void Register(GameObject go) { if (building >= 0) { all.Add(go); roots.Add(go); } }
+        internal static void Register(GameObject go) { all.Add(go); roots.Add(go); }
         internal static void AddRoot(GameObject go) { if (!go.isAsset && !roots.Contains(go)) roots.Add(go); }
         internal static void RemoveRoot(GameObject go) { roots.Remove(go); }
         internal static IEnumerable<GameObject> Roots() { return roots.Where(g => !g.destroyed).ToList(); }
@@ -121,8 +121,8 @@ namespace UnityEngine
                         || Resources.Nulls.Contains(Tuple.Create((object)c, f))) continue;
                     if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                     {
-                        GameObject go = new GameObject(f.Name) { isAsset = c.gameObject.isAsset };
-                        if (go.isAsset) { all.Remove(go); roots.Remove(go); }
+                        GameObject go = new GameObject(f.Name);
+                        if (c.gameObject.isAsset) MakeAsset(go);
                         go.transform.SetParent(c.transform, false);
                         f.SetValue(c, t == typeof(GameObject) ? (object)go : typeof(Transform).IsAssignableFrom(t) ? go.transform : go.AddComponent(t));
                     }
@@ -372,7 +372,7 @@ namespace UnityEngine
                 Component cc = (Component)Clone(c);
                 cc.ResetCopy();
                 cc.gameObject = go;
-                typeof(Object).GetField("destroyed", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cc, false);
+                cc.destroyed = false;
                 map[c] = cc;
                 go.components.Add(cc);
                 ComponentAdded(cc);
@@ -445,7 +445,6 @@ namespace UnityEngine
         // --- scenes ---
         /// <summary>Registers a scene: its name, its place in the build order, and the code that builds it.</summary>
         public static void RegisterScene(string name, Action build) { scenes[name] = build; if (!sceneOrder.Contains(name)) sceneOrder.Add(name); }
-        public static bool HasScene(string name) { return scenes.ContainsKey(name); }
         internal static string SceneName(int index) { return index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null; }
 
         internal static AsyncOperation RequestScene(string name)
@@ -482,22 +481,18 @@ namespace UnityEngine
             for (fixedTime += frameDelta; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime)
             {
                 Time.deltaTime = Time.fixedDeltaTime;
-                foreach (MonoBehaviour mb in live)
-                    if (mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "FixedUpdate");
+                CallRunning(live, "FixedUpdate");
             }
             Time.deltaTime = frameDelta;
-            foreach (MonoBehaviour mb in live)
-                if (mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "Update");
+            CallRunning(live, "Update");
             RunCoroutines(false);
             RunTimers();
-            foreach (MonoBehaviour mb in live)
-                if (mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "LateUpdate");
+            CallRunning(live, "LateUpdate");
             GUI.RunOnGUI(live);
             RunCoroutines(true);
             foreach (var p in destroyLater.Where(p => Time.time >= p.Key).ToList()) { destroyLater.Remove(p); Destroy(p.Value, false); }
             foreach (Object o in toDestroy.ToList()) Destroy(o, true);
             toDestroy.Clear();
-            Input.EndFrame();
             if (pendingScene != null)
             {
                 string name = pendingScene; AsyncOperation op = pendingOp;
@@ -505,6 +500,13 @@ namespace UnityEngine
                 LoadSceneNow(name);
                 op.isDone = true;
             }
+        }
+
+        /// <summary>Calls a per-frame message on each of those behaviours that has started and is still enabled and active.</summary>
+        internal static void CallRunning(List<MonoBehaviour> live, string method)
+        {
+            foreach (MonoBehaviour mb in live)
+                if (mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, method);
         }
 
         /// <summary>Sends a Unity message (OnApplicationPause, OnApplicationQuit…) to every active object.</summary>

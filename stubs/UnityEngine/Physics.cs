@@ -162,11 +162,13 @@ namespace UnityEngine
             foreach (Collider a in moving)
             {
                 Bounds ba = a.bounds;
+                Rigidbody ra = a.attachedRigidbody;
                 foreach (Collider b in all)
                 {
                     if (a == b || (!a.isTrigger && !b.isTrigger)) continue;
-                    if (b.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody) continue;
-                    if (b.attachedRigidbody != null && now.Contains(Tuple.Create(b, a))) continue;
+                    Rigidbody rb = b.attachedRigidbody;
+                    if (rb != null && ra == rb) continue;
+                    if (rb != null && now.Contains(Tuple.Create(b, a))) continue;
                     if (ba.Intersects(b.bounds)) now.Add(Tuple.Create(a, b));
                 }
             }

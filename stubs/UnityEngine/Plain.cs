@@ -98,7 +98,7 @@ namespace UnityEngine
         public Color backgroundColor;
         public CameraClearFlags clearFlags;
         public int cullingMask = -1;
-        public static Camera main { get { return GameObject.FindWithTag("MainCamera") != null ? GameObject.FindWithTag("MainCamera").GetComponent<Camera>() : Object.FindObjectOfType<Camera>(); } }
+        public static Camera main { get { GameObject tagged = GameObject.FindWithTag("MainCamera"); return tagged != null ? tagged.GetComponent<Camera>() : Object.FindObjectOfType<Camera>(); } }
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
             Vector3 l = transform.InverseTransformPoint(p);

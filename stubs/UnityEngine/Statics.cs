@@ -65,7 +65,6 @@ namespace UnityEngine
             lastTouch = mouse;
             mouse = mouseNext;
         }
-        internal static void EndFrame() { }
 
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }

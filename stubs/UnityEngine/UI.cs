@@ -26,8 +26,7 @@ namespace UnityEngine
         public static void Label(Rect r, string text) { }
         internal static void RunOnGUI(List<MonoBehaviour> live)
         {
-            foreach (MonoBehaviour mb in live)
-                if (mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.activeInHierarchy) Engine.Call(mb, "OnGUI");
+            Engine.CallRunning(live, "OnGUI");
             clicked = null;
         }
     }

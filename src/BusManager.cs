@@ -26,8 +26,6 @@ public class BusManager : MonoBehaviour {
 
 	void Start()
 	{
-		playerDataManager = PlayerDataManager.GetInstance();
-
 		CharacterSelector[] selectors = FindObjectsOfType<CharacterSelector>();
 		for (int i = 0; i < selectors.Length; i++)
 		{

@@ -52,7 +52,7 @@ public class GameCenterLocalManager : MonoBehaviour {
 			return;
 
 		bestScores[worldId] = score;
-		ES2.Save<int>(score, GetSaveFile() + "?tag=bestScore" + worldId, PlayerDataManager.es2Settings);
+		ES2.Save<int>(score, GetTag(worldId), PlayerDataManager.es2Settings);
 		PlayGameServices.submitScore("world" + worldId, score);
 	}
 
@@ -66,7 +66,7 @@ public class GameCenterLocalManager : MonoBehaviour {
 			return bestScore;
 
 		bestScore = 0;
-		string tag = GetSaveFile() + "?tag=bestScore" + worldId;
+		string tag = GetTag(worldId);
 		if (ES2.Exists(tag, PlayerDataManager.es2Settings))
 			bestScore = ES2.Load<int>(tag, PlayerDataManager.es2Settings);
 
@@ -74,8 +74,8 @@ public class GameCenterLocalManager : MonoBehaviour {
 		return bestScore;
 	}
 
-	private string GetSaveFile()
+	private string GetTag(int worldId)
 	{
-		return PlayerDataManager.GlobalSavePath + "/scores.txt";
+		return PlayerDataManager.GlobalSavePath + "/scores.txt?tag=bestScore" + worldId;
 	}
 }

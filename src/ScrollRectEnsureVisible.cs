@@ -9,11 +9,6 @@ public class ScrollRectEnsureVisible : MonoBehaviour {
 
 	private ScrollRect mScrollRect;
 
-	void Awake()
-	{
-		mScrollRect = GetComponent<ScrollRect>();
-	}
-
 	public void CenterOnItem(RectTransform target)
 	{
 		if (mScrollRect == null)

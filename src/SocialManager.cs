@@ -17,8 +17,6 @@ public class SocialManager : MonoBehaviour {
 	/// </summary>
 	private const int RUN_SERIE_NOTIFICATION_ID = -1;
 
-	private int nbRuns;
-
 	/// <summary>
 	/// What the share button posts.
 	/// </summary>
@@ -61,7 +59,6 @@ public class SocialManager : MonoBehaviour {
 	/// </summary>
 	public void NewRun()
 	{
-		nbRuns++;
 	}
 
 	//===========================================================

@@ -176,30 +176,17 @@ public class CurvySpline : MonoBehaviour
 /// <summary>A control point of a spline; it can be joined to a control point of another spline.</summary>
 public class CurvySplineSegment : MonoBehaviour
 {
-    // The join made by the last ConnectTo, or null.
-    internal CurvyConnection connection;
-
     public CurvyConnection ConnectTo(CurvySplineSegment target, CurvyConnection.HeadingMode heading)
     {
         if (target == null) return null;
-        connection = new CurvyConnection(this, target, heading);
-        target.connection = connection;
-        return connection;
+        return new CurvyConnection();
     }
 }
 
-/// <summary>A join between two control points; it is recorded and changes no curve.</summary>
+/// <summary>A join between two control points; it changes no curve.</summary>
 public class CurvyConnection
 {
     public enum HeadingMode { Sharp }
 
-    internal readonly CurvySplineSegment owner, other;
-    internal readonly HeadingMode heading;
-
-    internal CurvyConnection(CurvySplineSegment owner, CurvySplineSegment other, HeadingMode heading)
-    {
-        this.owner = owner;
-        this.other = other;
-        this.heading = heading;
-    }
+    internal CurvyConnection() { }
 }

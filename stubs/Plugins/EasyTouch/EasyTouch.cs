@@ -19,7 +19,7 @@ public class EasyTouch : MonoBehaviour
     static GestureHandler swipeStart, swipe, swipeEnd, dragStart, drag, dragEnd;
 
     /// <summary>Layers whose colliders can be picked to start a drag.</summary>
-    public int pickableLayers = -1;
+    const int pickableLayers = -1;
     // How far (pixels) the finger must move from the press before a swipe or drag starts.
     const float moveThreshold = 2f;
 

@@ -31,7 +31,7 @@ public class GREngine
     const int PointCount = 32;
 
     /// <summary>Largest mean distance (in units of the drawing's size) that still counts as a match.</summary>
-    public float MaxDistance = 0.12f;
+    const float MaxDistance = 0.12f;
 
     readonly List<GREGesture> gestures = new List<GREGesture>();
     readonly List<List<Vector2>> strokes = new List<List<Vector2>>();

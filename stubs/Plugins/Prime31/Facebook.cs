@@ -11,10 +11,8 @@ namespace Prime31
     public static class FacebookCombo
     {
         public static void init() { }
-        public static bool isSessionValid { get; private set; }
         public static void loginWithPublishPermissions(string[] permissions)
         {
-            isSessionValid = true;
             FacebookManager.OpenSession();
         }
     }

@@ -54,11 +54,18 @@ public class SocialManager : MonoBehaviour {
 	// RUNS
 	//===========================================================
 
+	private int nbRuns;
+
 	/// <summary>
-	/// Called each time a run has finished loading.
+	/// Called each time a run has finished loading: every RunnerData.adsDisplayedEvery runs an
+	/// interstitial ad is shown, unless the player has the premium pack (as for the menu's ad).
 	/// </summary>
 	public void NewRun()
 	{
+		nbRuns++;
+		DataManager dataManager = DataManager.GetInstance();
+		if (nbRuns % dataManager.runnerData.adsDisplayedEvery == 0 && !dataManager.getPlayerDataManager().HasPremium())
+			InterstitialAd.Show();
 	}
 
 	//===========================================================

@@ -43,3 +43,17 @@ public class EntryPointsTests
         Assert.Matches(@"Playhaven.preloaded = \[\w+_menu, \w+_moregames\]", output);
     }
 }
+
+public class AdsTests
+{
+    [Fact]
+    public void AnInterstitialComesEveryThirdRunUnlessThePremiumPackIsOwned()
+    {
+        string[] runs = { "wait 2", "call SocialManager.NewRun", "call SocialManager.NewRun", "call SocialManager.NewRun", "call SocialManager.NewRun" };
+        string free = HostRun.Run(HostRun.NewSave(), runs);
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(free, "InterstitialAd: ad shown"));
+        string premium = HostRun.NewSave();
+        System.IO.File.WriteAllText(System.IO.Path.Combine(premium, "products.txt"), "{\"shopProductLevel18\":0}");
+        Assert.DoesNotContain("InterstitialAd", HostRun.Run(premium, runs));
+    }
+}

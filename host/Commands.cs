@@ -55,7 +55,7 @@ public class Commands
         int dot = target.LastIndexOf('.');
         Component c = Find(target.Substring(0, dot));
         string name = target.Substring(dot + 1);
-        MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+        MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
             .Where(x => x.Name == name && x.GetParameters().Length >= args.Length && x.GetParameters().Count(p => !p.IsOptional) <= args.Length)
             .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
         if (m == null) throw new ArgumentException("no method " + target + " with " + args.Length + " arguments");
@@ -135,7 +135,7 @@ public class Commands
         return o;
     }
 
-    /// <summary>A field, property or parameterless method of an object (or, with no object, a static one of the type).</summary>
+    /// <summary>A field or property (any visibility, as the inspector shows it) or public parameterless method of an object (or, with no object, a static one of the type).</summary>
     static object Member(object o, Type t, string name)
     {
         if (o is IList && int.TryParse(name, out int i)) return ((IList)o)[i];
@@ -147,7 +147,7 @@ public class Commands
             if (f != null) return f.GetValue(o);
             PropertyInfo p = k.GetProperty(name, all | BindingFlags.DeclaredOnly);
             if (p != null) return p.GetValue(o);
-            MethodInfo m = k.GetMethod(name, all | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            MethodInfo m = k.GetMethod(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
             if (m != null) return m.Invoke(o, null);
         }
         throw new ArgumentException("no member " + name + " on " + t.Name);

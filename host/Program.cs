@@ -13,6 +13,11 @@ public static class Program
         System.Reflection.Assembly.Load("Game");
         System.Reflection.Assembly.Load("Plugins");
         Scenes.Register();
+        if (args.Length > 0 && Array.IndexOf(Scenes.ChosenFirst, args[0]) >= 0)
+        {
+            Console.WriteLine(args[0] + " needs a level and a character chosen first: start from MainMenu or Map and play a level (or a run of the endless panel).");
+            return 1;
+        }
         Scenes.Start(args.Length > 0 ? args[0] : null);
         Commands commands = new Commands();
         string line;

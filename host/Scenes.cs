@@ -29,11 +29,18 @@ public static partial class Scenes
         Engine.RegisterScene("UnbiasedTimeTest", UnbiasedTimeTest);
     }
 
-    /// <summary>Loads scene 0; with a scene name, only the boot object is made and that scene loads instead.</summary>
+    /// <summary>Scenes that need a level and a character chosen before them (on the Map, in the endless panel).</summary>
+    public static readonly string[] ChosenFirst = { "Runner", "Runner-Ladder" };
+
+    /// <summary>
+    /// Loads scene 0; with a scene name, only the boot object is made, finishes its first frame
+    /// (Awake, Start: the save loaded), and that scene loads instead.
+    /// </summary>
     public static void Start(string scene)
     {
         if (scene == null) { Engine.LoadSceneNow(Boot); return; }
         Engine.Build(() => Object.Instantiate(Resources.Load<GameObject>("Boot")));
+        Engine.Frame();
         Engine.LoadSceneNow(scene);
     }
 

@@ -102,11 +102,11 @@ public class EndlessTests
     [Fact]
     public void AnExtraRunCostsLadderGoldAndIsRefusedWithoutEnough()
     {
-        // The gold box, as shown when no video is ready, confirmed.
-        string[] state = { Q + "confirmBoxText_freeRun.text", Q + "singleConfirmBoxText.text", P + "currentMoney", P + "dailyEndless_bonusRunStatus", Shown };
-        string[] buy = new[] { "click District0", "call " + Q + "DisplayPopUp_freeRun true", "call " + Q + "OnConfirmDialogBox_freeRun" }.Concat(G(state)).ToArray();
+        // The gold box (shown when no video is ready) confirmed, as its button does.
+        string[] state = { Q + "singleConfirmBoxText.text", P + "currentMoney", P + "dailyEndless_bonusRunStatus", Shown };
+        string[] buy = new[] { "click District0", "call " + Q + "OnConfirmDialogBox_freeRun" }.Concat(G(state)).ToArray();
         string o = Run(Save(3, "", 0, 3, 6, 9), buy);
-        Assert.Equal("Plus de vidéo disponible aujourd'hui. Pas assez d'or ! 3 0 False", V(o, state));
+        Assert.Equal("Pas assez d'or ! 3 0 False", V(o, state));
 
         string save = Save(12, "", 0, 3, 6, 9);
         o = Run(save, buy, "get MainMenuManager.moneyText.text", "call " + Q + "OnClose_QuickSelect", "wait 0.5", "click Run#4", "get " + Shown);

@@ -16,6 +16,13 @@ public class EntryPointsTests
     }
 
     [Fact]
+    public void ADirectStartOfATestRunRunsAndTheRunnerSceneIsNoDirectStart()
+    {
+        Assert.Matches("distanceText: [1-9][0-9]* M", HostRun.RunScene(HostRun.NewSave(), "Runner-TestEasy", "wait 4", "key Return", "wait 3", "show"));
+        Assert.Contains("Runner needs a level and a character chosen first", HostRun.RunScene(HostRun.NewSave(), "Runner", "show"));
+    }
+
+    [Fact]
     public void TheMoviePlayerPlaysEachMovieThenLoadsItsScene()
     {
         string output = HostRun.RunScene(HostRun.NewSave(), "VideoVisualizer", "wait 1", "get Application.loadedLevelName");

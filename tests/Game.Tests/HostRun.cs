@@ -21,6 +21,14 @@ public static class HostRun
 
     public static string RunScene(string save, string scene, params string[] commands)
     {
+        string output = Refusing(save, scene, commands);
+        Assert.DoesNotContain("\n! ", "\n" + output);
+        return output;
+    }
+
+    /// <summary>A run whose commands the host may refuse (a line "! ..."); a throw in the game still fails it.</summary>
+    public static string Refusing(string save, string scene, params string[] commands)
+    {
         ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"" + (scene != null ? " " + scene : ""))
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,

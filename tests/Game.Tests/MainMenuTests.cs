@@ -9,12 +9,7 @@ public static class Menu
     /// <summary>Runs the host; a command that threw (a line "! ...") fails the test too.</summary>
     public static string Run(string save, params string[] commands) { return RunIn(save, null, commands); }
 
-    public static string RunIn(string save, string scene, params string[] commands)
-    {
-        string output = HostRun.RunScene(save, scene, commands);
-        Assert.DoesNotContain("\n! ", "\n" + output);
-        return output;
-    }
+    public static string RunIn(string save, string scene, params string[] commands) { return HostRun.RunScene(save, scene, commands); }
 
     /// <summary>A save whose products.txt holds these tags (JSON members).</summary>
     public static string Save(string tags)

@@ -10,8 +10,9 @@ public class RunnerTests
     static string[] Level(string level, string district, params string[] more)
     {
         // The tricks zone (issue 10's own tests) is taken off the track: it holds the runner for its whole timer.
+        // The tutorial's zone has no third straight lane.
         return new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/" + level + " @Data/Districts/" + district,
-            "set DataManager.GetCurrentLevelData.zoneData.straightLanes.2.laneName Straight_01",
+            level == "District0-0" ? "# no tricks zone" : "set DataManager.GetCurrentLevelData.zoneData.straightLanes.2.laneName Straight_01",
             "call LevelLoader.LoadScene Runner", "wait 5" }.Concat(more).ToArray();
     }
 

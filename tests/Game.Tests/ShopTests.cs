@@ -132,6 +132,18 @@ public class ShopTests
     }
 
     [Fact]
+    public void TheHostReachesNeitherTheBillingTestSwitchNorAPrivateGrant()
+    {
+        string o = HostRun.Refusing(Menu.Quiet(50, 0), null, "wait 1", "call MainMenuManager.OnShop_Packs_ButtonPressed", "get SoomlaStore.AnswerPaidForTest",
+            "call InAppManager.OnMarketPurchase soccerrunner.pack_premium", "call MainMenuManager.OnBuyBallPack_Pressed 1", "get PlayerDataManager.HasPremium", "get " + Balls);
+        Assert.Contains("! no member AnswerPaidForTest on SoomlaStore", o);
+        Assert.Contains("! no method InAppManager.OnMarketPurchase", o);
+        Assert.Contains("soccerrunner.ballssmall not completed: unpaid", o);
+        Assert.Contains("HasPremium = False", o);
+        Assert.Equal(new[] { "0" }, Menu.Got(o, Balls));
+    }
+
+    [Fact]
     public void TheSuggestedItemOpensItsPurchase()
     {
         // 5 gold buys only a super start.

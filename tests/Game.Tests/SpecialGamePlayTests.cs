@@ -40,6 +40,7 @@ public class SpecialGamePlayTests
             {
                 log.AppendLine(line);
                 Assert.DoesNotContain("Exception:", line);
+                Assert.False(line.StartsWith("! "), line);
                 if (line.StartsWith(key + " = ")) return line.Substring(key.Length + 3);
             }
             throw new EndOfStreamException(log.ToString());

@@ -177,14 +177,13 @@ public class AchievementManager : MonoBehaviour
 							break;
                         }
                     }
-                    // runOffset resets, but currentValue stays, so the next threshold counts only
-                    // progress made after this point.
-                    runAchievements[type].runOffset = 0;
-                    // No larger threshold left: the type is dropped and further updates are
-                    // ignored.
+                    // runOffset stays, so the next threshold counts on from the progress reached.
+                    // No larger threshold left: the type is saved, dropped, and further updates
+                    // are ignored.
                     if (!valueAchFound)
                     {
                         //supprimer l'achievement
+                        playerDataManager.SaveSingleAchievement(runAchievements[type]);
                         runAchievements.Remove(type);
                     }
                 }

@@ -31,7 +31,8 @@ public class CharacterCollectionManager : MonoBehaviour {
 		playerDataManager = PlayerDataManager.GetInstance();
 		foreach(CharacterData character in characterGlobalCollection) {
 			// Each character's player data is handed the shared PlayerDataManager and the cooldown
-			// bonus list once, in Start, so it is ready before any selection runs.
+			// bonus list here, so it is ready before any selection runs; LoadPlayerData hands them
+			// to the player data it makes anew.
 			character.playerCharacterData.SetPlayerDataManager(playerDataManager);
 			
 			character.playerCharacterData.SetBonusList(cooldownTimeBonuses);

@@ -1281,9 +1281,10 @@ public class MainMenuManager : MonoBehaviour {
 
 			// A null current item marks the erase-progression confirmation, because
 			// ConfirmBoxDisplay(string) clears it. Confirming here wipes the progression and
-			// reloads player data.
+			// reloads player data, then the counters.
 			playerDataManager.ResetProgression();
 			playerDataManager.LoadPlayerData();
+			RefreshCurrentPlayerData();
 		}
 		OnCloseConfirmBox();
 	}

@@ -228,6 +228,8 @@ public class PlayerDataManager : MonoBehaviour {
         for (int j = 0; j < characters.Count; j++)
         {
             characters[j].playerCharacterData = new CharacterPlayerData();
+            characters[j].playerCharacterData.SetPlayerDataManager(this);
+            characters[j].playerCharacterData.SetBonusList(collectionManager.cooldownTimeBonuses);
             // Ownership is read without es2Settings. It works while encryption is off, but it must
             // match how BuyPlayer writes the tag.
             characters[j].playerCharacterData.possessed = ES2.Exists(saveFile + "?tag=playerBought" + characters[j].id);

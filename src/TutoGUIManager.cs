@@ -68,13 +68,15 @@ public class TutoGUIManager : MonoBehaviour
 	public void StopDisplayWithoutDelay()
 	{
 		CanSkipTuto = false;
+		// A new prompt follows: the delayed stop of the previous one must not hide it.
+		StopCoroutine("ProcessStopDisplayingWithDelay");
 		ProcessStopDisplaying();
 	}
 	
 	public void StopDisplayTuto()
 	{
 		CanSkipTuto = false;
-		StartCoroutine(ProcessStopDisplayingWithDelay());
+		StartCoroutine("ProcessStopDisplayingWithDelay");
 	}
 	
 	IEnumerator ProcessStopDisplayingWithDelay()

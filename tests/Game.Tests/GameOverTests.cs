@@ -87,6 +87,22 @@ public class GameOverTests
     }
 
     [Fact]
+    public void AClearedLevelSavesTheRunsAchievementsAndKeepsTheOwnedCooldownItem()
+    {
+        // A cooldown item owned; the district's run achievement one run short of its last tier (10).
+        string save = HostRun.NewSave();
+        File.WriteAllText(Path.Combine(save, "products.txt"), "{\"shopProductLevel0\":0}");
+        File.WriteAllText(Path.Combine(save, "ach.txt"), "{\"ach6\":9}");
+        string o = HostRun.RunScene(save, "MainMenu", Clear("wait 6.5", Zed, "wait 11", "get " + Panel,
+            "get CharacterCollectionManager.characterGlobalCollection.1.GetCoolDownDuration"));
+        Assert.Equal("True", One(o, Panel));
+        Assert.Equal("2700", One(o, "CharacterCollectionManager.characterGlobalCollection.1.GetCoolDownDuration"));
+        Assert.Contains("achievement unlocked ach_run_district_1_2", o);
+        Assert.Contains("\"ach5\": 1", Saved(save, "ach.txt"));
+        Assert.Contains("\"ach6\": 10", Saved(save, "ach.txt"));
+    }
+
+    [Fact]
     public void ReplayingAClearedLevelAddsNoStarsNorASecondPerfectGoldAndRetryReopensItsConfirmBox()
     {
         string save = HostRun.NewSave();

@@ -71,7 +71,7 @@ public class MainMenuTests
     public void ErasingProgressionClearsStarsUnlocksAndIntroButKeepsTheCurrencies()
     {
         string o = Menu.Run(Menu.Quiet(50, 0), "wait 1", "call PlayerDataManager.SaveIntroSeen true", "call PlayerDataManager.CheatSave",
-            "call PlayerDataManager.SaveEndlessResults 100 10", "call PlayerDataManager.LoadPlayerData",
+            "call PlayerDataManager.SaveEndlessResults 100 10", "call PlayerDataManager.LoadPlayerData", "call MainMenuManager.RefreshCurrentPlayerData",
             "call MainMenuManager.OnSettingsButtonPressed",
             // Cancelled: nothing is erased.
             "call MainMenuManager.OnPressOnEraseProgression", "call MainMenuManager.OnCloseConfirmBox", "wait 0.5",
@@ -79,8 +79,9 @@ public class MainMenuTests
             "call MainMenuManager.OnPressOnEraseProgression", "get MainMenuManager.confirmBoxDisplayed", "call MainMenuManager.OnConfirmDialogBox",
             "wait 0.5", "get MainMenuManager.confirmBoxDisplayed", "get PlayerDataManager.playerData.currentNbStars",
             "get PlayerDataManager.playerData.districts.0.lastLevelUnlockedId", "get PlayerDataManager.playerData.IntroSeen",
-            "get PlayerDataManager.playerData.currentBalls", "get PlayerDataManager.playerData.currentMoney");
+            "get PlayerDataManager.playerData.currentBalls", "get PlayerDataManager.playerData.currentMoney", "get MainMenuManager.starsText.text");
         Assert.Equal(new[] { "21", "0" }, Menu.Got(o, "PlayerDataManager.playerData.currentNbStars"));
+        Assert.Contains("starsText.text = 0", o);
         Assert.Equal(new[] { "True", "False" }, Menu.Got(o, "MainMenuManager.confirmBoxDisplayed"));
         Assert.Contains("lastLevelUnlockedId = -1", o);
         Assert.Contains("IntroSeen = False", o);

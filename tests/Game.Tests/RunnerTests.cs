@@ -227,7 +227,8 @@ public class RunnerTests
     [Fact]
     public void TheTutorialWaitsForEachPromptedSwipe()
     {
-        string o = Run(Level("District0-0", "District0", "key Return", "wait 1.2", "get " + Stop, "get " + Scale,
+        // Swiped late enough that the LEFT prompt's delayed stop would land just as the RIGHT one shows.
+        string o = Run(Level("District0-0", "District0", "key Return", "wait 2.4", "get " + Stop, "get " + Scale,
             "get TutoGUIManager.CurrentTutoDirection", "swipe right", "get " + Scale, "get " + Lane,
             "swipe left", "get " + Scale, "wait 2", "get " + Lane, "swipe right", "wait 1",
             "get " + Lane, "swipe up", "wait 1.5", "swipe down", "wait 1.7", "get TutoGUIManager.CurrentTutoDirection",

@@ -12,7 +12,6 @@ public class LocalizationManager : MonoBehaviour {
 
 	private const string LANGUAGES_PATH = "Languages/";
 
-	private LanguageInformation currentLanguage;
 	private Dictionary<string, string> texts = new Dictionary<string, string>();
 
 	/// <summary>
@@ -31,7 +30,6 @@ public class LocalizationManager : MonoBehaviour {
 			return;
 		}
 
-		currentLanguage = lang;
 		texts = ParseTexts(languageFile.text);
 	}
 

@@ -60,8 +60,6 @@ namespace UnityEngine
 
     public class MeshCollider : Collider { }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
     public class Rigidbody : Component
     {
         public bool isKinematic, useGravity = true;
@@ -70,8 +68,6 @@ namespace UnityEngine
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public void MovePosition(Vector3 p) { transform.position = p; }
         public void MoveRotation(Quaternion q) { transform.rotation = q; }
-        public void AddForce(Vector3 f) { }
-        public void AddForce(Vector3 f, ForceMode mode) { }
     }
 
     public struct RaycastHit

@@ -51,10 +51,6 @@ namespace UnityEngine
         public void SetColor(string prop, Color c) { values[prop] = c; if (prop == "_Color") color = c; }
         public Color GetColor(string prop) { object v; return values.TryGetValue(prop, out v) ? (Color)v : prop == "_Color" ? color : Color.white; }
         public void SetFloat(string prop, float f) { values[prop] = f; }
-        public float GetFloat(string prop) { object v; return values.TryGetValue(prop, out v) ? (float)v : 0f; }
-        public void SetTexture(string prop, Texture t) { values[prop] = t; }
-        public void SetVector(string prop, Vector4 v) { values[prop] = v; }
-        public bool HasProperty(string prop) { return true; }
     }
 
     public class Renderer : Component
@@ -137,7 +133,6 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
     }
 
     public enum AudioRolloffMode { Logarithmic, Linear, Custom }
@@ -179,7 +174,6 @@ namespace UnityEngine
         public bool GetBool(int id) { object v; return parameters.TryGetValue(id, out v) && (bool)v; }
         public void SetFloat(string name, float v) { parameters[StringToHash(name)] = v; }
         public void SetFloat(int id, float v) { parameters[id] = v; }
-        public float GetFloat(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) ? (float)v : 0f; }
         public void SetInteger(string name, int v) { parameters[StringToHash(name)] = v; }
         public void SetInteger(int id, int v) { parameters[id] = v; }
         public int GetInteger(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) ? (int)v : 0; }

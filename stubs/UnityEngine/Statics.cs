@@ -103,7 +103,6 @@ namespace UnityEngine
             }
         }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static SystemLanguage systemLanguage = SystemLanguage.French;
         public static string loadedLevelName { get { return Engine.LoadedScene; } }
@@ -141,7 +140,6 @@ namespace UnityEngine
         public static int width = 1080, height = 1920;
         public static int sleepTimeout { get; set; }
         public static bool fullScreen { get; set; }
-        public static float dpi { get { return 320; } }
     }
 
     public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
@@ -180,11 +178,7 @@ namespace UnityEngine
     public static class Handheld
     {
         /// <summary>No movie is played: the call returns at once.</summary>
-        public static void PlayFullScreenMovie(string path) { Debug.Log("PlayFullScreenMovie " + path); }
-        public static void PlayFullScreenMovie(string path, Color bg) { PlayFullScreenMovie(path); }
-        public static void PlayFullScreenMovie(string path, Color bg, FullScreenMovieControlMode mode) { PlayFullScreenMovie(path); }
-        public static void PlayFullScreenMovie(string path, Color bg, FullScreenMovieControlMode mode, FullScreenMovieScalingMode scaling) { PlayFullScreenMovie(path); }
-        public static void Vibrate() { }
+        public static void PlayFullScreenMovie(string path, Color bg, FullScreenMovieControlMode mode, FullScreenMovieScalingMode scaling) { Debug.Log("PlayFullScreenMovie " + path); }
     }
     public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
     public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }

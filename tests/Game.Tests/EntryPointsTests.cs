@@ -26,7 +26,8 @@ public class EntryPointsTests
     public void TheMoviePlayerPlaysEachMovieThenLoadsItsScene()
     {
         string output = HostRun.RunScene(HostRun.NewSave(), "VideoVisualizer", "wait 1", "get Application.loadedLevelName");
-        Assert.True(output.IndexOf("PlayFullScreenMovie intro.mp4") < output.IndexOf("PlayFullScreenMovie credits.mp4"));
+        int intro = output.IndexOf("PlayFullScreenMovie intro.mp4"), credits = output.IndexOf("PlayFullScreenMovie credits.mp4");
+        Assert.True(intro >= 0 && credits > intro, output);
         Assert.Contains("Application.loadedLevelName = MainMenu", output);
     }
 
@@ -42,12 +43,13 @@ public class EntryPointsTests
     [Fact]
     public void PauseEndsTheTimedEventAndResumeRestartsItAndPreloads()
     {
-        string output = HostRun.Run(HostRun.NewSave(), "wait 1", "pause true", "get FlurryAnalytics.timedEvents",
-            "get Playhaven.preloaded", "pause false", "get FlurryAnalytics.timedEvents", "get Playhaven.preloaded");
-        Assert.Contains("FlurryAnalytics.timedEvents = []", output);
-        Assert.Contains("Playhaven.preloaded = []", output);
-        Assert.Contains("FlurryAnalytics.timedEvents = [APPLICATION_START]", output);
+        // The boot's app-open request is answered on a later frame, once DataManager listens: both placements are preloaded.
+        string output = HostRun.Run(HostRun.NewSave(), "wait 1", "get Playhaven.preloaded", "pause true", "get FlurryAnalytics.timedEvents",
+            "pause false", "get FlurryAnalytics.timedEvents", "get Playhaven.preloaded");
         Assert.Matches(@"Playhaven.preloaded = \[\w+_menu, \w+_moregames\]", output);
+        Assert.Contains("FlurryAnalytics.timedEvents = []", output);
+        Assert.Contains("FlurryAnalytics.timedEvents = [APPLICATION_START]", output);
+        Assert.Matches(@"Playhaven.preloaded = \[\w+_menu, \w+_moregames, \w+_menu, \w+_moregames\]", output);
     }
 }
 

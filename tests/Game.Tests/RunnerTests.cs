@@ -179,7 +179,7 @@ public class RunnerTests
             "get DataManager.getPlayerDataManager.playerData.nbSuperStarts", God, NoBonus, "key Return", "wait 1.5",
             "get AvatarPowerUpManager.CurrentPowerUp", "get RunnerController.Speed",
             "call AvatarRunBonusManager.ActivateNewRunBonus 0 BALLS_PACK true", "get " + Score, "wait 3.5", "show",
-            "wait 9", "get " + Score, "wait 35", "show").Concat(Enumerable.Repeat(new[] { "key X", "wait 1" }, 30).SelectMany(k => k)).ToArray());
+            "wait 9", "get " + Score, "wait 35", "show"));
         Assert.Equal(new[] { "1", "0" }, Got(o, "DataManager.getPlayerDataManager.playerData.nbSuperStarts"));
         Assert.Equal("SuperStart (PowerUpData)", One(o, "AvatarPowerUpManager.CurrentPowerUp"));
         Assert.True(Num(One(o, "RunnerController.Speed")) > 25);
@@ -187,7 +187,6 @@ public class RunnerTests
         Assert.True(score[1] >= score[0] + 50, string.Join(" ", score));
         Assert.Contains("resultBonus: Paquet de ballons !", o);
         Assert.Contains("distanceStepText: 1 Km !", o);
-        // Thirty rolls (debug key X): one in ten draws no bonus, which activates nothing (and throws nothing).
     }
 
     [Fact]

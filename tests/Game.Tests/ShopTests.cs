@@ -186,7 +186,8 @@ public class ShopTests
             "get MainMenuManager.panelSocialShit.activeSelf", "call MainMenuManager.OnLeaderboardsButtonPressed", "call MainMenuManager.OnAchievementsButtonPressed",
             "get MainMenuManager.panelSocialShit.activeSelf", "call MainMenuManager.OnShareButtonPressed", "call MainMenuManager.OnMoreGamesPressed");
         // Signed out, the leaderboards button signs in instead of showing them.
-        Assert.True(o.IndexOf("PlayGameServices: signed in") < o.IndexOf("PlayGameServices: leaderboards shown"));
+        int signedIn = o.IndexOf("PlayGameServices: signed in"), shown = o.IndexOf("PlayGameServices: leaderboards shown");
+        Assert.True(signedIn >= 0 && shown > signedIn, o);
         Assert.Contains("PlayGameServices: achievements shown", o);
         Assert.Equal(new[] { "True", "False" }, Menu.Got(o, "MainMenuManager.panelSocialShit.activeSelf"));
         Assert.Contains("NativeShare: Je cours", o);

@@ -107,7 +107,8 @@ public class SpecialGamePlayTests
             h.Do("key Return", "wait 0.5");
             Assert.Equal("20", h.Get(Speed));
             h.Do("key T", "wait 0.2", "swipe right", "swipe up", "wait 0.3");
-            Assert.EndsWith("Reprise-Fail]", h.Get("AvatarControllerSG.animPool.triggers"));
+            // The new phase ("Shoot") takes the shot: a miss, or a goal where a target stands in that lane.
+            Assert.Matches(@"Shoot, Reprise(-Fail)?\]$", h.Get("AvatarControllerSG.animPool.triggers"));
             Assert.Equal(2.5f, h.Vec(Lane)[0]);
         }
     }

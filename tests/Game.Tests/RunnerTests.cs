@@ -89,6 +89,23 @@ public class RunnerTests
     }
 
     [Fact]
+    public void KeptInTheLeftLaneTheRunGoesOnPastEachLeftCurvesEnd()
+    {
+        // At LeftCurve_02's end the avatar in the left lane could enter the curve's checker a second time: the
+        // track was then built a section too far and the run stopped at the end of the next one. Every curve is
+        // made a left one (the T and right curves' slots too); four runs of a minute.
+        string zone = "set DataManager.GetCurrentLevelData.zoneData.";
+        var run = new[] { "call LevelLoader.LoadScene Runner", "wait 5", "key Return", "wait 0.3", "swipe left", "wait 60",
+            "get RunnerController.Speed", "get " + Dist };
+        string o = Run(new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/District0-1 @Data/Districts/District0", God, NoBonus,
+            zone + "straightLanes.2.laneName Straight_01", zone + "rightCurveLanes.0.laneName LeftCurve_01",
+            zone + "rightCurveLanes.1.laneName LeftCurve_02", zone + "tCurveLanes.0.laneName LeftCurve_02" }
+            .Concat(Enumerable.Repeat(run, 4).SelectMany(r => r)).ToArray());
+        Assert.DoesNotContain("0", Got(o, "RunnerController.Speed"));
+        Assert.All(Got(o, Dist), d => Assert.True(Num(d) > 1100, d));
+    }
+
+    [Fact]
     public void SwipesChangeLaneJumpAndSlide()
     {
         string o = Run(Level("District0-1", "District0", God, NoBonus, "key Return", "wait 0.3",

@@ -26,7 +26,11 @@ public static partial class Scenes
         TricksManager tricks = Add<TricksManager>("TricksManager");
         tricks.tricksPackItem = data.shopItems.First(i => i.editorName == "PackTricks");
         tricks.playerData = player;
-        New("QteGUI", typeof(QteGUIManager), typeof(QteCelebrationResult));
+        QteGUIManager qteGui = New("QteGUI", typeof(QteGUIManager), typeof(QteCelebrationResult)).GetComponent<QteGUIManager>();
+        // The sign's panel, shown when the sign starts: its Animator plays the current sign's clip.
+        GameObject sign = New("qteGUI", qteGui.transform, typeof(Animator), typeof(QteAnimationManager));
+        qteGui.qteGUI = (RectTransform)sign.transform;
+        sign.GetComponent<QteAnimationManager>().animPool = sign.GetComponent<Animator>();
         New("TricksGUI", typeof(TricksGUIManager), typeof(TutoTricksGUIManager));
         AvatarControllerSG sg = Add<AvatarControllerSG>("AvatarSG");
         foreach (System.Type t in new[] { typeof(AvatarDefenderControllerSG), typeof(AvatarMiddleControllerSG), typeof(AvatarStrikerControllerSG), typeof(AvatarGoalKeeperControllerSG) })

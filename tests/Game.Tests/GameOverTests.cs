@@ -69,6 +69,17 @@ public class GameOverTests
     }
 
     [Fact]
+    public void WhileTheSignIsUpItsPanelsAnimatorPlaysTheSignsClip()
+    {
+        const string Clips = "QteAnimationManager.animPool.runtimeAnimatorController.clips";
+        string o = HostRun.RunScene(HostRun.NewSave(), "MainMenu", Clear("set QteManager.duration 30", "wait 8", "get QteManager.IsActivated",
+            "get QteManager.GetCurrentQTEData.signName", "get QteAnimationManager.animPool.gameObject.name", "get " + Clips));
+        Assert.Equal("True", One(o, "QteManager.IsActivated"));
+        Assert.Equal("qteGUI", One(o, "QteAnimationManager.animPool.gameObject.name"));
+        Assert.Equal("[[Baby, " + One(o, "QteManager.GetCurrentQTEData.signName") + " (AnimationClip)]]", One(o, Clips));
+    }
+
+    [Fact]
     public void AWrongShapeIsNotMatchedAndTheTimeRunningOutFailsTheSign()
     {
         string save = HostRun.NewSave();

@@ -28,9 +28,7 @@ public static partial class Scenes
         tricks.playerData = player;
         QteGUIManager qteGui = New("QteGUI", typeof(QteGUIManager), typeof(QteCelebrationResult)).GetComponent<QteGUIManager>();
         // The sign's panel, shown when the sign starts: its Animator plays the current sign's clip.
-        GameObject sign = New("qteGUI", qteGui.transform, typeof(Animator), typeof(QteAnimationManager));
-        qteGui.qteGUI = (RectTransform)sign.transform;
-        sign.GetComponent<QteAnimationManager>().animPool = sign.GetComponent<Animator>();
+        qteGui.qteGUI = (RectTransform)New("qteGUI", qteGui.transform, typeof(Animator), typeof(QteAnimationManager)).transform;
         New("TricksGUI", typeof(TricksGUIManager), typeof(TutoTricksGUIManager));
         AvatarControllerSG sg = Add<AvatarControllerSG>("AvatarSG");
         foreach (System.Type t in new[] { typeof(AvatarDefenderControllerSG), typeof(AvatarMiddleControllerSG), typeof(AvatarStrikerControllerSG), typeof(AvatarGoalKeeperControllerSG) })

@@ -7,7 +7,8 @@ using Xunit;
 public class GameOverTests
 {
     const string Bonus = "call AvatarBonusManager.PicksUpBonus @Data/PowerUps/", Player = "DataManager.getPlayerDataManager.playerData.",
-        Panel = "GameOverGUIManager.gameOverPanel.activeSelf", Money = Player + "currentMoney", Box = "MapManager.confirmLevelBox.gameObject.activeSelf";
+        Panel = "GameOverGUIManager.gameOverPanel.activeSelf", Money = Player + "currentMoney", Box = "MapManager.confirmLevelBox.gameObject.activeSelf",
+        Cooldown = "CharacterCollectionManager.characterGlobalCollection.1.GetCoolDownDuration";
     // A circle and a Z, in screen points.
     static readonly string Circle = "draw " + string.Join(" ", Enumerable.Range(0, 13).Select(i =>
         (int)(540 + 300 * System.Math.Cos(i * System.Math.PI / 6)) + "," + (int)(960 + 300 * System.Math.Sin(i * System.Math.PI / 6))));
@@ -80,12 +81,15 @@ public class GameOverTests
     }
 
     [Fact]
-    public void AWrongShapeIsNotMatchedAndTheTimeRunningOutFailsTheSign()
+    public void AWrongShapeIsNotMatchedAndTheTimeRunningOutFailsTheSignYetTheLevelSavesItsAchievementsAndKeepsTheCooldownItem()
     {
+        // A cooldown item owned; the district's run achievement one run short of its last tier (10).
         string save = HostRun.NewSave();
+        File.WriteAllText(Path.Combine(save, "products.txt"), "{\"shopProductLevel0\":0}");
+        File.WriteAllText(Path.Combine(save, "ach.txt"), "{\"ach6\":9}");
         string o = HostRun.RunScene(save, "MainMenu", Clear("wait 6.5", Zed, "wait 1", "get QteManager.IsMatchGesture", "get QteManager.IsActivated",
             "wait 5", "get QteManager.IsActivated", "get QteScreenManager.renderer.sharedMaterial", "wait 5",
-            "get " + Panel, "get GameOverGUIManager.perfect.sprite", "get " + Money));
+            "get " + Panel, "get GameOverGUIManager.perfect.sprite", "get " + Money, "get " + Cooldown));
         Assert.Equal("False", One(o, "QteManager.IsMatchGesture"));
         Assert.Equal(new[] { "True", "False" }, Got(o, "QteManager.IsActivated"));
         Assert.Equal("cross (Material)", One(o, "QteScreenManager.renderer.sharedMaterial"));
@@ -95,19 +99,8 @@ public class GameOverTests
         Assert.Equal("50", One(o, Money));
         Assert.Contains("\"level0-3\": 3", Saved(save, "progression.txt"));
         Assert.DoesNotContain("HasPerfect", Saved(save, "progression.txt"));
-    }
-
-    [Fact]
-    public void AClearedLevelSavesTheRunsAchievementsAndKeepsTheOwnedCooldownItem()
-    {
-        // A cooldown item owned; the district's run achievement one run short of its last tier (10).
-        string save = HostRun.NewSave();
-        File.WriteAllText(Path.Combine(save, "products.txt"), "{\"shopProductLevel0\":0}");
-        File.WriteAllText(Path.Combine(save, "ach.txt"), "{\"ach6\":9}");
-        string o = HostRun.RunScene(save, "MainMenu", Clear("wait 6.5", Zed, "wait 11", "get " + Panel,
-            "get CharacterCollectionManager.characterGlobalCollection.1.GetCoolDownDuration"));
-        Assert.Equal("True", One(o, Panel));
-        Assert.Equal("2700", One(o, "CharacterCollectionManager.characterGlobalCollection.1.GetCoolDownDuration"));
+        // The level's reload keeps the cooldown bonus; the run's achievements are saved, the dropped last tier too.
+        Assert.Equal("2700", One(o, Cooldown));
         Assert.Contains("achievement unlocked ach_run_district_1_2", o);
         Assert.Contains("\"ach5\": 1", Saved(save, "ach.txt"));
         Assert.Contains("\"ach6\": 10", Saved(save, "ach.txt"));

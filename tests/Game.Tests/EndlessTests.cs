@@ -100,22 +100,30 @@ public class EndlessTests
     }
 
     [Fact]
-    public void AnExtraRunCostsLadderGoldAndIsRefusedWithoutEnough()
+    public void WithNoVideoTheBonusSlotOffersAnExtraRunForLadderGoldAndRefusesItWithoutEnough()
     {
-        // The gold box (shown when no video is ready) confirmed, as its button does.
+        // No rewarded video to offer: the bonus slot shows its gold bloc and opens the gold box, confirmed as its button does.
+        string[] blocs = { T + "4.goldBloc.activeSelf", T + "4.videoBloc.activeSelf", Q + "confirmBoxText_freeRun.text" };
         string[] state = { Q + "singleConfirmBoxText.text", P + "currentMoney", P + "dailyEndless_bonusRunStatus", Shown };
-        string[] buy = new[] { "click District0", "call " + Q + "OnConfirmDialogBox_freeRun" }.Concat(G(state)).ToArray();
-        string o = Run(Save(3, "", 0, 3, 6, 9), buy);
-        Assert.Equal("Pas assez d'or ! 3 0 False", V(o, state));
+        string[] buy = new[] { "click District0", "click Run#4", "wait 0.5" }.Concat(G(blocs)).Concat(new[] { "call " + Q + "OnConfirmDialogBox_freeRun" }).Concat(G(state)).ToArray();
+        Environment.SetEnvironmentVariable("GAME_NO_VIDEO", "1");
+        try
+        {
+            string o = Run(Save(3, "", 0, 3, 6, 9), buy);
+            Assert.Equal("True False Plus de vidéo disponible aujourd'hui.", V(o, blocs));
+            Assert.Contains("aujourd'hui.\nPayer en or pour une course de plus ?", o);
+            Assert.Equal("Pas assez d'or ! 3 0 False", V(o, state));
 
-        string save = Save(12, "", 0, 3, 6, 9);
-        o = Run(save, buy, "get MainMenuManager.moneyText.text", "call " + Q + "OnClose_QuickSelect", "wait 0.5", "click Run#4", "get " + Shown);
-        Assert.Equal("7 1 7", V(o, P + "currentMoney", P + "dailyEndless_bonusRunStatus", "MainMenuManager.moneyText.text"));
-        // Bought, the bonus slot opens the board without a video.
-        Assert.Equal(new[] { "True", "True" }, Got(o, Shown));
-        Assert.DoesNotContain("RewardedVideo", o);
-        Assert.Contains("\"currentMoney\":7", Saved(save, "products.txt"));
-        Assert.Contains("\"bonusRunStatus\":1", Saved(save, "dailyRuns.txt"));
+            string save = Save(12, "", 0, 3, 6, 9);
+            o = Run(save, buy, "get MainMenuManager.moneyText.text", "call " + Q + "OnClose_QuickSelect", "wait 0.5", "click Run#4", "get " + Shown);
+            Assert.Equal("7 1 7", V(o, P + "currentMoney", P + "dailyEndless_bonusRunStatus", "MainMenuManager.moneyText.text"));
+            // Bought, the bonus slot opens the board.
+            Assert.Equal(new[] { "True", "True" }, Got(o, Shown));
+            Assert.DoesNotContain("RewardedVideo", o);
+            Assert.Contains("\"currentMoney\":7", Saved(save, "products.txt"));
+            Assert.Contains("\"bonusRunStatus\":1", Saved(save, "dailyRuns.txt"));
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_NO_VIDEO", null); }
     }
 
     // The ladder run from the first slot, its best score read from a world id unlike the district's (the best is the district's).

@@ -288,6 +288,7 @@ public class RunnerController : MonoBehaviour
 
 
             int direction = 1;
+            CurvySpline splineMovedOn = Spline;
 
 
             // Move along the Spline render path
@@ -326,8 +327,9 @@ public class RunnerController : MonoBehaviour
             }
 
             // PingPong clamping flips direction at the spline's end, so a direction other than 1
-            // means this spline has run out and the runner must hand over to the next one.
-            if (direction != 1)
+            // means this spline has run out and the runner must hand over to the next one, unless
+            // a lane switch in this frame has already put it on another spline.
+            if (direction != 1 && Spline == splineMovedOn)
             {
                 float checkForFollowingSplinResult;
                 CurvySpline checkForFollowingSplineResult = null;

@@ -105,25 +105,27 @@ public class RunnerTests
         Assert.All(Got(o, Dist), d => Assert.True(Num(d) > 1100, d));
     }
 
-    // Every curve made LeftCurve_01: the first one, after the first lane, ends 17 frames after 3 s of run. Per try, a new run, then
-    // at 3 s and that many frames the swipe, its lane, and 6 s later the speed (0: the run stopped for good).
-    static string AtTheFirstCurve(string swipe, params int[] frames)
+    // A level whose curves are all that one (and its other settings set); per try, a new run, then at that time and that many
+    // frames the swipe, its lane, and 6 s later the speed (0: the run stopped for good).
+    static string AtTheFirstCurve(string level, string curve, string[] settings, float at, string swipe, params int[] frames)
     {
         string zone = "set DataManager.GetCurrentLevelData.zoneData.";
-        return Run(new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/District0-1 @Data/Districts/District0", God, NoBonus,
+        return Run(new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/" + level + " @Data/Districts/" + level.Substring(0, 9), God, NoBonus,
             zone + "straightLanes.2.laneName Straight_01" }
-            .Concat(new[] { "leftCurveLanes.1", "rightCurveLanes.0", "rightCurveLanes.1", "tCurveLanes.0" }.Select(c => zone + c + ".laneName LeftCurve_01"))
+            .Concat(settings.Select(c => c.StartsWith("set ") ? c : zone + c + ".laneName " + curve))
             .Concat(frames.SelectMany(f => new[] { "call LevelLoader.LoadScene Runner", "wait 5", "key Return",
-                "wait " + (3 + f / 30f).ToString(System.Globalization.CultureInfo.InvariantCulture), "swipe " + swipe, "get " + Lane, "wait 6", "get RunnerController.Speed" }))
+                "wait " + (at + f / 30f).ToString(System.Globalization.CultureInfo.InvariantCulture), "swipe " + swipe, "get " + Lane, "wait 6", "get RunnerController.Speed" }))
             .ToArray());
     }
+    // Haussmann's curves all LeftCurve_01: the first one, after the first lane, ends 17 frames after 3 s of run.
+    static readonly string[] HaussmannCurves = { "leftCurveLanes.1", "rightCurveLanes.0", "rightCurveLanes.1", "tCurveLanes.0" };
 
     [Fact]
     public void ALaneSwitchInTheFrameACurveEndsOntoTheNextStraightGoesOn()
     {
         // The swipe lands from just before the curve's end (no lane there to switch to) to just after it; in the frame the curve's
         // lane ends the switch puts the avatar on the next straight's lane, and there is then nothing left to hand over.
-        string o = AtTheFirstCurve("left", 11, 12, 13, 14, 15, 16, 17);
+        string o = AtTheFirstCurve("District0-1", "LeftCurve_01", HaussmannCurves, 3, "left", 11, 12, 13, 14, 15, 16, 17);
         Assert.Equal(new[] { "C", "L" }, Got(o, Lane).Distinct());
         Assert.All(Got(o, "RunnerController.Speed"), s => Assert.Equal("20", s));
     }
@@ -132,8 +134,20 @@ public class RunnerTests
     public void AJumpOverAStraightsCheckerStillBuildsTheNextSection()
     {
         // Jumps whose top is over the checker 10 m into the straight after the curve.
-        string o = AtTheFirstCurve("up", 17, 20, 23);
+        string o = AtTheFirstCurve("District0-1", "LeftCurve_01", HaussmannCurves, 3, "up", 17, 20, 23);
         Assert.All(Got(o, "RunnerController.Speed"), s => Assert.Equal("20", s));
+    }
+
+    [Fact]
+    public void ALaneSwitchAtACurvesStartDoesNotTakeTheRunnerOutOfItsCheckerAndBackIn()
+    {
+        // At 30.5 m/s, a switch to the outer lane as Montmartre's right curve starts leaves the avatar ahead of its lane point: on
+        // the curve's last frame it passed the far side of a checker that reached past the lanes' ends, and the step back at the
+        // end took it in again, so the track was built a section too far.
+        string o = AtTheFirstCurve("District1-1", "RightCurve_01", new[] { "leftCurveLanes.0", "tCurveLanes.0", "set DataManager.runnerData.Speed 30.5" },
+            60 / 30.5f - 4 / 30f, "left", 1, 2);
+        Assert.Equal(new[] { "L", "L" }, Got(o, Lane));
+        Assert.All(Got(o, "RunnerController.Speed"), s => Assert.Equal("30.5", s));
     }
 
     [Fact]

@@ -12,7 +12,7 @@ public class RunnerTests
         // The tricks zone (issue 10's own tests) is taken off the track: it holds the runner for its whole timer.
         // The tutorial's zone has no third straight lane.
         return new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/" + level + " @Data/Districts/" + district,
-            level == "District0-0" ? "# no tricks zone" : "set DataManager.GetCurrentLevelData.zoneData.straightLanes.2.laneName Straight_01",
+            level == "District0-0" ? "# no tricks zone" : Zone + "straightLanes.2.laneName Straight_01",
             "call LevelLoader.LoadScene Runner", "wait 5" }.Concat(more).ToArray();
     }
 
@@ -94,38 +94,41 @@ public class RunnerTests
         // At LeftCurve_02's end the avatar in the left lane could enter the curve's checker a second time: the
         // track was then built a section too far and the run stopped at the end of the next one. Every curve is
         // made a left one (the T and right curves' slots too); four runs of a minute.
-        string zone = "set DataManager.GetCurrentLevelData.zoneData.";
         var run = new[] { "call LevelLoader.LoadScene Runner", "wait 5", "key Return", "wait 0.3", "swipe left", "wait 60",
             "get RunnerController.Speed", "get " + Dist };
-        string o = Run(new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/District0-1 @Data/Districts/District0", God, NoBonus,
-            zone + "straightLanes.2.laneName Straight_01", zone + "rightCurveLanes.0.laneName LeftCurve_01",
-            zone + "rightCurveLanes.1.laneName LeftCurve_02", zone + "tCurveLanes.0.laneName LeftCurve_02" }
+        string o = Run(Track("District0-1", Curves("LeftCurve_01", "rightCurveLanes.0").Concat(Curves("LeftCurve_02", "rightCurveLanes.1", "tCurveLanes.0")).ToArray())
             .Concat(Enumerable.Repeat(run, 4).SelectMany(r => r)).ToArray());
         Assert.DoesNotContain("0", Got(o, "RunnerController.Speed"));
         Assert.All(Got(o, Dist), d => Assert.True(Num(d) > 1100, d));
     }
 
-    // A level whose curves are all that one (and its other settings set); per try, a new run, then at that time and that many
-    // frames the swipe, its lane, and 6 s later the speed (0: the run stopped for good).
-    static string AtTheFirstCurve(string level, string curve, string[] settings, float at, string swipe, params int[] frames)
+    // The level set as the Map sets it, in god mode, with no bonus and no tricks zone, then those settings (before its run loads).
+    static string[] Track(string level, params string[] settings)
     {
-        string zone = "set DataManager.GetCurrentLevelData.zoneData.";
-        return Run(new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/" + level + " @Data/Districts/" + level.Substring(0, 9), God, NoBonus,
-            zone + "straightLanes.2.laneName Straight_01" }
-            .Concat(settings.Select(c => c.StartsWith("set ") ? c : zone + c + ".laneName " + curve))
-            .Concat(frames.SelectMany(f => new[] { "call LevelLoader.LoadScene Runner", "wait 5", "key Return",
-                "wait " + (at + f / 30f).ToString(System.Globalization.CultureInfo.InvariantCulture), "swipe " + swipe, "get " + Lane, "wait 6", "get RunnerController.Speed" }))
+        return new[] { "wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/" + level + " @Data/Districts/" + level.Substring(0, 9), God, NoBonus,
+            Zone + "straightLanes.2.laneName Straight_01" }.Concat(settings).ToArray();
+    }
+    const string Zone = "set DataManager.GetCurrentLevelData.zoneData.";
+    // The zone's curve slots of those names made that curve.
+    static string[] Curves(string curve, params string[] slots) { return slots.Select(c => Zone + c + ".laneName " + curve).ToArray(); }
+
+    // Per try, a new run of that track, then at that time and that many frames the swipe, its lane, and 6 s later the speed
+    // (0: the run stopped for good).
+    static string AtTheFirstCurve(string[] track, float at, string swipe, params int[] frames)
+    {
+        return Run(track.Concat(frames.SelectMany(f => new[] { "call LevelLoader.LoadScene Runner", "wait 5", "key Return",
+            "wait " + (at + f / 30f).ToString(System.Globalization.CultureInfo.InvariantCulture), "swipe " + swipe, "get " + Lane, "wait 6", "get RunnerController.Speed" }))
             .ToArray());
     }
     // Haussmann's curves all LeftCurve_01: the first one, after the first lane, ends 17 frames after 3 s of run.
-    static readonly string[] HaussmannCurves = { "leftCurveLanes.1", "rightCurveLanes.0", "rightCurveLanes.1", "tCurveLanes.0" };
+    static readonly string[] HaussmannCurves = Track("District0-1", Curves("LeftCurve_01", "leftCurveLanes.1", "rightCurveLanes.0", "rightCurveLanes.1", "tCurveLanes.0"));
 
     [Fact]
     public void ALaneSwitchInTheFrameACurveEndsOntoTheNextStraightGoesOn()
     {
         // The swipe lands from just before the curve's end (no lane there to switch to) to just after it; in the frame the curve's
         // lane ends the switch puts the avatar on the next straight's lane, and there is then nothing left to hand over.
-        string o = AtTheFirstCurve("District0-1", "LeftCurve_01", HaussmannCurves, 3, "left", 11, 12, 13, 14, 15, 16, 17);
+        string o = AtTheFirstCurve(HaussmannCurves, 3, "left", 11, 12, 13, 14, 15, 16, 17);
         Assert.Equal(new[] { "C", "L" }, Got(o, Lane).Distinct());
         Assert.All(Got(o, "RunnerController.Speed"), s => Assert.Equal("20", s));
     }
@@ -134,7 +137,7 @@ public class RunnerTests
     public void AJumpOverAStraightsCheckerStillBuildsTheNextSection()
     {
         // Jumps whose top is over the checker 10 m into the straight after the curve.
-        string o = AtTheFirstCurve("District0-1", "LeftCurve_01", HaussmannCurves, 3, "up", 17, 20, 23);
+        string o = AtTheFirstCurve(HaussmannCurves, 3, "up", 17, 20, 23);
         Assert.All(Got(o, "RunnerController.Speed"), s => Assert.Equal("20", s));
     }
 
@@ -144,7 +147,7 @@ public class RunnerTests
         // At 30.5 m/s, a switch to the outer lane as Montmartre's right curve starts leaves the avatar ahead of its lane point: on
         // the curve's last frame it passed the far side of a checker that reached past the lanes' ends, and the step back at the
         // end took it in again, so the track was built a section too far.
-        string o = AtTheFirstCurve("District1-1", "RightCurve_01", new[] { "leftCurveLanes.0", "tCurveLanes.0", "set DataManager.runnerData.Speed 30.5" },
+        string o = AtTheFirstCurve(Track("District1-1", Curves("RightCurve_01", "leftCurveLanes.0", "tCurveLanes.0").Append("set DataManager.runnerData.Speed 30.5").ToArray()),
             60 / 30.5f - 4 / 30f, "left", 1, 2);
         Assert.Equal(new[] { "L", "L" }, Got(o, Lane));
         Assert.All(Got(o, "RunnerController.Speed"), s => Assert.Equal("30.5", s));

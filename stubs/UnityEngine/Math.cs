@@ -165,22 +165,6 @@ namespace UnityEngine
             return q.Normalized();
         }
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float d = Dot(a, b);
-            if (d < 0) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
-            if (d > 0.9995f) return Lerp(a, b, t);
-            double th = Math.Acos(d), s = Math.Sin(th);
-            float wa = (float)(Math.Sin((1 - t) * th) / s), wb = (float)(Math.Sin(t * th) / s);
-            return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-        }
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).Normalized();
-        }
         Quaternion Normalized()
         {
             float m = (float)Math.Sqrt(x * x + y * y + z * z + w * w);
@@ -223,12 +207,9 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return Clamp(v, 0, 1); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float InverseLerp(float a, float b, float v) { return a == b ? 0 : Clamp01((v - a) / (b - a)); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
@@ -243,7 +224,6 @@ namespace UnityEngine
             float d = Repeat(target - current, 360);
             return d > 180 ? d - 360 : d;
         }
-        public static bool Approximately(float a, float b) { return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), 1e-5f); }
         public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime, float maxSpeed, float deltaTime)
         {
             smoothTime = Max(0.0001f, smoothTime);
@@ -270,7 +250,6 @@ namespace UnityEngine
         {
             return Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
         }
-        public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
     }
 
     public struct Color
@@ -282,10 +261,8 @@ namespace UnityEngine
         public static Color black { get { return new Color(0, 0, 0, 1); } }
         public static Color red { get { return new Color(1, 0, 0, 1); } }
         public static Color green { get { return new Color(0, 1, 0, 1); } }
-        public static Color blue { get { return new Color(0, 0, 1, 1); } }
         public static Color yellow { get { return new Color(1, 0.92f, 0.016f, 1); } }
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-        public static Color gray { get { return grey; } }
         public static Color clear { get { return new Color(0, 0, 0, 0); } }
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -338,8 +315,6 @@ namespace UnityEngine
         public Vector3 GetPoint(float d) { return origin + direction * d; }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
@@ -384,13 +359,8 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-        public static void InitState(int seed) { rng = new System.Random(seed); }
         public static float value { get { return (float)rng.NextDouble(); } }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-        public static Vector3 insideUnitSphere
-        {
-            get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; }
-        }
     }
 }

@@ -58,8 +58,6 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider { }
-
     public class Rigidbody : Component
     {
         public bool isKinematic, useGravity = true;

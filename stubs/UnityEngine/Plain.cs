@@ -12,7 +12,7 @@ namespace UnityEngine
     public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
     public class AudioClip : Object { public float length = 1f; }
     public class AnimationClip : Object { public float length = 1f; }
-    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips = new AnimationClip[0]; }
+    public class RuntimeAnimatorController : Object { }
     public class Avatar : Object { }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -32,7 +32,6 @@ namespace UnityEngine
         public TextAsset() { }
         public TextAsset(string text) { content = text; }
         public string text { get { return content; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
     }
 
     public class Material : Object
@@ -48,8 +47,6 @@ namespace UnityEngine
             values = new Dictionary<string, object>(source.values);
         }
         public Material(Shader shader) { this.shader = shader; }
-        public void SetColor(string prop, Color c) { values[prop] = c; if (prop == "_Color") color = c; }
-        public Color GetColor(string prop) { object v; return values.TryGetValue(prop, out v) ? (Color)v : prop == "_Color" ? color : Color.white; }
         public void SetFloat(string prop, float f) { values[prop] = f; }
     }
 
@@ -73,10 +70,8 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; public SkinQuality quality; public Transform[] bones = new Transform[0]; public Transform rootBone; }
+    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; public SkinQuality quality; public Transform[] bones = new Transform[0]; }
     public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
-    public class LineRenderer : Renderer { }
-    public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
 
     public class TextMesh : Component
     {
@@ -85,15 +80,10 @@ namespace UnityEngine
         public int fontSize;
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
         public bool orthographic;
-        public Color backgroundColor;
-        public CameraClearFlags clearFlags;
-        public int cullingMask = -1;
         public static Camera main { get { GameObject tagged = GameObject.FindWithTag("MainCamera"); return tagged != null ? tagged.GetComponent<Camera>() : Object.FindObjectOfType<Camera>(); } }
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
@@ -118,8 +108,6 @@ namespace UnityEngine
         }
     }
 
-    public class Light : Behaviour { public float intensity = 1f; public Color color = Color.white; }
-
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -141,18 +129,13 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal int hash;
         public float length { get { return 1f; } }
         public float normalizedTime;
-        public bool IsName(string name) { return Animator.StringToHash(name) == hash; }
-        public int shortNameHash { get { return hash; } }
-        public int nameHash { get { return hash; } }
     }
 
     public class Animator : Behaviour
     {
         Dictionary<int, object> parameters = new Dictionary<int, object>();
-        int state;
         public RuntimeAnimatorController runtimeAnimatorController;
         public Avatar avatar;
         public float speed = 1f;
@@ -176,28 +159,16 @@ namespace UnityEngine
         public void SetFloat(int id, float v) { parameters[id] = v; }
         public void SetInteger(string name, int v) { parameters[StringToHash(name)] = v; }
         public void SetInteger(int id, int v) { parameters[id] = v; }
-        public int GetInteger(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) ? (int)v : 0; }
-        public void Play(string name) { state = StringToHash(name); }
-        public void Play(string name, int layer) { state = StringToHash(name); }
-        public void Play(string name, int layer, float normalizedTime) { state = StringToHash(name); }
-        public void Play(int hash) { state = hash; }
-        public void Play(int hash, int layer) { state = hash; }
-        public void CrossFade(string name, float duration) { state = StringToHash(name); }
-        public void CrossFade(string name, float duration, int layer) { state = StringToHash(name); }
-        public void CrossFade(int hash, float duration) { state = hash; }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { hash = state }; }
-        public void SetLayerWeight(int layer, float w) { }
-        public void Rebind() { }
+        public void Play(string name) { }
+        public void Play(string name, int layer) { }
+        public void Play(string name, int layer, float normalizedTime) { }
+        public void Play(int hash) { }
+        public void Play(int hash, int layer) { }
+        public void CrossFade(string name, float duration) { }
+        public void CrossFade(string name, float duration, int layer) { }
+        public void CrossFade(int hash, float duration) { }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo(); }
         public void Update(float dt) { }
-    }
-
-    public class Animation : Behaviour
-    {
-        public AnimationClip clip;
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
-        public bool Play(string name) { isPlaying = true; return true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class ParticleSystem : Component
@@ -205,8 +176,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public bool playOnAwake = true, loop;
         public float duration = 1f, startDelay, startLifetime = 1f, startSpeed = 1f, startSize = 1f;
-        public Color startColor = Color.white;
-        public bool enableEmission = true;
         public void Play() { isPlaying = true; }
         public void Play(bool withChildren) { isPlaying = true; }
         public void Stop() { isPlaying = false; }
@@ -214,7 +183,6 @@ namespace UnityEngine
         public void Clear() { }
         public void Clear(bool withChildren) { }
         public void Emit(int count) { }
-        public void Simulate(float t) { }
     }
 
     public class ParticleEmitter : Component { public bool emit; public void ClearParticles() { } public void Emit() { } }

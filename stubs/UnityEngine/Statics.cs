@@ -68,12 +68,9 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
-        public static bool GetKey(KeyCode k) { return held.Contains(k); }
         public static bool anyKey { get { return held.Count > 0 || fingerDown; } }
-        public static bool anyKeyDown { get { return down.Count > 0 || (fingerDown && !fingerWasDown); } }
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButtonDown(int b) { return b == 0 && fingerDown && !fingerWasDown; }
-        public static bool GetMouseButtonUp(int b) { return b == 0 && !fingerDown && fingerWasDown; }
         public static bool GetMouseButton(int b) { return b == 0 && fingerDown; }
         public static int touchCount { get { return fingerDown || fingerWasDown ? 1 : 0; } }
         public static Touch GetTouch(int i)
@@ -83,7 +80,6 @@ namespace UnityEngine
             return new Touch { fingerId = 0, position = mouse, deltaPosition = (Vector2)mouse - lastTouch, phase = phase, tapCount = 1 };
         }
         public static Touch[] touches { get { return touchCount > 0 ? new[] { GetTouch(0) } : new Touch[0]; } }
-        public static bool multiTouchEnabled { get; set; }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
@@ -106,8 +102,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static SystemLanguage systemLanguage = SystemLanguage.French;
         public static string loadedLevelName { get { return Engine.LoadedScene; } }
-        public static int loadedLevel { get { return Engine.LoadedSceneIndex; } }
-        public static int targetFrameRate { get; set; }
         public static void LoadLevel(string name) { Engine.RequestScene(name); }
         public static void LoadLevel(int index) { Engine.RequestScene(Engine.SceneName(index)); }
         public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestScene(name); }
@@ -133,7 +127,7 @@ namespace UnityEngine
         public static void DrawLine(Vector3 a, Vector3 b, Color color) { }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static class Screen
     {
@@ -172,7 +166,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawIcon(Vector3 center, string name) { }
         public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
     public static class Handheld
@@ -198,7 +191,6 @@ namespace UnityEngine
             names.Add(name);
             return names.Count - 1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
         public static int GetMask(params string[] layers) { int m = 0; foreach (string l in layers) m |= 1 << NameToLayer(l); return m; }
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
         public bool interactable = true, blocksRaycasts = true;
     }
 
-    public class Canvas : Behaviour { }
-
     /// <summary>Immediate-mode GUI: GUI.Button answers true for the label the host clicked.</summary>
     public static class GUI
     {
@@ -23,7 +21,6 @@ namespace UnityEngine
         /// <summary>The host clicks a GUI.Button by its label; it answers true during the next OnGUI.</summary>
         public static void Click(string label) { clicked = label; }
         public static bool Button(Rect r, string label) { return label == clicked; }
-        public static void Label(Rect r, string text) { }
         internal static void RunOnGUI(List<MonoBehaviour> live)
         {
             Engine.CallRunning(live, "OnGUI");
@@ -38,8 +35,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction a) { listeners.Add(a); }
-        public void RemoveListener(UnityAction a) { listeners.Remove(a); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (UnityAction a in listeners.ToList()) a(); }
     }
     public delegate void UnityAction();
@@ -76,16 +71,15 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Sprite sprite, overrideSprite;
+        public Sprite sprite;
         public float fillAmount = 1f;
-        public bool preserveAspect;
     }
 
     public class RawImage : Graphic { public Texture texture; }
 
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
+        public Color normalColor, highlightedColor, pressedColor;
         public float colorMultiplier, fadeDuration;
     }
 

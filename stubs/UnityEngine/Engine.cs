@@ -33,7 +33,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get { return isDone ? 1 : 0.9f; } }
-        public int priority { get; set; }
     }
 
     public static class Engine
@@ -44,7 +43,6 @@ namespace UnityEngine
         static readonly List<GameObject> all = new List<GameObject>();
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<Object> toDestroy = new List<Object>();
-        static readonly List<KeyValuePair<float, Object>> destroyLater = new List<KeyValuePair<float, Object>>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<string> sceneOrder = new List<string>();
         static readonly Dictionary<Tuple<Type, string>, MethodInfo> methods = new Dictionary<Tuple<Type, string>, MethodInfo>();
@@ -309,10 +307,6 @@ namespace UnityEngine
         {
             timers.RemoveAll(t => t.owner == (object)mb && (method == null || t.method == method));
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return timers.Any(t => t.owner == (object)mb && (method == null || t.method == method));
-        }
         static void RunTimers()
         {
             foreach (Timer t in timers.ToList())
@@ -438,8 +432,6 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        internal static void DestroyLater(Object o, float delay) { destroyLater.Add(new KeyValuePair<float, Object>(Time.time + delay, o)); }
-
         // --- scenes ---
         /// <summary>Registers a scene: its name, its place in the build order, and the code that builds it.</summary>
         public static void RegisterScene(string name, Action build) { scenes[name] = build; if (!sceneOrder.Contains(name)) sceneOrder.Add(name); }
@@ -488,7 +480,6 @@ namespace UnityEngine
             CallRunning(live, "LateUpdate");
             GUI.RunOnGUI(live);
             RunCoroutines(true);
-            foreach (var p in destroyLater.Where(p => Time.time >= p.Key).ToList()) { destroyLater.Remove(p); Destroy(p.Value, false); }
             foreach (Object o in toDestroy.ToList()) Destroy(o, true);
             toDestroy.Clear();
             if (pendingScene != null)

@@ -12,14 +12,11 @@ namespace UnityEngine
         public static Vector2 one { get { return new Vector2(1, 1); } }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
         public float sqrMagnitude { get { return x * x + y * y; } }
-        public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? new Vector2(x / m, y / m) : zero; } }
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
         public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
@@ -34,7 +31,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
         public float this[int i]
         {
             get { return i == 0 ? x : i == 1 ? y : z; }
@@ -51,7 +47,6 @@ namespace UnityEngine
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-        public void Normalize() { this = normalized; }
         public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
         public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
@@ -61,11 +56,6 @@ namespace UnityEngine
         {
             Vector3 d = target - current; float m = d.magnitude;
             return m <= maxDelta || m == 0 ? target : current + d / m * maxDelta;
-        }
-        public static float Angle(Vector3 a, Vector3 b)
-        {
-            float d = a.magnitude * b.magnitude;
-            return d < 1e-10f ? 0 : (float)(Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg);
         }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -127,11 +117,6 @@ namespace UnityEngine
         }
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return (float)(Math.Acos(d) * 2 * Mathf.Rad2Deg);
-        }
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {
             Vector3 f = forward.normalized;
@@ -196,9 +181,7 @@ namespace UnityEngine
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float Epsilon = float.Epsilon;
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int i) { return Math.Abs(i); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
@@ -208,7 +191,6 @@ namespace UnityEngine
         public static float Clamp01(float v) { return Clamp(v, 0, 1); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
@@ -218,7 +200,6 @@ namespace UnityEngine
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sign(float f) { return f >= 0 ? 1 : -1; }
         public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0, length); }
-        public static float PingPong(float t, float length) { t = Repeat(t, length * 2); return length - Abs(t - length); }
         public static float DeltaAngle(float current, float target)
         {
             float d = Repeat(target - current, 360);
@@ -256,20 +237,10 @@ namespace UnityEngine
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color(float r, float g, float b) : this(r, g, b, 1) { }
         public static Color white { get { return new Color(1, 1, 1, 1); } }
         public static Color black { get { return new Color(0, 0, 0, 1); } }
-        public static Color red { get { return new Color(1, 0, 0, 1); } }
         public static Color green { get { return new Color(0, 1, 0, 1); } }
-        public static Color yellow { get { return new Color(1, 0.92f, 0.016f, 1); } }
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-        public static Color operator *(Color c, float f) { return new Color(c.r * f, c.g * f, c.b * f, c.a * f); }
         public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
         public static bool operator !=(Color x, Color y) { return !(x == y); }
         public override bool Equals(object o) { return o is Color && this == (Color)o; }
@@ -286,7 +257,6 @@ namespace UnityEngine
         public float yMin { get { return y; } }
         public float xMax { get { return x + width; } }
         public float yMax { get { return y + height; } }
-        public bool Contains(Vector2 p) { return p.x >= x && p.x < x + width && p.y >= y && p.y < y + height; }
     }
 
     public struct Bounds
@@ -328,15 +298,9 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-        public int length { get { return keys.Length; } }
         public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1)
         {
             return new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        }
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-        {
-            float s = (v1 - v0) / (t1 - t0);
-            return new AnimationCurve(new Keyframe(t0, v0, 0, s), new Keyframe(t1, v1, s, 0));
         }
         public float Evaluate(float t)
         {

@@ -5,13 +5,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Texture : Object { public int width = 1, height = 1; }
+    public class Texture : Object { public int height = 1; }
     public class Texture2D : Texture { }
-    public class Sprite : Object { public Texture2D texture = new Texture2D(); public Rect rect; }
+    public class Sprite : Object { }
     public class Mesh : Object { }
-    public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
+    public class Shader : Object { }
     public class AudioClip : Object { public float length = 1f; }
-    public class AnimationClip : Object { public float length = 1f; }
+    public class AnimationClip : Object { }
     public class RuntimeAnimatorController : Object { }
     public class Avatar : Object { }
 
@@ -36,7 +36,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public Color color = Color.white;
         public Texture mainTexture;
         public Shader shader;
@@ -44,10 +43,7 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name; color = source.color; mainTexture = source.mainTexture; shader = source.shader;
-            values = new Dictionary<string, object>(source.values);
         }
-        public Material(Shader shader) { this.shader = shader; }
-        public void SetFloat(string prop, float f) { values[prop] = f; }
     }
 
     public class Renderer : Component
@@ -77,13 +73,11 @@ namespace UnityEngine
     {
         public string text = "";
         public Color color = Color.white;
-        public int fontSize;
     }
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
-        public bool orthographic;
+        public float fieldOfView = 60f, orthographicSize = 5f, depth;
         public static Camera main { get { GameObject tagged = GameObject.FindWithTag("MainCamera"); return tagged != null ? tagged.GetComponent<Camera>() : Object.FindObjectOfType<Camera>(); } }
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
@@ -118,55 +112,38 @@ namespace UnityEngine
         public void Play() { isPlaying = true; }
         public void Play(ulong delay) { isPlaying = true; }
         public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
     }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
-    public enum SkinQuality { Auto, Bone1, Bone2 = 2, Bone4 = 4 }
+    public enum AudioRolloffMode { Linear }
+    public enum AnimatorCullingMode { AlwaysAnimate }
+    public enum SkinQuality { Bone4 = 4 }
 
     public struct AnimatorStateInfo
     {
         public float length { get { return 1f; } }
-        public float normalizedTime;
     }
 
     public class Animator : Behaviour
     {
-        Dictionary<int, object> parameters = new Dictionary<int, object>();
         public RuntimeAnimatorController runtimeAnimatorController;
-        public Avatar avatar;
         public float speed = 1f;
         public bool applyRootMotion;
         public AnimatorCullingMode cullingMode;
         public void ForceStateNormalizedTime(float t) { }
-        public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
         /// <summary>The triggers set by name, in order: what the animations were told to play.</summary>
         public List<string> triggers = new List<string>();
-        // A copy made by Instantiate starts with its own parameters.
-        internal override void ResetCopy() { parameters = new Dictionary<int, object>(parameters); triggers = new List<string>(); }
-        public void SetTrigger(string name) { parameters[StringToHash(name)] = true; triggers.Add(name); }
-        public void SetTrigger(int id) { parameters[id] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(StringToHash(name)); }
-        public void ResetTrigger(int id) { parameters.Remove(id); }
-        public void SetBool(string name, bool v) { parameters[StringToHash(name)] = v; }
-        public void SetBool(int id, bool v) { parameters[id] = v; }
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) && (bool)v; }
-        public bool GetBool(int id) { object v; return parameters.TryGetValue(id, out v) && (bool)v; }
-        public void SetFloat(string name, float v) { parameters[StringToHash(name)] = v; }
-        public void SetFloat(int id, float v) { parameters[id] = v; }
-        public void SetInteger(string name, int v) { parameters[StringToHash(name)] = v; }
-        public void SetInteger(int id, int v) { parameters[id] = v; }
+        // A copy made by Instantiate starts with no triggers of its own.
+        internal override void ResetCopy() { triggers = new List<string>(); }
+        public void SetTrigger(string name) { triggers.Add(name); }
+        public void ResetTrigger(string name) { }
+        public void SetBool(string name, bool v) { }
+        public void SetInteger(string name, int v) { }
         public void Play(string name) { }
         public void Play(string name, int layer) { }
         public void Play(string name, int layer, float normalizedTime) { }
         public void Play(int hash) { }
         public void Play(int hash, int layer) { }
-        public void CrossFade(string name, float duration) { }
-        public void CrossFade(string name, float duration, int layer) { }
-        public void CrossFade(int hash, float duration) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo(); }
         public void Update(float dt) { }
     }
@@ -174,24 +151,19 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool playOnAwake = true, loop;
-        public float duration = 1f, startDelay, startLifetime = 1f, startSpeed = 1f, startSize = 1f;
+        public float duration = 1f;
         public void Play() { isPlaying = true; }
         public void Play(bool withChildren) { isPlaying = true; }
         public void Stop() { isPlaying = false; }
         public void Stop(bool withChildren) { isPlaying = false; }
-        public void Clear() { }
-        public void Clear(bool withChildren) { }
-        public void Emit(int count) { }
     }
 
-    public class ParticleEmitter : Component { public bool emit; public void ClearParticles() { } public void Emit() { } }
+    public class ParticleEmitter : Component { public bool emit; public void ClearParticles() { } }
 
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
         public T Call<T>(string method, params object[] args) { return default(T); }
-        public void Call(string method, params object[] args) { }
         public T GetStatic<T>(string field) { return default(T); }
         public T Get<T>(string field) { return default(T); }
         public void Dispose() { }

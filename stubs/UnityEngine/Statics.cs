@@ -28,29 +28,19 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Mouse0 = 323 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { None = 0, Tab = 9, Return = 13, Escape = 27, A = 97, B, C, D, E, F, G, H, I, K, L, M, N, O, R, S, T, W, X, Y, Z }
 
-    public struct Touch
-    {
-        public int fingerId;
-        public Vector2 position, deltaPosition;
-        public TouchPhase phase;
-        public int tapCount;
-    }
-
-    /// <summary>Input as the host feeds it: keys pressed for one frame, one finger as mouse and touch.</summary>
+    /// <summary>Input as the host feeds it: keys pressed for one frame, one finger as the mouse.</summary>
     public static class Input
     {
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> nextDown = new HashSet<KeyCode>(), nextUp = new HashSet<KeyCode>();
         static bool fingerDown, fingerWasDown, fingerNext;
         static Vector3 mouse, mouseNext;
-        static Vector2 lastTouch;
 
         /// <summary>The host presses a key: down this frame, up the next.</summary>
         public static void PressKey(KeyCode k) { nextDown.Add(k); }
-        /// <summary>The host moves the one finger (touch and mouse button 0).</summary>
+        /// <summary>The host moves the one finger (mouse button 0).</summary>
         public static void SetFinger(bool isDown, Vector2 position) { fingerNext = isDown; mouseNext = position; }
 
         internal static void BeginFrame()
@@ -62,7 +52,6 @@ namespace UnityEngine
             nextDown.Clear();
             fingerWasDown = fingerDown;
             fingerDown = fingerNext;
-            lastTouch = mouse;
             mouse = mouseNext;
         }
 
@@ -72,18 +61,10 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButtonDown(int b) { return b == 0 && fingerDown && !fingerWasDown; }
         public static bool GetMouseButton(int b) { return b == 0 && fingerDown; }
-        public static int touchCount { get { return fingerDown || fingerWasDown ? 1 : 0; } }
-        public static Touch GetTouch(int i)
-        {
-            TouchPhase phase = !fingerWasDown ? TouchPhase.Began : !fingerDown ? TouchPhase.Ended
-                : (Vector2)mouse == lastTouch ? TouchPhase.Stationary : TouchPhase.Moved;
-            return new Touch { fingerId = 0, position = mouse, deltaPosition = (Vector2)mouse - lastTouch, phase = phase, tapCount = 1 };
-        }
-        public static Touch[] touches { get { return touchCount > 0 ? new[] { GetTouch(0) } : new Touch[0]; } }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Spanish = 34, Unknown = 42 }
+    public enum RuntimePlatform { IPhonePlayer = 8, LinuxPlayer = 13 }
+    public enum SystemLanguage { English = 10, French = 14, Unknown = 42 }
 
     public static class Application
     {
@@ -105,7 +86,6 @@ namespace UnityEngine
         public static void LoadLevel(string name) { Engine.RequestScene(name); }
         public static void LoadLevel(int index) { Engine.RequestScene(Engine.SceneName(index)); }
         public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestScene(name); }
-        public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestScene(Engine.SceneName(index)); }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
         public static void Quit() { Engine.QuitRequested = true; }
     }
@@ -115,16 +95,10 @@ namespace UnityEngine
         public static void Log(object message) { Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
         public static void Break() { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color color) { }
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1; }
@@ -136,7 +110,7 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
     }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public enum FogMode { Linear = 1 }
 
     public static class RenderSettings
     {
@@ -151,7 +125,6 @@ namespace UnityEngine
     {
         public static int level { get; private set; }
         public static void SetQualityLevel(int index) { level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
     }
 
     public static class AudioListener
@@ -165,7 +138,6 @@ namespace UnityEngine
         public static Color color;
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawIcon(Vector3 center, string name) { }
-        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
     }
 
     public static class Handheld
@@ -173,8 +145,8 @@ namespace UnityEngine
         /// <summary>No movie is played: the call returns at once.</summary>
         public static void PlayFullScreenMovie(string path, Color bg, FullScreenMovieControlMode mode, FullScreenMovieScalingMode scaling) { Debug.Log("PlayFullScreenMovie " + path); }
     }
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-    public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+    public enum FullScreenMovieControlMode { Full, CancelOnInput }
+    public enum FullScreenMovieScalingMode { None, Fill }
 
     public struct LayerMask
     {

@@ -11,7 +11,7 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
+        public bool interactable = true;
     }
 
     /// <summary>Immediate-mode GUI: GUI.Button answers true for the label the host clicked.</summary>
@@ -54,7 +54,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public enum CanvasUpdate { Prelayout, Layout, PostLayout, PreRender, LatePreRender, MaxUpdateValue }
+    public enum CanvasUpdate { Layout }
 
     public class Graphic : Behaviour
     {
@@ -66,7 +66,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Image : Graphic
@@ -75,13 +74,9 @@ namespace UnityEngine.UI
         public float fillAmount = 1f;
     }
 
-    public class RawImage : Graphic { public Texture texture; }
+    public class RawImage : Graphic { }
 
-    public struct ColorBlock
-    {
-        public Color normalColor, highlightedColor, pressedColor;
-        public float colorMultiplier, fadeDuration;
-    }
+    public struct ColorBlock { }
 
     public class Selectable : Behaviour
     {

@@ -18,8 +18,8 @@ public class PlayerDataManager : MonoBehaviour {
     private List<CharacterData> characters;
     private List<CharacterData> charactersExisting;
     /// <summary>
-    /// Filled only by LoadPlayerData and never cleared here, so calling LoadPlayerData again can
-    /// add the same character twice before RefundPlayers runs.
+    /// Filled only by LoadPlayerData, which clears it first, so calling LoadPlayerData again does
+    /// not add the same character twice before RefundPlayers runs.
     /// </summary>
     private List<CharacterData> playersToBeRefunded = new List<CharacterData>();
     public static string GlobalSavePath;
@@ -255,7 +255,8 @@ public class PlayerDataManager : MonoBehaviour {
 
         // Refund detection compares every existing character against the current global
         // collection. A priced character the player owns whose id is absent from the collection,
-        // and not already refunded, is queued for refund.
+        // and not already refunded, is queued for refund; the queue is built anew on each load.
+        playersToBeRefunded.Clear();
         for (int j = 0; j < charactersExisting.Count; j++)
         {
             // Free characters are skipped. There was nothing paid to refund.
@@ -475,8 +476,8 @@ public class PlayerDataManager : MonoBehaviour {
 
 
     /// <summary>
-    /// Stars below 1 mean a failure, so nothing is saved. A replay overwrites the level's stored
-    /// stars even when the new count is lower.
+    /// Stars below 1 mean a failure, so nothing is saved. A replay keeps the level's best star
+    /// count.
     /// </summary>
     public void SaveLevelCleared(int nbStars, bool matchGesture)
     {
@@ -489,7 +490,8 @@ public class PlayerDataManager : MonoBehaviour {
         var savedDistrictData = GetPlayerDistrictData(districtData.id);
         var savedLevelData = GetPlayerLevelDataByIndex(levelData.index, districtData.id);
 		if (districtData != null && levelData != null && savedDistrictData != null && savedLevelData != null) {
-			ES2.Save<int>(nbStars, saveFile + "?tag=level" + districtData.id + "-" + levelData.index, es2Settings);
+			if (nbStars > savedLevelData.nbStars)
+				ES2.Save<int>(nbStars, saveFile + "?tag=level" + districtData.id + "-" + levelData.index, es2Settings);
 			// The unlock marker only ever moves forward. Replaying an earlier level leaves it
 			// unchanged.
 			if (savedDistrictData.lastLevelUnlockedId <= levelData.index)

@@ -107,16 +107,19 @@ public class GameOverTests
     }
 
     [Fact]
-    public void ReplayingAClearedLevelAddsNoStarsNorASecondPerfectGoldAndRetryReopensItsConfirmBox()
+    public void ReplayingAClearedLevelAddsNoStarsNorLowersThemNorPaysASecondPerfectGoldAndRetryReopensItsConfirmBox()
     {
         string save = HostRun.NewSave();
         File.WriteAllText(Path.Combine(save, "progression.txt"), "{\"level0-3\":3,\"district0-lastLevelIdUnlocked\":3,\"level0-3-HasPerfect\":true}");
         File.WriteAllText(Path.Combine(save, "products.txt"), "{\"levelAlreadyWonPerfect0-3\":true}");
         string o = HostRun.RunScene(save, "MainMenu", Clear("set QteManager.duration 30", "wait 8", Circle, "wait 6",
             "get QteManager.IsMatchGesture", "get " + Player + "currentNbStars", "get " + Money, "get GameOverGUIManager.retryButton.interactable",
-            "click RetryButton", "get " + Money, "wait 4", "get " + Box, "get DataManager.GetNewRunType", "show"));
+            "click RetryButton", "get " + Money, "wait 4", "get " + Box, "get DataManager.GetNewRunType", "show",
+            "call PlayerDataManager.SaveLevelCleared 1 false", "get " + Player + "currentNbStars"));
         Assert.Equal("True", One(o, "QteManager.IsMatchGesture"));
-        Assert.Equal("3", One(o, Player + "currentNbStars"));
+        // A later clear with fewer stars keeps the level's best.
+        Assert.Equal(new[] { "3", "3" }, Got(o, Player + "currentNbStars"));
+        Assert.Contains("\"level0-3\": 3", Saved(save, "progression.txt"));
         // No perfect gold the second time; the retry costs RunnerData's price (5).
         Assert.Equal(new[] { "50", "45" }, Got(o, Money));
         Assert.Equal("True", One(o, "GameOverGUIManager.retryButton.interactable"));

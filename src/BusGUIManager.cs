@@ -439,12 +439,14 @@ public class BusGUIManager : MonoBehaviour
     {
         if (currentSelectedCharacter.playerCharacterData.CheckIfHurt(timeManager.GetUnbiasedTime()))
         {
-            DisplayButtons();
-            // currentTimeLeft must be set before the price labels below are filled in, because
+            // currentTimeLeft must be set before the buttons and the price labels below, because
             // CalculatePriceToRetrivePlayer reads it.
             currentTimeLeft = (System.TimeSpan)currentSelectedCharacter.playerCharacterData.GetRemainingHurtTime(timeManager.GetUnbiasedTime());
+            DisplayButtons();
             timeLeft.text = StaticMath.FormatTimeInHoursMinutesSeconds(currentTimeLeft);
             chosenCharacter_timer.text = StaticMath.FormatTimeInHoursMinutesSecondsShort(currentTimeLeft);
+            recupGoldPanelText.text = CalculatePriceToRetrivePlayer(true).ToString();
+            recupBallsPanelText.text = CalculatePriceToRetrivePlayer(false).ToString(); ;
 
             // The video option unlocks only in the last TIME_BEFORE_VIDEO minutes. Until then its
             // buttons are disabled, and the label shows how long remains before unlocking. For
@@ -456,8 +458,6 @@ public class BusGUIManager : MonoBehaviour
                 recupVideoBigButton.GetComponent<Button>().interactable = false;
                 recupVideoPanelTimeLeftText.gameObject.SetActive(true);
                 recupVideoPanelTimeLeftText.text = StaticMath.formatTime((float)(currentTimeLeft.TotalMinutes - TIME_BEFORE_VIDEO));
-                recupGoldPanelText.text = CalculatePriceToRetrivePlayer(true).ToString();
-                recupBallsPanelText.text = CalculatePriceToRetrivePlayer(false).ToString(); ;
             }
             else
             {

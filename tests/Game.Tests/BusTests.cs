@@ -98,11 +98,13 @@ public class BusTests
             "click recupVideoBigButton", "click recupBallsBigButton", "click recupGoldBigButton", "wait 1", Get("BusGUIManager.singleConfirmBoxText.text"),
             "click SingleConfirmOk", "wait 1", "click CloseShop", "set PlayerDataManager.playerData.currentMoney 100", "click recupGoldBigButton", "wait 1",
             "click recupGoldBigButton", Get(Money), Get("BusGUIManager.panelRecup.activeSelf"),
-            "click SeatStriker1", "wait 1", "click DetailsButton", "wait 1", Get("BusGUIManager.timeLeft.text"), "click recupVideoBigButton", "wait 1.5",
+            "click SeatStriker1", "wait 1", "click DetailsButton", "wait 1", Get("BusGUIManager.timeLeft.text"), Get("BusGUIManager.recupGoldPanelText.text"),
+            Get("BusGUIManager.recupBallsPanelText.text"), "click recupVideoBigButton", "wait 1.5",
             Get("BusGUIManager.panelRecup.activeSelf"), Get(Money), "click FreeBallsVideo1", Get(Money), Get("MapGUIManager.moneyText.text"));
         Assert.Contains("timeLeft.text = 0h 59min 5", output);
-        Assert.Contains("recupGoldPanelText.text = 30", output);
-        Assert.Contains("recupBallsPanelText.text = 3000", output);
+        // under ten minutes the prices are still shown, for the time left
+        Assert.Equal(new[] { "30", "3" }, Menu.Got(output, "BusGUIManager.recupGoldPanelText.text"));
+        Assert.Equal(new[] { "3000", "300" }, Menu.Got(output, "BusGUIManager.recupBallsPanelText.text"));
         Assert.Contains("recupVideoPanelTimeLeftText.text = 00:49", output);
         Assert.Contains("singleConfirmBoxText.text = Pas assez d'or !", output);
         Assert.Contains("timeLeft.text = 0h 4min 5", output);

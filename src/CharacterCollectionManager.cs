@@ -51,7 +51,7 @@ public class CharacterCollectionManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Only characters of the requested type that the player possesses are candidates. If none
-	/// match, the list is empty, and the selection that follows dereferences a null result.
+	/// match, the list is empty, and null is returned.
 	/// </summary>
 	public CharacterData GetCharacterOfType(PlayerType type) {
 		List<CharacterData> possibleChosenCharacters = new List<CharacterData>();
@@ -76,10 +76,10 @@ public class CharacterCollectionManager : MonoBehaviour {
 		Debug.Log(totalWeight);
 		
 		// Now select weighted random character
-		CharacterData selectedCharacter = GetWeightedRandomCharacter(listOfPossibleCharacters, Random.Range(1, totalWeight));
+		CharacterData selectedCharacter = GetWeightedRandomCharacter(listOfPossibleCharacters, Random.Range(0, totalWeight));
 		
 		// Subtract weight for the selected character
-		if(selectedCharacter.playerCharacterData.currentWeightForSelection > 1) {
+		if(selectedCharacter != null && selectedCharacter.playerCharacterData.currentWeightForSelection > 1) {
 			// Weight never drops below 1, so a character that has been picked repeatedly still
 			// keeps a small chance. Example: a weight of 10 needs nine picks to reach 1.
 			selectedCharacter.playerCharacterData.currentWeightForSelection--;

@@ -170,9 +170,9 @@ public class EndlessModeGUIManager : MonoBehaviour
                 ChooseSlot(gui);
             });
 
-            // The first slot whose stored index is -1 is the one to scroll to; resultTry is
-            // dereferenced here without a null check.
-            if (foundElement == null && resultTry.index == -1)
+            // The first slot with no stored try, or whose stored index is -1, is the one to scroll
+            // to.
+            if (foundElement == null && (resultTry == null || resultTry.index == -1))
             {
 				foundElement = gui;
             }

@@ -90,7 +90,7 @@ public class MapManager : MonoBehaviour
                 {
                     for (int j=0; j<districts[i].levels.Length; ++j)
                     {
-                        if (districts[i].levels[j].GetLevelData().index == levelIndex)
+                        if (districts[i].levels[j].GetLevelData() != null && districts[i].levels[j].GetLevelData().index == levelIndex)
                         {
                             AutoFocus(districts[i].levels[j].transform);
                             break;

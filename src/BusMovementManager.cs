@@ -57,6 +57,8 @@ public class BusMovementManager : MonoBehaviour {
 	/// </summary>
 	IEnumerator PlaySwipeSound()
 	{
+		if (!canPlaySwipeSound)
+			yield break;
 		canPlaySwipeSound = false;
 		mAudioSource.PlayOneShot(swipeAudioClip);
 		yield return new WaitForSeconds(1f);

@@ -67,6 +67,7 @@ public class EndlessModeGUIRunElement : MonoBehaviour
             currentScale.pause();
             currentScale.cancel();
             currentScale.reset();
+            runIcon.rectTransform.localScale = Vector3.one;
         }
 
         // With 2 runs played, slots 0 to 2 show results, slot 3 is the next playable one, and

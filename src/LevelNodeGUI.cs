@@ -68,6 +68,9 @@ public class LevelNodeGUI : MonoBehaviour
 	{
 		if (playerLevelData == null)
 			return;
+		// The halo's pulse from an earlier selection stops, so pulses never pile up.
+		if (tweenScale != null)
+			tweenScale.cancel();
 		
 		if (b)
 		{

@@ -1452,7 +1452,7 @@ public class MainMenuManager : MonoBehaviour {
 		// Turned off at once so repeated presses cannot start the animation or save the reward
 		// twice.
 		getRewardButton.interactable = false;
-		StartCoroutine(DisplayCurrentReward());
+		StartCoroutine("DisplayCurrentReward");
 		// Saves the time taken when the panel opened, not the time of the press, so the next
 		// 24-hour window starts from there.
 		playerDataManager.SaveDailyReward(currentReward, currentDayWhenDailyRewardDisplayed);
@@ -1610,6 +1610,10 @@ public class MainMenuManager : MonoBehaviour {
 
 		if( (globalNbShopItemsToBuy  - nbPacks) > 0 ){
 			capsuleShopButton.gameObject.SetActive( true );
+			// A pulse from an earlier refresh is cancelled and the button put back to its size
+			// first, so only one pulse runs.
+			if( shopButtonScaleTween != null ) shopButtonScaleTween.cancel();
+			shopButton.rectTransform.localScale = shopButtonInitialScale;
 			shopButtonScaleTween = LeanTween.scale(shopButton.rectTransform, new Vector3(0.9f, 0.9f, 0.9f), 0.2f).setLoopPingPong().setEase(LeanTweenType.easeOutQuint);
 		}else{
 			capsuleShopButton.gameObject.SetActive( false );
@@ -1624,6 +1628,8 @@ public class MainMenuManager : MonoBehaviour {
 
 		if( nbPacks > 0 ){
 			capsuleShop_Packs_Button.gameObject.SetActive( true );
+			if( shopButtonScaleTween_Packs != null ) shopButtonScaleTween_Packs.cancel();
+			shopButton_Packs.rectTransform.localScale = shopButtonInitialScale;
 			shopButtonScaleTween_Packs = LeanTween.scale(shopButton_Packs.rectTransform, new Vector3(0.9f, 0.9f, 0.9f), 0.2f).setLoopPingPong().setEase(LeanTweenType.easeOutQuint);
 		}else{
 			capsuleShop_Packs_Button.gameObject.SetActive( false );

@@ -25,8 +25,9 @@ public class UnbiasedTimeTest : MonoBehaviour {
         this.text.text = "UnbiasedTime : " + date.ToString();
         this.text3.text = "SystemTime : " + date2;
 
-        // Any difference, even a tiny drift, counts as a mismatch here.
-        if (date2.CompareTo(date) != 0)
+        // The two clocks are read one after the other, so only a difference of a second or more,
+        // the precision shown, counts as a mismatch.
+        if (System.Math.Abs(date2.Subtract(date).TotalSeconds) >= 1)
         {
             this.text2.text = "Tricheur !";
         }

@@ -60,12 +60,12 @@ public class AvatarDefenderControllerSG : SpecialGamePlay
 		while ((slideStatus.isSlidingThroughObstacle || inputManager.SlidesDown)){
 			yield return new WaitForEndOfFrame();
 		}	
-		StartCoroutine(StopSlide());
+		StartCoroutine("StopSlide");
 	}
 	
 	/// <summary>
-	/// StopCoroutine by name only stops coroutines started by name, while Update and DoSlide start
-	/// them with the IEnumerator overload.
+	/// StopCoroutine by name only stops coroutines started by name, so Update and DoSlide start
+	/// them by name.
 	/// </summary>
 	public void StopSlides () {
 		slideAudioSource.Stop ();
@@ -128,7 +128,7 @@ public class AvatarDefenderControllerSG : SpecialGamePlay
 	void Update() {
 		// The sliding flag keeps one DoSlide running at a time while input is held.
 		if (!avatarController.IsDead && inputManager.SlidesDown && !slideStatus.sliding) {
-			StartCoroutine(DoSlide());
+			StartCoroutine("DoSlide");
 		}
 	}
 

@@ -125,7 +125,9 @@ public class BonusRunGUIManager : MonoBehaviour
 			// The floating copy jumps to its start point, then after 1 s flies to the position
 			// saved in Awake.
 			bonusBg_floating.transform.position = initalTransformPos_BG_Floating.transform.position;
+			bonusBg_floating.gameObject.SetActive(true);
 			bonusIcon_floating.enabled = true;
+			bonusIcon_floating.sprite = currentRunBonusData.icon;
 			LeanTween.move(bonusBg_floating.gameObject, bonus_floatingBG_destPos, 1.5f).setEase(LeanTweenType.easeOutExpo).setDelay(1f);
 			bonusIcon.enabled = false;
 			bonusRunRing.color = Color.white;
@@ -205,8 +207,8 @@ public class BonusRunGUIManager : MonoBehaviour
 	{
 		for (int i = a.Count - 1; i > 0; i--)
 		{
-			// The integer Random.Range excludes its upper bound, so index is always below i.
-			int index = Random.Range(0, i);
+			// The integer Random.Range excludes its upper bound, so i + 1 lets index be i itself.
+			int index = Random.Range(0, i + 1);
 			RunBonusData value = a[i];
 			a[i] = a[index];
 			a[index] = value;

@@ -34,15 +34,17 @@ public class CameraShake : MonoBehaviour
 		LeanTween.rotateAroundLocal(base.gameObject, Vector3.forward, -1f, 0.15f).setEase(LeanTweenType.punch).setLoopClamp()
 			.setRepeat(3)
 			.setDelay(0.25f);
-		// Reset runs after 0.2 seconds while some tweens are still delayed or running, so the pose
-		// is zeroed only at that moment.
-		yield return new WaitForSeconds(0.2f);
+		// Reset runs once the last tween (0.25 s delay, three passes of 0.15 s) is over.
+		yield return new WaitForSeconds(0.7f);
 		Reset();
 	}
 
 	public void OnSmallShake()
 	{
-		StartCoroutine(DoSmallShake());
+		if (mTransform.gameObject.activeInHierarchy)
+		{
+			StartCoroutine(DoSmallShake());
+		}
 	}
 
 	private IEnumerator DoSmallShake()

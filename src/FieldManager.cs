@@ -59,6 +59,7 @@ public class FieldManager : MonoBehaviour {
 	public ParticleSystem[] redHalos;
 	
 	private bool isStopped = false;
+	private LTDescr targetPulse;
 
 	void Awake () {
 		mTransform = transform;
@@ -85,6 +86,9 @@ public class FieldManager : MonoBehaviour {
 		// for this to take effect.
 		StopCoroutine("StartTargetGeneration");
 		StopCoroutine("ActivateRandomTarget");
+		// A cycle cut short leaves its pulse and lit target behind.
+		if (targetPulse != null) targetPulse.cancel();
+		if (_currentTargetIndex >= 0) targetsGoal[_currentTargetIndex].SetActive(false);
 	}
 
 	void Rotate() {
@@ -201,7 +205,7 @@ public class FieldManager : MonoBehaviour {
 		currentTarget.SetActive(true);
 		currentTarget.GetComponent<Renderer>().material.color = targetNormalColor;
 		// The pulse loops forever, so it must be cancelled by hand once the window closes.
-		LTDescr t = LeanTween.scale(currentTarget, new Vector3(2.0f, 2.0f, 2.0f), 0.25f).setLoopPingPong();
+		targetPulse = LeanTween.scale(currentTarget, new Vector3(2.0f, 2.0f, 2.0f), 0.25f).setLoopPingPong();
 		
 		float randomTime = Random.Range(0.4f, 1.2f);
 		
@@ -213,7 +217,7 @@ public class FieldManager : MonoBehaviour {
 		yield return new WaitForSeconds(randomTime/2);
 
 		yield return new WaitForSeconds(randomTime);
-		t.cancel();
+		targetPulse.cancel();
 		// -1 tells the gameplay that no target is lit any more.
 		currentGamePlay.SendMessage("NewTargetAppear",-1);
 		LeanTween.alpha(currentTarget, 0f ,randomTime);

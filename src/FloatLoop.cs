@@ -54,7 +54,7 @@ public class FloatLoop : MonoBehaviour
 			vectorToApply.x = myTransform.position.x * num + myTransform.position.x * (1f - num);
 			// Works out to refe + oscillationOffset*(1 - 2num), so y swings between refe - offset
 			// and refe + offset.
-			vectorToApply.y = refe - oscillationOffset * num + (refe + oscillationOffset) * (1f - num);
+			vectorToApply.y = (refe - oscillationOffset) * num + (refe + oscillationOffset) * (1f - num);
 			vectorToApply.z = myTransform.position.z * num + myTransform.position.z * (1f - num);
 			mRigidbody.MovePosition(vectorToApply);
 		}

@@ -170,11 +170,14 @@ public class GestureRecognitionManager : MonoBehaviour {
 		touchPad.SetTouchPadDelegate(TouchPadDelegate);
 		this._countdownTimeLeft = 0.0f;
 		this._isActivated = true;
-		StartCoroutine(WaitQteDuration(duration));
+		this._checksGesture = true;
+		// Started by name so Deactivate can stop it before a later challenge begins.
+		StartCoroutine("WaitQteDuration", duration);
 	}
 	
 	public void Deactivate()
 	{
+		StopCoroutine("WaitQteDuration");
 		this.touchPad.enabled = false;
 		this._isActivated = false;
 		emitter.emit = false;

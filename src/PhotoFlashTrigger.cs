@@ -25,7 +25,8 @@ public class PhotoFlashTrigger : MonoBehaviour
 	public void Trigger()
 	{
 		flashImage.enabled = true;
-		StartCoroutine(WaitAndReset());
+		StopCoroutine("WaitAndReset");
+		StartCoroutine("WaitAndReset");
 		if (canPlaySound)
 		{
 			StartCoroutine(PlaySound());

@@ -24,16 +24,14 @@ public class RotateAlongAxis : MonoBehaviour
 		forwardVector = mRigidbody.transform.forward;
 		switch (currentRotation)
 		{
-		// X leaves the velocity at zero, so nothing spins.
 		case RotationType.X:
+			eulerAngleVelocity = new Vector3(rotationSpeed, 0f, 0f);
 			break;
 		case RotationType.Y:
-			// The local up vector is added to the speed, so the real rate differs a little from
-			// rotationSpeed.
-			eulerAngleVelocity = upVector + new Vector3(0f, rotationSpeed, 0f);
+			eulerAngleVelocity = new Vector3(0f, rotationSpeed, 0f);
 			break;
 		case RotationType.Z:
-			eulerAngleVelocity = forwardVector + new Vector3(0f, 0f, rotationSpeed);
+			eulerAngleVelocity = new Vector3(0f, 0f, rotationSpeed);
 			break;
 		}
 	}

@@ -51,8 +51,9 @@ public class TimerGUIManager : MonoBehaviour {
 	
 	public IEnumerator ProcessStopEffects(Image background,Image fillBackground,Image floatingImage,LTDescr quickScaleFloatingImage,LTDescr quickScaleBGImage)
 	{	
-		if(quickScaleFloatingImage!=null)
-			quickScaleFloatingImage.cancel();
+		// The pulse's handle never reaches the caller (it is passed by value), so every tween on
+		// the floating image is cancelled.
+		LeanTween.cancel(floatingImage.gameObject);
 		
 		LeanTween.scale(floatingImage.rectTransform,new Vector3(0.0f,0.0f,0.0f),0.75f);
 		LeanTween.moveLocal(floatingImage.gameObject,new Vector3(0.0f,0.0f,0.0f),0.75f);

@@ -527,8 +527,9 @@ public class TricksManager : MonoBehaviour {
         _checksGesture = true;
         gestureRecognitionManager.Init(gestureRecognitionEngine);
         gestureRecognitionManager.Activate(durationWithBonuses);
-        SetCurrentTrick(true);
+        // The zone's start time is set before the pick, which reads it for the special trick.
         startTime = timeManager.GetCurrentTime();
+        SetCurrentTrick(true);
         currentTrickStartTime = timeManager.GetCurrentTime();
         comboTricksValue = 0;
         totalScore = 0;

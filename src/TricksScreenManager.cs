@@ -22,8 +22,7 @@ public class TricksScreenManager : MonoBehaviour
 
     public void Reset()
     {
-        // With an empty material array nothing renders until the next check or cross.
-        mRenderer.sharedMaterials = new Material[0];
+        mRenderer.sharedMaterial = originalMaterial;
     }
 
     public void DisplayCheck()

@@ -156,8 +156,8 @@ public class TutoGUIManager : MonoBehaviour
 		
 		yield return new WaitForSeconds(1f*Time.timeScale);
 		
-		// This wait is not scaled, so it lasts 0.5 s of game time however slow the clock runs.
-		yield return new WaitForSeconds(0.5f);
+		// Scaled like the waits above, so it lasts about 0.5 real seconds.
+		yield return new WaitForSeconds(0.5f*Time.timeScale);
 		arrow.SetActive (false);
 		tutoGUI.SetActive (false);
 		yield return null;

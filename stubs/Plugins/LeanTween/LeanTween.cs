@@ -314,6 +314,9 @@ public static class LeanTween
             if (d.uniqueId == uniqueId && d.target == gameObject) d.done = true;
     }
 
+    /// <summary>Stops every tween on that object without calling its onComplete.</summary>
+    public static void cancel(GameObject gameObject) { tweens.ForEach(d => d.done |= d.target == gameObject); }
+
     static LTDescr Add(LTDescr.Kind kind, GameObject target, Vector3 to, float time)
     {
         if (runner == null)

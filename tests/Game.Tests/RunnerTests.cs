@@ -305,4 +305,24 @@ public class RunnerTests
         Assert.Contains("textToDisplay: Bravo ! A toi d'esquiver, sauter et glisser.", o);
         Assert.Equal("False", One(o, Dead));
     }
+
+    [Fact]
+    public void TheSwipeHintShowsAboutThreeSecondsWhileTheGameWaitsSlowed()
+    {
+        // The hint plays once (3 s) while the game waits slowed for the swipe.
+        string o = Run(Level("District0-0", "District0", "key Return", "wait 2.4", "get TutoGUIManager.tutoGUI.activeSelf", "wait 3",
+            "get TutoGUIManager.tutoGUI.activeSelf", "get " + Scale));
+        Assert.Equal(new[] { "True", "False" }, Got(o, "TutoGUIManager.tutoGUI.activeSelf"));
+        Assert.Equal("0.01", One(o, Scale));
+    }
+
+    [Fact]
+    public void ARandomRunBonusAfterAnotherFloatsItsOwnIcon()
+    {
+        // A second kilometre's bonus (X) replaces the first: the floating copy that its stop hid shows again, with the bonus's icon.
+        string o = Run(Level("District0-1", "District0", God, NoBonus, "set DataManager.runBonuses.0.dropChance 100", "key Return", "wait 1",
+            "key X", "wait 4", "key X", "wait 6", "get BonusRunGUIManager.bonusBg_floating.gameObject.activeSelf", "get BonusRunGUIManager.bonusIcon_floating.sprite"));
+        Assert.Equal("True", One(o, "BonusRunGUIManager.bonusBg_floating.gameObject.activeSelf"));
+        Assert.Equal("runbonus_ballmultiply (Sprite)", One(o, "BonusRunGUIManager.bonusIcon_floating.sprite"));
+    }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -12,7 +13,8 @@ public class TricksTests
         Bicyclette = "draw 300,1200 425,700 550,1200 675,700 800,1200";
     const string Lanes = "set DataManager.GetCurrentLevelData.zoneData.straightLanes.", Trick = "TricksManager.currentTrick",
         Total = "TricksManager.totalScore", Active = "TricksManager.IsActivated", Score = "ScoreManager.GetCurrentScore",
-        Speed = "RunnerController.Speed", Tuto = "TutoTricksGUIManager.tutoGUI.activeSelf", Dist = "DistanceManager.GetCurrentDistance";
+        Speed = "RunnerController.Speed", Tuto = "TutoTricksGUIManager.tutoGUI.activeSelf", Dist = "DistanceManager.GetCurrentDistance",
+        Screen = "TricksScreenManager.mRenderer.sharedMaterial", Sign = "QteManager.IsActivated";
 
     // A District0-1 run from the main menu whose first straight is the tricks zone: the two other straights bear its name
     // (and no obstacles) until it is spawned (3.6 s after the start at the latest) and get theirs back before its checkpoint
@@ -29,6 +31,8 @@ public class TricksTests
     // A drawing, then the 0.5 s the recognizer waits for another stroke.
     static string[] Draw(params string[] shapes) { return shapes.SelectMany(s => new[] { s, "wait 0.6" }).ToArray(); }
     static string Run(string save, string[] commands) { return Menu.RunIn(save, "MainMenu", commands); }
+    // The same zone in District0-3, whose objectives are three bonuses.
+    static string[] Celebration(IEnumerable<string> more) { return Zone(None, more.ToArray()).Select(c => c.Replace("District0-1", "District0-3")).ToArray(); }
 
     static string[] Got(string output, string key)
     {
@@ -62,12 +66,13 @@ public class TricksTests
     public void TheShownTrickScoresTheComboAWrongShapeNothingAndTheTimerEndResumesTheRun()
     {
         string o = Run(HostRun.NewSave(), Zone(None, new[] { "get " + Score }.Concat(Draw(Crochet)).Concat(new[] { "get " + Total, "get " + Trick })
-            .Concat(Draw(Jongle)).Concat(new[] { "get " + Total, "get TricksScreenManager.mRenderer.sharedMaterial", "show", "wait 1", "get " + Tuto, "get " + Trick })
+            .Concat(Draw(Jongle)).Concat(new[] { "get " + Total, "get " + Screen, "show", "wait 1", "get " + Tuto, "get " + Trick, "get " + Screen })
             .Concat(Draw(Genou)).Concat(new[] { "get " + Total, "wait 16", "get " + Active, "get " + Score, "wait 3.5", "get " + Speed, "get " + Dist,
-            "wait 1", "get " + Dist }).ToArray()));
+            "get QteGUIManager.floatingImage.transform.localScale", "wait 1", "get " + Dist }).ToArray()));
         Assert.Equal(new[] { 0, 5, 15 }, Ints(o, Total));
         Assert.Equal(new[] { "Jongle (TrickData)", "Genou (TrickData)" }, Got(o, Trick));
-        Assert.Equal("tricks_check (Material)", One(o, "TricksScreenManager.mRenderer.sharedMaterial"));
+        // The check, then the screen's own material again while the next trick is shown.
+        Assert.Equal(new[] { "tricks_check (Material)", "(Material)" }, Got(o, Screen));
         Assert.Contains("nameToDisplay: Jongle !", o);
         Assert.Contains("scoreText: x5", o);
         // The first success ends the tutorial.
@@ -77,6 +82,8 @@ public class TricksTests
         Assert.Equal(score[0] + 15, score[1]);
         Assert.Equal("20", One(o, Speed));
         Assert.True(int.Parse(Got(o, Dist)[1]) > int.Parse(Got(o, Dist)[0]) + 10);
+        // The timer's pulsing image shrank away with it.
+        Assert.Equal("(0.0, 0.0, 0.0)", One(o, "QteGUIManager.floatingImage.transform.localScale"));
     }
 
     [Fact]
@@ -142,5 +149,21 @@ public class TricksTests
         Assert.Equal(new[] { "True", "False" }, Got(o, Active));
         int[] score = Ints(o, Score);
         Assert.Equal(score[0] + 100, score[1]);
+    }
+
+    [Fact]
+    public void TheCelebrationAfterATricksZoneRunsItsWholeTimeAndChecksTheGestures()
+    {
+        // District0-3's three bonuses, picked up in the zone, bring the last lane: its 30 s sign shows 15 to 17 s after the zone began.
+        string[] end = { "set QteManager.duration 30", "call AvatarBonusManager.PicksUpBonus @Data/PowerUps/Shield",
+            "call AvatarBonusManager.PicksUpBonus @Data/PowerUps/Magnet", "call AvatarBonusManager.PicksUpBonus @Data/PowerUps/Shield" };
+        // The unique trick, due at once, ends the zone in 8 s: the zone's 20 s timer does not cut the sign short.
+        string o = Run(HostRun.NewSave(), Celebration(end.Prepend("set TricksManager.percentOfTimeForSpecialTrick 0").Concat(new[] { Jongle, Genou, Tete }
+            .SelectMany(s => Draw(s).Append("wait 1.5"))).Concat(Draw(Bicyclette)).Concat(new[] { "get " + Total, "wait 14", "get " + Sign, "wait 4", "get " + Sign })));
+        Assert.Equal(new[] { 100 }, Ints(o, Total));
+        Assert.Equal(new[] { "True", "True" }, Got(o, Sign));
+        // After a zone that ran out of time, the sign's drawing is checked.
+        o = Run(HostRun.NewSave(), Celebration(end.Concat(new[] { "wait 33", "get " + Sign, "get GestureRecognitionManager.ChecksGesture" })));
+        Assert.Equal(new[] { "True", "True" }, Got(o, Sign).Concat(Got(o, "GestureRecognitionManager.ChecksGesture")).ToArray());
     }
 }

@@ -48,16 +48,15 @@ public class LDChecker : MonoBehaviour {
 	public Transform currentChecker;
 	private SplineLDData oldSplineLDData;
 	/// <summary>
-	/// The four lane arrays are only added to zoneLanesData when they are non-empty. An index into
-	/// zoneLanesData is therefore not a fixed lane type.
+	/// The four lane arrays are added to zoneLanesData in LaneType order, empty ones too, so an
+	/// index into zoneLanesData is a lane type.
 	/// </summary>
 	private ZoneLaneData[] straightLanes;
 	private ZoneLaneData[] leftLanes;
 	private ZoneLaneData[] rightLanes;
 	private ZoneLaneData[] tCurvesLanes;
 	/// <summary>
-	/// Indexed by the value GetRandomLDPart returns. That value must stay below Count, so the zone
-	/// should provide every lane type.
+	/// Indexed by the value GetRandomLDPart returns, a lane type whose array is not empty.
 	/// </summary>
 	private List<ZoneLaneData[]> zoneLanesData = new List<ZoneLaneData[]>();
 
@@ -227,6 +226,8 @@ public class LDChecker : MonoBehaviour {
 
 	// Use this for initialization
 	private void Start () {
+		nbSectionsInstantiated = 0;
+
 		// With dynamic loading, LoadGame runs at the end of the resource coroutine, so it is not
 		// called here.
 		if(!dynamicLoading && !testCurrentPatterns){
@@ -246,12 +247,10 @@ public class LDChecker : MonoBehaviour {
 
 		tracksController = dataManager.musicController;
 		tracksController.playSound("RUNNER", true);
-
-		nbSectionsInstantiated = 0;
 	}
 
     /// <summary>
-    /// Requires the zone's lane arrays to be non-null. Whatever order they are added in decides
+    /// Requires the zone's lane arrays to be non-null. They are added in LaneType order, which is
     /// what each index returned by GetRandomLDPart means.
     /// </summary>
     private void LoadGame(){
@@ -269,17 +268,10 @@ public class LDChecker : MonoBehaviour {
 			rightLanes = currentZone.rightCurveLanes;
 			tCurvesLanes = currentZone.tCurveLanes;
 
-			if (straightLanes.Length > 0)
-				zoneLanesData.Add (straightLanes);
-
-			if (tCurvesLanes.Length > 0)
-				zoneLanesData.Add (tCurvesLanes);
-
-			if(leftLanes.Length > 0)
-				zoneLanesData.Add(leftLanes);
-
-			if(rightLanes.Length > 0)
-				zoneLanesData.Add(rightLanes);
+			zoneLanesData.Add (straightLanes);
+			zoneLanesData.Add (tCurvesLanes);
+			zoneLanesData.Add(leftLanes);
+			zoneLanesData.Add(rightLanes);
 		}
 		// Spawns the first lane and then straight away spawns a curve or T-curve after it through
 		// OnStartWithCurve.
@@ -300,7 +292,7 @@ public class LDChecker : MonoBehaviour {
 		int randomValue = Random.Range(0, zoneLanesData[randomIndex].Length);
 		string sectionName = zoneLanesData[randomIndex][randomValue].laneName;
 
-		if(sectionName.Equals(lastSectionName)){
+		if(sectionName.Equals(lastSectionName) && !System.Array.TrueForAll(zoneLanesData[randomIndex], l => l.laneName == lastSectionName)){
 			return GetRandomSectionPos(randomIndex);
 		}
 
@@ -323,8 +315,12 @@ public class LDChecker : MonoBehaviour {
 		string obstaclePatternName = string.Empty;
 
 		// We want to avoid a same pattern name to be spawned just after another but not throughout the run because it is very repetitive
+		// (unless the list holds no other name); an empty list (a ladder tier without patterns) gives no pattern
+		if(obstaclePatterns.Length == 0){
+			return obstaclePatternName;
+		}
 		int randomValue = Random.Range(0, obstaclePatterns.Length);
-		if(obstaclePatterns[randomValue].patternName != lastObstaclePatternName){
+		if(obstaclePatterns[randomValue].patternName != lastObstaclePatternName || System.Array.TrueForAll(obstaclePatterns, p => p.patternName == lastObstaclePatternName)){
 			obstaclePatternName = obstaclePatterns[randomValue].patternName;
 			lastObstaclePatternName = obstaclePatternName;
 		}else{
@@ -405,9 +401,11 @@ public class LDChecker : MonoBehaviour {
 				}
 			}
 
-			Transform obstaclePattern = mPoolObstacles.Spawn(newObstaclePatternName);
-			obstaclePattern.SetParent(newSplineData.transform);
-			newSplineData.currentObstaclePattern = obstaclePattern;
+			if(newObstaclePatternName != string.Empty){
+				Transform obstaclePattern = mPoolObstacles.Spawn(newObstaclePatternName);
+				obstaclePattern.SetParent(newSplineData.transform);
+				newSplineData.currentObstaclePattern = obstaclePattern;
+			}
 		}else{
 			// Clearing the last pattern lets any pattern follow a section that had no obstacles.
 			lastObstaclePatternName = string.Empty;
@@ -514,6 +512,11 @@ public class LDChecker : MonoBehaviour {
 			if(randomValue == 1 || randomValue == 3 || randomValue == 2){
 				return GetRandomLDPart(startWithCurve);
 			}			
+		}
+
+		// A lane type the zone has no section of is picked again.
+		if(zoneLanesData[randomValue].Length == 0){
+			return GetRandomLDPart(startWithCurve);
 		}
 
 		return randomValue;

@@ -105,7 +105,10 @@ public class AvatarRunBonusManager : MonoBehaviour
 			}
 		}
 
-		ActivateCurrentBonus(bonusToActivate, 0, true);
+		if (bonusToActivate != null)
+		{
+			ActivateCurrentBonus(bonusToActivate, 0, true);
+		}
 	}
 
     private void Update() {

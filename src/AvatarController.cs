@@ -197,7 +197,7 @@ public class AvatarController : MonoBehaviour
 		{
 			currentCharacter		= dataManager.chosen_CharacterData;
 			currentPlayerMaterial 	= Resources.Load("DynamicData/Players/Players/Characters/Materials/"+ currentCharacter.playerMaterialName) as Material;
-			currentPlayerbodyMat 	= Resources.Load("DynamicData/Players/Players/Shared/"+ currentCharacter.gabarit.bodyMaterialName) as Material;
+			currentPlayerbodyMat 	= currentCharacter.gabarit != null ? Resources.Load("DynamicData/Players/Players/Shared/"+ currentCharacter.gabarit.bodyMaterialName) as Material : null;
 
 			avatarJumps.CurrentCharacter = currentCharacter;
 			avatarSlides.CurrentCharacter = currentCharacter;
@@ -278,9 +278,8 @@ public class AvatarController : MonoBehaviour
 									animPoolBall.runtimeAnimatorController = ballAnimController;
 								}
 
-								// This lookup runs even if the ball prefab failed to load, in
-								// which case currentBall is null.
-								Transform ballMesh = currentBall.transform.FindChild(currentCharacter.gabarit.ballMeshName);
+								// No ball mesh is looked up if the ball prefab failed to load.
+								Transform ballMesh = currentBall != null ? currentBall.transform.FindChild(currentCharacter.gabarit.ballMeshName) : null;
 								if(ballMesh != null)
 								{
 									ballMeshRenderer = ballMesh.GetComponent<Renderer>();
@@ -573,8 +572,8 @@ public class AvatarController : MonoBehaviour
 		if(!IsDead && canHaveFault && !IsJumping() && !isShielded)
 		{
 			// While sliding, only a red-card obstacle gives a fault; other fault obstacles are
-			// passed under. Out of a slide, faults stop counting once two are reached.
-			if((!IsSliding() && nbFault < 2) || (IsSliding() && tagName.Equals(TAG_RED_CARD)))
+			// passed under. Faults stop counting once two are reached.
+			if(nbFault < 2 && (!IsSliding() || tagName.Equals(TAG_RED_CARD)))
 			{
 				++nbFault;
 				

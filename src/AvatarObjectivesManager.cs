@@ -186,7 +186,8 @@ public class AvatarObjectivesManager : MonoBehaviour {
         if(currentValue >= currentLevelData.objectives[currentStep].value)
         {
             hud.NewStepReached();
-            scoreHud.StartCoroutine("DisplayNewObjectiveStep");
+            if(scoreHud != null)
+                scoreHud.StartCoroutine("DisplayNewObjectiveStep");
 			// The type is read before RecordCurrentObjectivePerformance advances currentStep, so
 			// the handler unsubscribes from the finished objective's event.
 			switch (currentLevelData.objectives[currentStep].assetRef.type)

@@ -53,6 +53,7 @@ public class AnimTrigger : MonoBehaviour
 	{
 		if (!hasTriggered && coll.gameObject.tag.Equals("Player"))
 		{
+			hasTriggered = true;
 			if (!string.IsNullOrEmpty(animStateToTrigger))
 			{
 				animator.SetTrigger(animStateToTrigger);

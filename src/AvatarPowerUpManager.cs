@@ -115,8 +115,8 @@ public class AvatarPowerUpManager : MonoBehaviour {
 		// search for all the necessary bones for the magnet FX
 		GameObject curModel = avatarController.GetCurrentAvatarObject();
 		if(curModel != null) {
-			// Sized to boneNames, but slots for bones not found stay null, and EnablePowerUpFx
-			// loops over every slot.
+			// Sized to boneNames; slots for bones not found stay null, and EnablePowerUpFx
+			// skips them (and the whole array when there was no model).
 			magnetFXS = new GameObject[boneNames.Length];
 			for(int i = 0; i < boneNames.Length; i ++) {
 				Transform curBone = curModel.transform.FindChild(boneNames[i]);
@@ -205,8 +205,8 @@ public class AvatarPowerUpManager : MonoBehaviour {
 			
 			case BonusType.MAGNET:
 				magnetFx.SetActive(b);
-				for(int i = 0; i < magnetFXS.Length; i ++) 
-					magnetFXS[i].SetActive(b);
+				for(int i = 0; magnetFXS != null && i < magnetFXS.Length; i ++) 
+					if(magnetFXS[i] != null) magnetFXS[i].SetActive(b);
 			break;
 		}
 	}

@@ -98,7 +98,7 @@ public class AvatarSlides : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 		
-		StartCoroutine(StopSlide());
+		StartCoroutine("StopSlide");
 	}
 	
 	public void StopSlides()

@@ -55,11 +55,14 @@ public class PickUpBonus : MonoBehaviour
     }
 
     /// <summary>
-    /// Pooled instances keep their previous bonus's objects, so every type-specific one is switched
-    /// off first. The two shared effects are handled by SetBonus and PicksUp.
+    /// Pooled instances keep their previous bonus's objects, so every one, the two shared effects
+    /// included, is switched off first.
     /// </summary>
     void ResetEverything()
     {
+        powerUpFx.SetActive(false);
+        specialGameplayFx.SetActive(false);
+
         shieldFx.SetActive(false);
         invincibleFx.SetActive(false);
         magnetFx.SetActive(false);

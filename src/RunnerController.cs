@@ -549,9 +549,7 @@ public class RunnerController : MonoBehaviour
         }
         else
         {
-            // This overload reads the mask as the maximum distance, so the cast is not limited by
-            // distanceCheck or by layer.
-            if (Physics.Raycast(r, out hit, layerMask))
+            if (Physics.Raycast(r, out hit, distanceCheck, layerMask))
             {
                 if (checkForObstacles && hit.collider.gameObject.layer == obstacleLayer)
                 {

@@ -175,8 +175,7 @@ public class RunnerSmoothFollow : MonoBehaviour {
         heightDamping = heightDampingOnEndOfLevel;
         rotationSnapTime = rotationSnapTimeOnEndOfLevel;
         distanceSnapTime = distanceSnapTimeOnEndOfLevel;
-        // Uses the death distance multiplier, not distanceMultiplierEndOfLevel.
-        distanceMultiplier = distanceMultiplierOnDeath;
+        distanceMultiplier = distanceMultiplierEndOfLevel;
         endingView.RunEndingSceneView();
     }
 

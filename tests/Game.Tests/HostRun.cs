@@ -39,7 +39,9 @@ public static class HostRun
         {
             p.StandardInput.Write(string.Join("\n", commands) + "\n");
             p.StandardInput.Close();
-            string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+            // Standard error is read alongside, so a host that fills it (a stack overflow's trace) cannot block.
+            System.Threading.Tasks.Task<string> error = p.StandardError.ReadToEndAsync();
+            string output = p.StandardOutput.ReadToEnd() + error.Result;
             p.WaitForExit();
             Assert.DoesNotContain("Exception:", output);
             return output;

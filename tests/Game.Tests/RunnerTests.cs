@@ -216,7 +216,7 @@ public class RunnerTests
     }
 
     [Fact]
-    public void TheSecondRefereeCardSendsThePlayerOffAShieldPassesObstaclesAndAContinueComesBack()
+    public void TheSecondRefereeCardSendsThePlayerOffAShieldPassesObstaclesAndAContinueComesBackAndJumps()
     {
         string o = Run(Level("District0-1", "District0", NoBonus, "key Return", "wait 0.5",
             "call AvatarController.SetRunningFault Untagged", "call AvatarController.SetRunningFault Untagged", "get ArbitreTrigger.carton.sprite",
@@ -226,7 +226,7 @@ public class RunnerTests
             "wait 1", "call " + Bonus + "Invulnerability", "wait 7", "get " + Dead, "get " + Dist,
             // a hit with a continue in hand: back on the track after 4.5 s, waiting for a tap
             "call AvatarController.StopsRunningAndMeetObstacle ObstacleFallForward", "get " + Dead, "wait 5", "get " + Dead,
-            "get AvatarController.AwaitingEffectNeeded", "key Return", "wait 0.5", "get RunnerController.Speed"));
+            "get AvatarController.AwaitingEffectNeeded", "key Return", "wait 0.5", "get RunnerController.Speed", "swipe up", "get " + Pos));
         // A card in the cooldown second does not count.
         Assert.Equal(new[] { "carton_jaune (Sprite)", "carton_rouge (Sprite)" }, Got(o, "ArbitreTrigger.carton.sprite"));
         Assert.Equal(new[] { "False", "True" }, Got(o, Stop));
@@ -234,6 +234,8 @@ public class RunnerTests
         Assert.Equal(new[] { "0", "20" }, Got(o, "RunnerController.Speed"));
         Assert.True(Num(One(o, Dist)) > 150);
         Assert.Equal("True", One(o, "AvatarController.AwaitingEffectNeeded"));
+        // The hit on flat ground (already at the spline's height) left no fall running that would refuse the jump.
+        Assert.True(Vec(One(o, Pos))[1] > 1, One(o, Pos));
     }
 
     [Fact]
@@ -304,5 +306,42 @@ public class RunnerTests
         Assert.Equal(new[] { "LEFT", "NONE" }, Got(o, "TutoGUIManager.CurrentTutoDirection"));
         Assert.Contains("textToDisplay: Bravo ! A toi d'esquiver, sauter et glisser.", o);
         Assert.Equal("False", One(o, Dead));
+    }
+
+    [Fact]
+    public void AKilometreRollPastEveryDropChanceKeepsTheRunningBonus()
+    {
+        // No run bonus left to drop: the roll of the next kilometre picks none.
+        string o = Run(Level("District0-1", "District0", Enumerable.Range(0, 6).Select(i => "set DataManager.runBonuses." + i + ".dropChance 0")
+            .Concat(new[] { God, NoBonus, "key Return", "call AvatarRunBonusManager.ActivateNewRunBonus 0 BALL_MULTIPLY false", "wait 3",
+                "call AvatarRunBonusManager.OnNewKilometerReached", "wait 5", "get ScoreManager.multiplyFactor" }).ToArray()));
+        Assert.Equal("2", One(o, "ScoreManager.multiplyFactor"));
+    }
+
+    [Fact]
+    public void AChosenCharacterWithoutGabaritStillLoadsTheRun()
+    {
+        string o = Run("wait 2", "call DataManager.SetNewLevelToRun @Data/Levels/District0-1 @Data/Districts/District0",
+            "set DataManager.chosen_CharacterData.gabarit null", "call LevelLoader.LoadScene Runner", "wait 5", "get AvatarController.Speed");
+        Assert.Equal("20", One(o, "AvatarController.Speed"));
+    }
+
+    [Fact]
+    public void AnObjectiveReachedWithNoScoreHudStillAdvances()
+    {
+        string o = Run(Level("District0-3", "District0", God, NoBonus, "set AvatarObjectivesManager.scoreHud null", "key Return", "wait 1",
+            "call " + Bonus + "Shield", "call " + Bonus + "Magnet", "get AvatarObjectivesManager.SendObjectivesResult"));
+        Assert.Equal("2", One(o, "AvatarObjectivesManager.SendObjectivesResult"));
+    }
+
+    [Fact]
+    public void AZoneOfOneStraightSectionWithOneObstaclePatternBuildsStraightAfterStraight()
+    {
+        // Haussmann's straights all Straight_01, their patterns all Dodge_01; four runs of 40 s, where a straight often follows one.
+        var run = new[] { "call LevelLoader.LoadScene Runner", "wait 5", "key Return", "wait 40", "get RunnerController.Speed" };
+        string o = Run(Track("District0-1", new[] { Zone + "straightLanes.1.laneName Straight_01" }
+            .Concat(Enumerable.Range(1, 4).SelectMany(i => new[] { 0, 1 }.Select(l => Zone + "straightLanes." + l + ".obstaclePatterns." + i + ".patternName Dodge_01")))
+            .Concat(Enumerable.Repeat(run, 4).SelectMany(r => r)).ToArray()));
+        Assert.Equal(new[] { "20", "20", "20", "20" }, Got(o, "RunnerController.Speed"));
     }
 }

@@ -94,7 +94,7 @@ public class LDChecker : MonoBehaviour {
 	private ObstaclePatternDifficultyType currentDifficulty;
 	private bool IsLadderOn;
 	/// <summary>
-	/// Used to stop the same section from being picked twice in a row.
+	/// Used to stop the same section from being picked twice in a row, unless its lane type has no other.
 	/// </summary>
 	private string lastSectionName;
 	private string lastObstaclePatternName;

@@ -20,19 +20,15 @@ public class StaticMath : MonoBehaviour {
     /// </summary>
     public static string FormatTimeInHoursMinutesSecondsShort(System.TimeSpan remainingTime)
     {
-        string formattedgTime;
         string formattedHours = remainingTime.Hours > 0 ?  remainingTime.Hours.ToString("00") + ":" : "";
         string formattedMinutes = remainingTime.Minutes > 0 ?  remainingTime.Minutes.ToString("00") + ":" : "";
-        formattedgTime = formattedHours + formattedMinutes + remainingTime.Seconds.ToString("00");
-        return formattedgTime;
+        return formattedHours + formattedMinutes + remainingTime.Seconds.ToString("00");
     }
 	
     public static string FormatTimeInHoursMinutesSeconds( System.TimeSpan remainingTime){
 		
-        string formattedgTime;
         // Nothing is padded, so 1h 5m 9s gives "1h 5min 9s".
-        formattedgTime = remainingTime.Hours + "h " + remainingTime.Minutes + "min " + remainingTime.Seconds + "s" ;
-        return formattedgTime;
+        return remainingTime.Hours + "h " + remainingTime.Minutes + "min " + remainingTime.Seconds + "s" ;
     }
     public static string FormatTimeLeftInHoursAndMinutes(System.TimeSpan remainingTime)
     {
@@ -62,9 +58,9 @@ public class StaticMath : MonoBehaviour {
     {
         Vector3 resultantVector;
 
-        float check = Vector3.Dot(source.forward, target.forward);
+        float dotResult = Vector3.Dot(source.forward, target.forward);
 
-        if(check > 0)
+        if(dotResult > 0)
         {
             resultantVector = source.forward + target.forward;
         }
@@ -181,18 +177,18 @@ public class StaticMath : MonoBehaviour {
         }
 
         float returnValue;
-        float mPI = Mathf.PI; //To pi * pi
+        float piSquared = Mathf.PI; //To pi * pi
         
-        mPI *= Mathf.PI;
+        piSquared *= Mathf.PI;
         
         if (x < 0)
         { // Pseudo: if legal range
             // Uses only the parabola, without the P correction step that Sine applies.
-            returnValue = (4 / Mathf.PI) * x + ((4 / mPI) * x * x);
+            returnValue = (4 / Mathf.PI) * x + ((4 / piSquared) * x * x);
         }
         else
         { // pseudo: else if lefgal range
-            returnValue = (4 / Mathf.PI) * x - ((4 / mPI) * x * x);
+            returnValue = (4 / Mathf.PI) * x - ((4 / piSquared) * x * x);
         }
         return returnValue;
     }
@@ -200,9 +196,7 @@ public class StaticMath : MonoBehaviour {
 
     public static float FastSineAndWrapPosNegPI(float x)
     {
-        float newX = WrapPosNegPI(x);
-
-        return FastSine(newX);
+        return FastSine(WrapPosNegPI(x));
     }
 
     public static float WrapPosNegPI(float fAng)

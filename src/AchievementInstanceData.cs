@@ -18,11 +18,11 @@ public class AchievementInstanceData
 	/// <summary>
 	/// runOffset starts at zero.
 	/// </summary>
-	public AchievementInstanceData(AchievementType _type, int value, int _currentValue, string _gameCenterIdentifier)
+	public AchievementInstanceData(AchievementType _type, int _nextValue, int _currentValue, string _gameCenterIdentifier)
 	{
         currentValue = _currentValue;
 	    type = _type;
-	    nextValue = value;
+	    nextValue = _nextValue;
         gameCenterIdentifier = _gameCenterIdentifier;
 	}
 

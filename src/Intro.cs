@@ -53,10 +53,10 @@ public class Intro : MonoBehaviour {
 		// Stops the scroll when the intro is skipped.
 		moveTween.cancel();
 		blackBG.enabled = true;
-		LeanTween.alpha(blackBG.rectTransform, 1f, 1f).setOnComplete(GoToMainMenu);
+		LeanTween.alpha(blackBG.rectTransform, 1f, 1f).setOnComplete(GoToMap);
 	}
 	
-	private void GoToMainMenu()
+	private void GoToMap()
 	{
 		ambianceController.stopSound();
 		// Saved before the load starts.

@@ -209,18 +209,18 @@ public class ShopItemGUI : MonoBehaviour {
         else
         if(itemData.GetType()==typeof(ShopBallsPackData))
         {            
-            ShopBallsPackData theSkillItem = (ShopBallsPackData)itemData;    
+            ShopBallsPackData ballsPack = (ShopBallsPackData)itemData;    
             
             // Free packs get the free label; paid packs get an empty string.
             if(localeTexts!=null && localeTexts.Length>0)
-                localeTexts[0].text.text= theSkillItem.moneyType !=MoneyType.FREE? string.Empty:localizationManager.GetText("[SHOP-PACK-FREE]");
+                localeTexts[0].text.text= ballsPack.moneyType !=MoneyType.FREE? string.Empty:localizationManager.GetText("[SHOP-PACK-FREE]");
             
             if(priceText!=null)
-                priceText.text=string.Empty+theSkillItem.value;
+                priceText.text=string.Empty+ballsPack.value;
             
             // realPrice is already a string and is shown as is.
             if(timeToUpgradeText!=null)
-                timeToUpgradeText.text=theSkillItem.realPrice;
+                timeToUpgradeText.text=ballsPack.realPrice;
         }
         else if(itemData.GetType()==typeof(ShopPackData))
         {

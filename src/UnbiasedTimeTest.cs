@@ -19,15 +19,15 @@ public class UnbiasedTimeTest : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        System.DateTime date = timeManager.GetUnbiasedTime();
-        System.DateTime date2 = System.DateTime.Now;
+        System.DateTime unbiasedTime = timeManager.GetUnbiasedTime();
+        System.DateTime systemTime = System.DateTime.Now;
 
-        this.text.text = "UnbiasedTime : " + date.ToString();
-        this.text3.text = "SystemTime : " + date2;
+        this.text.text = "UnbiasedTime : " + unbiasedTime.ToString();
+        this.text3.text = "SystemTime : " + systemTime;
 
         // The two clocks are read one after the other, so only a difference of a second or more,
         // the precision shown, counts as a mismatch.
-        if (System.Math.Abs(date2.Subtract(date).TotalSeconds) >= 1)
+        if (System.Math.Abs(systemTime.Subtract(unbiasedTime).TotalSeconds) >= 1)
         {
             this.text2.text = "Tricheur !";
         }

@@ -271,7 +271,7 @@
             Debug.Log("Facebook login failed: " + error);
         }
 
-        void facebokDialogCompleted()
+        void facebookDialogCompleted()
         {
 
         }
@@ -409,8 +409,8 @@
             {
                 if (splashScreenPrefab != null)
                 {  // L'instanciation du prefab Splashscreen permet d'afficher un écran noir entre les niveaux
-                    GameObject splashScreenChoosePlayer = (GameObject)Instantiate(splashScreenPrefab, Vector3.zero, Quaternion.identity);
-                    loadingScreen = splashScreenChoosePlayer.GetComponent<LevelLoader>();
+                    GameObject splashScreen = Instantiate(splashScreenPrefab, Vector3.zero, Quaternion.identity);
+                    loadingScreen = splashScreen.GetComponent<LevelLoader>();
                     // Parented to this persistent object so that it survives scene loads as well.
                     loadingScreen.transform.parent = transform;
                 }
@@ -461,9 +461,9 @@
             set;
         }
 
-        public void SetBackToLadder(bool b)
+        public void SetBackToLadder(bool goBack)
         {
-            GoBackToLadder = b;
+            GoBackToLadder = goBack;
         }
 
         private ZoneData currentLadderZone;
@@ -587,9 +587,9 @@
             }
         }
 
-        public void LogFlurryEvent(string s)
+        public void LogFlurryEvent(string eventName)
         {
-            FlurryAnalytics.logEvent(s);
+            FlurryAnalytics.logEvent(eventName);
         }
 
         public int CurrentDistrictIndex_ForLadder

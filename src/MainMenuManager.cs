@@ -638,8 +638,8 @@ public class MainMenuManager : MonoBehaviour {
 	}
 
 
-	private void SoundGraphicalUpdate(bool b) {
-		if (b) {
+	private void SoundGraphicalUpdate(bool on) {
+		if (on) {
 			this.soundOn.sprite = soundOn_On;
 			this.soundOff.sprite = soundOff_Off;
 		} else {
@@ -1483,7 +1483,7 @@ public class MainMenuManager : MonoBehaviour {
 		List<ShopItemData> listItemsToBeBought = new List<ShopItemData>();
 
 		int currentBallsCount = playerDataManager.playerData.currentBalls;
-		int currentStarsCount = playerDataManager.playerData.currentMoney;
+		int currentMoneyCount = playerDataManager.playerData.currentMoney;
 
 
 
@@ -1491,7 +1491,7 @@ public class MainMenuManager : MonoBehaviour {
 		for( int i=0; i<shopItemsData.Length; i++ ){
 			// A level of -1 means the item is not owned; only unowned gold items the player can
 			// afford are suggested.
-			if( (this.shopItemsData[i].moneyType == MoneyType.GOLD) && (this.playerDataManager.GetPlayerShopItemLevel(shopItemsData[i].id) == -1) && (this.shopItemsData[i].price <= currentStarsCount) ){
+			if( (this.shopItemsData[i].moneyType == MoneyType.GOLD) && (this.playerDataManager.GetPlayerShopItemLevel(shopItemsData[i].id) == -1) && (this.shopItemsData[i].price <= currentMoneyCount) ){
 				listItemsToBeBought.Add(shopItemsData[i]);
 				globalNbShopItemsToBuy ++;
 				nbItems ++;
@@ -1500,7 +1500,7 @@ public class MainMenuManager : MonoBehaviour {
 
 
 		for( int i=0; i<shopPacksData_divers.Length; i++ ){
-			if( (this.shopPacksData_divers[i].moneyType == MoneyType.GOLD) && (this.playerDataManager.GetPlayerShopItemLevel(shopPacksData_divers[i].id) == -1) && (this.shopPacksData_divers[i].price <= currentStarsCount) ){
+			if( (this.shopPacksData_divers[i].moneyType == MoneyType.GOLD) && (this.playerDataManager.GetPlayerShopItemLevel(shopPacksData_divers[i].id) == -1) && (this.shopPacksData_divers[i].price <= currentMoneyCount) ){
 				listItemsToBeBought.Add(shopPacksData_divers[i]);
 				globalNbShopItemsToBuy ++;
 				nbPacks ++;

@@ -34,9 +34,9 @@ public class MusicController : MonoBehaviour
         playSound(clipName, true);
     }
 
-    public void changeBasisVolume(float f)
+    public void changeBasisVolume(float volume)
     {
-        referenceVolume = f;
+        referenceVolume = volume;
     }
 
     /// <summary>

@@ -1346,13 +1346,13 @@ public class PlayerDataManager : MonoBehaviour {
     {
         return playerData.IntroSeen;
     }
-    public void SaveIntroSeen(bool b)
+    public void SaveIntroSeen(bool seen)
     {
-        playerData.IntroSeen = b;
+        playerData.IntroSeen = seen;
         var saveFile = GlobalSavePath + "/conf.txt";
         // Saved and loaded without es2Settings, unlike the other conf tags. This matches while
         // encryption is off.
-        ES2.Save<bool>(b, saveFile + "?tag=introSeen");
+        ES2.Save<bool>(seen, saveFile + "?tag=introSeen");
     }
 
     public void LoadPlayerConf(LanguageData _availableLanguages)
@@ -1527,17 +1527,17 @@ public class PlayerDataManager : MonoBehaviour {
         return soundOn;
     }
 
-    public void saveSound(bool b)
+    public void saveSound(bool on)
     {
-        loadSound(b);
+        loadSound(on);
         savePlayerConf(ElementsToSave.MUTE);
     }
 
 
-    public void loadSound(bool b)
+    public void loadSound(bool on)
     {
-        soundOn = b;
+        soundOn = on;
         // Sound is muted through the global listener volume, so the setting covers all audio.
-        AudioListener.volume = b ? 1 : 0;
+        AudioListener.volume = on ? 1 : 0;
     }
 }

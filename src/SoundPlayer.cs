@@ -18,9 +18,9 @@ public class SoundPlayer : MonoBehaviour
         isMusicController = musicController;
     }
 
-    public void setLoop(bool b)
+    public void setLoop(bool loop)
     {
-        audioSource.loop = b;
+        audioSource.loop = loop;
     }
 
     /// <summary>

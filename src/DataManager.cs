@@ -675,10 +675,7 @@
             return null;
         }
 
-        /// <summary>
-        /// Despite its name, this matches on the district id, not the position in the array.
-        /// </summary>
-        public DistrictData GetDistrictDataByIndex(int id)
+        public DistrictData GetDistrictDataById(int id)
         {
             for (int i = 0; i < districts.Length; i++)
             {

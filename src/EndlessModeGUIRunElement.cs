@@ -97,7 +97,7 @@ public class EndlessModeGUIRunElement : MonoBehaviour
                 fillStatusImage.fillAmount = 1f;
                 runStatusText.enabled = true;
                 runStatusText.text = result.score + " M";
-                runLocationText.text = dataManager.GetDistrictDataByIndex(result.worldId).districtName;
+                runLocationText.text = dataManager.GetDistrictDataById(result.worldId).districtName;
                 if (IsBonusTry)
                     fakeAfter.SetActive(true);
             }

@@ -59,9 +59,9 @@ public class MapManager : MonoBehaviour
         // Preselects the character used in the last story run.
         dataManager.chosen_CharacterData = dataManager.usedCharacterForStory;
 
-        if (dataManager.GetDistrictDataByIndex(playerDataManager.playerData.lastDistrictLoaded) != null)
+        if (dataManager.GetDistrictDataById(playerDataManager.playerData.lastDistrictLoaded) != null)
         {
-            districtNameText.text = dataManager.GetDistrictDataByIndex(playerDataManager.playerData.lastDistrictLoaded).districtName;
+            districtNameText.text = dataManager.GetDistrictDataById(playerDataManager.playerData.lastDistrictLoaded).districtName;
         }
 	}
 
@@ -189,8 +189,8 @@ public class MapManager : MonoBehaviour
 			return;
 
 		int idDistrict = districts[index].district.id;
-			if (dataManager.GetDistrictDataByIndex(idDistrict) != null)
-				districtNameText.text = dataManager.GetDistrictDataByIndex(idDistrict).districtName;
+			if (dataManager.GetDistrictDataById(idDistrict) != null)
+				districtNameText.text = dataManager.GetDistrictDataById(idDistrict).districtName;
 	}
 
 	public bool IsSelectLevelDisplayed()

@@ -360,20 +360,20 @@ public class PlayerDataManager : MonoBehaviour {
         playerData.dailyRuns = new PlayerEndlessModeTry[characters.Count + 1];
         for(int i = 0; i < playerData.dailyRuns.Length; i++)
         {
-            PlayerEndlessModeTry runToSave = new PlayerEndlessModeTry();
-            runToSave.index = -1;
-            runToSave.characterId = -1;
-            runToSave.worldId = -1;
+            PlayerEndlessModeTry loadedRun = new PlayerEndlessModeTry();
+            loadedRun.index = -1;
+            loadedRun.characterId = -1;
+            loadedRun.worldId = -1;
             if (ES2.Exists(saveFileRuns + "?tag=lastRun" + i, es2Settings))
             {
-                runToSave.index = ES2.Load<int>(saveFileRuns + "?tag=lastRun" + i, es2Settings);
+                loadedRun.index = ES2.Load<int>(saveFileRuns + "?tag=lastRun" + i, es2Settings);
                 // Score, world and character are read only when the slot's index tag exists. They
                 // are saved together in SaveNewDailyRun.
-                runToSave.score = ES2.Load<int>(saveFileRuns + "?tag=lastRun" + i + "_score", es2Settings);
-                runToSave.worldId = ES2.Load<int>(saveFileRuns + "?tag=lastRun" + i + "_worldId", es2Settings);
-                runToSave.characterId = ES2.Load<int>(saveFileRuns + "?tag=lastRun" + i + "_characterId", es2Settings);
+                loadedRun.score = ES2.Load<int>(saveFileRuns + "?tag=lastRun" + i + "_score", es2Settings);
+                loadedRun.worldId = ES2.Load<int>(saveFileRuns + "?tag=lastRun" + i + "_worldId", es2Settings);
+                loadedRun.characterId = ES2.Load<int>(saveFileRuns + "?tag=lastRun" + i + "_characterId", es2Settings);
             }
-            playerData.dailyRuns[i] = runToSave;
+            playerData.dailyRuns[i] = loadedRun;
         }
 
 

@@ -54,7 +54,7 @@ public class LevelNodeGUI : MonoBehaviour
 	void OnMouseUpAsButton()
 	{
         if (hasAccess && map.playerSelectionBoard.shopPanelBoxGameObject.transform.localScale == Vector3.zero
-            && !map.playerSelectionBoard.IsPLayerPanelEnabled() && !this.map.confirmLevelBox.gameObject.activeInHierarchy)
+            && !map.playerSelectionBoard.IsPlayerPanelEnabled() && !this.map.confirmLevelBox.gameObject.activeInHierarchy)
         { 
 			mAudioSource.PlayOneShot(clicAudioClip);
 			map.TryToLoadLevel(levelData, playerLevelData, districtData);

@@ -116,7 +116,7 @@ public class MapManager : MonoBehaviour
 	{
         // Ignored while a character panel, a confirm box or the shop is open, so taps can't stack
         // boxes.
-        if (playerSelectionBoard.IsPLayerPanelEnabled() || selectLevelDisplayed || playerSelectionBoard.shopPanelBoxGameObject.transform.localScale != Vector3.zero)
+        if (playerSelectionBoard.IsPlayerPanelEnabled() || selectLevelDisplayed || playerSelectionBoard.shopPanelBoxGameObject.transform.localScale != Vector3.zero)
 			return;
 
 		playerSelectionBoard.androidMenuListener.AddNewMenuEvent(MenuWindowType.MAP_PRE_RUN);

@@ -78,7 +78,7 @@ public class MapMovementManager : MonoBehaviour
 	
 	void On_Movement(Gesture gesture)
 	{
-		if (playerSelectionBoard.IsPLayerPanelEnabled())
+		if (playerSelectionBoard.IsPlayerPanelEnabled())
 			return;
 
 		// Drag up moves the view down; SPEED scales pixels to world units, e.g. 50 px gives 5
@@ -91,13 +91,13 @@ public class MapMovementManager : MonoBehaviour
 
     void Update()
     {
-        if (playerSelectionBoard.IsPLayerPanelEnabled() || mapManager.IsSelectLevelDisplayed())
+        if (playerSelectionBoard.IsPlayerPanelEnabled() || mapManager.IsSelectLevelDisplayed())
             return;
     }
 
     void On_End(Gesture gesture)
 	{
-		if (playerSelectionBoard.IsPLayerPanelEnabled())
+		if (playerSelectionBoard.IsPlayerPanelEnabled())
 			return;
 
         // Y bands pick the district whose name to show; these bounds must follow the map layout.

@@ -144,7 +144,7 @@ public class PlayerSelectionManager : MonoBehaviour {
 	MusicController tracksController;
 	MusicController ambianceController;
 
-	public bool IsPLayerPanelEnabled(){
+	public bool IsPlayerPanelEnabled(){
 		return playerSelectionEnabled;
 	}
 	
@@ -152,10 +152,10 @@ public class PlayerSelectionManager : MonoBehaviour {
 		dataManager = DataManager.GetInstance();
 		socialManager = dataManager.GetSocialManager();
 		
-		sprites = (Sprite[])Resources.LoadAll<Sprite>("DynamicData/Players/Players/Characters/Sprites/");
+		sprites = Resources.LoadAll<Sprite>("DynamicData/Players/Players/Characters/Sprites/");
 		levelLoader = DataManager.GetInstance().GetLevelLoader();
 		localizationManager = dataManager.getLocalizationManager() ;
-		playerDataManager = (PlayerDataManager) dataManager.getPlayerDataManager() ;
+		playerDataManager = dataManager.getPlayerDataManager() ;
         characterCollectionManager = CharacterCollectionManager.GetInstance();
 
 		RefreshChosenCharacter(false);
@@ -690,12 +690,12 @@ public class PlayerSelectionManager : MonoBehaviour {
 	List<CharacterData> chosenList;
 
 	/// <summary>
-	/// Redraws the current tab. When resetPLayerIndex is true the selection moves to the first
+	/// Redraws the current tab. When resetPlayerIndex is true the selection moves to the first
 	/// owned player who is usable: in endless mode one not yet played in tries, otherwise one who
 	/// is not hurt. If none qualifies it stays at 0.
 	/// </summary>
-	public void OnTabsUpdate(bool resetPLayerIndex){
-		if(resetPLayerIndex)
+	public void OnTabsUpdate(bool resetPlayerIndex){
+		if(resetPlayerIndex)
 			currentPlayerSelectedIndex = 0;
 
 		// The tab title key is built from the index, so there must be a localized key for each of
@@ -734,7 +734,7 @@ public class PlayerSelectionManager : MonoBehaviour {
 
 		List<int> alreadyPlayedCharactersIds=playerDataManager.GetAlreadyPlayedCharactersInTries();
 
-		if(resetPLayerIndex){ 
+		if(resetPlayerIndex){ 
 
 			for(int j=0;j<chosenList.Count;j++){
 				if(chosenList[j].playerCharacterData.possessed){
@@ -900,11 +900,11 @@ public class PlayerSelectionManager : MonoBehaviour {
 	/// </summary>
 	private void DisplayButtons(){
 		
-		if(playerDataManager.HasEnoughCredits(MoneyType.GOLD,CalculatePriceToRetrivePlayer(true))){
+		if(playerDataManager.HasEnoughCredits(MoneyType.GOLD,CalculatePriceToRetrievePlayer(true))){
 			recupGoldPanel.GetComponent<Button>().interactable = true;
 			recupGoldBigButton.GetComponent<Button>().interactable = true;	
 		}
-		if(playerDataManager.HasEnoughCredits(MoneyType.BALLS,CalculatePriceToRetrivePlayer(false))){
+		if(playerDataManager.HasEnoughCredits(MoneyType.BALLS,CalculatePriceToRetrievePlayer(false))){
 			recupBallsPanel.GetComponent<Button>().interactable = true;
 			recupBallsBigButton.GetComponent<Button>().interactable = true;
 		}else{
@@ -986,8 +986,8 @@ public class PlayerSelectionManager : MonoBehaviour {
 				recupVideoPanelTimeLeftText.gameObject.SetActive(true);
 				recupVideoPanelTimeLeftText.text = StaticMath.FormatTimeInHoursMinutesSecondsShort(TimeSpan.FromMinutes(currentTimeLeft.TotalMinutes-TIME_BEFORE_VIDEO));
 				
-				recupGoldPanelText.text = CalculatePriceToRetrivePlayer(true).ToString();
-				recupBallsPanelText.text = CalculatePriceToRetrivePlayer(false).ToString();
+				recupGoldPanelText.text = CalculatePriceToRetrievePlayer(true).ToString();
+				recupBallsPanelText.text = CalculatePriceToRetrievePlayer(false).ToString();
 			}else{
 				recupVideoPanelTimeLeftText.gameObject.SetActive(false);
 				if(socialManager.IsVideoAvailable()){
@@ -1001,8 +1001,8 @@ public class PlayerSelectionManager : MonoBehaviour {
 					recupVideoBigButton.GetComponent<Button>().interactable = false;
 					
 					recupGoldPanel.SetActive(true);
-					recupGoldPanelText.text = CalculatePriceToRetrivePlayer(true).ToString();
-					recupBallsPanelText.text = CalculatePriceToRetrivePlayer(false).ToString();
+					recupGoldPanelText.text = CalculatePriceToRetrievePlayer(true).ToString();
+					recupBallsPanelText.text = CalculatePriceToRetrievePlayer(false).ToString();
 				}
 			}
 		}else{
@@ -1016,7 +1016,7 @@ public class PlayerSelectionManager : MonoBehaviour {
 	/// It reads currentTimeLeft, so the price is only current once DisplayTimeLeft has refreshed
 	/// that field for the selected player.
 	/// </summary>
-	private int CalculatePriceToRetrivePlayer(bool hardCurrency){
+	private int CalculatePriceToRetrievePlayer(bool hardCurrency){
 		int result = (int)Math.Ceiling((currentTimeLeft.TotalMinutes/2));
 		return hardCurrency ? result : result*100;
 	}
@@ -1194,7 +1194,7 @@ public class PlayerSelectionManager : MonoBehaviour {
 	/// </summary>
 	public void OnRetriveCharacter(bool hardCurrency){
 		isUsingHardCurrency = hardCurrency;
-		if(playerDataManager.HasEnoughCredits(hardCurrency ? MoneyType.GOLD:MoneyType.BALLS , CalculatePriceToRetrivePlayer(hardCurrency)) ){
+		if(playerDataManager.HasEnoughCredits(hardCurrency ? MoneyType.GOLD:MoneyType.BALLS , CalculatePriceToRetrievePlayer(hardCurrency)) ){
 			ConfirmBoxRetrievePlayerDisplay();
 		}else if(hardCurrency){
 			DisplaySingleConfirmBox(BuyResultType.NOT_ENOUGH_GOLD);
@@ -1236,9 +1236,9 @@ public class PlayerSelectionManager : MonoBehaviour {
 	/// </summary>
 	public void OnPlayerRetrieved(){
 		if(isUsingHardCurrency){
-			playerDataManager.BuyRetrievePlayer(selectedCharacter, CalculatePriceToRetrivePlayer(isUsingHardCurrency), MoneyType.GOLD);
+			playerDataManager.BuyRetrievePlayer(selectedCharacter, CalculatePriceToRetrievePlayer(isUsingHardCurrency), MoneyType.GOLD);
 		}else{
-			playerDataManager.BuyRetrievePlayer(selectedCharacter, CalculatePriceToRetrivePlayer(isUsingHardCurrency), MoneyType.BALLS);
+			playerDataManager.BuyRetrievePlayer(selectedCharacter, CalculatePriceToRetrievePlayer(isUsingHardCurrency), MoneyType.BALLS);
 		}
 		RefreshPlayers(false);
 		mapGUI.Refresh();
@@ -1381,7 +1381,7 @@ public class PlayerSelectionManager : MonoBehaviour {
 		prefab = Resources.Load<GameObject>("DynamicData/Players/Gabarits/"+player.gabarit.prefabName);
 		if (prefab != null) {
 			
-			currentAvatar = Instantiate(prefab) as GameObject;
+			currentAvatar = Instantiate(prefab);
 
 			currentAvatar.transform.position=new Vector3(-518.04f,438.063f,0);
 			
@@ -1392,7 +1392,7 @@ public class PlayerSelectionManager : MonoBehaviour {
 				
 			if (ballPrefab != null) {
 				
-				currentBall = Instantiate(ballPrefab) as GameObject; 
+				currentBall = Instantiate(ballPrefab); 
 				
 				SkinnedMeshRenderer ballRenderer = currentBall.GetComponentInChildren<SkinnedMeshRenderer>();
 				ballRenderer.material = ballMaterial;
@@ -1414,13 +1414,13 @@ public class PlayerSelectionManager : MonoBehaviour {
 			}
 			
 			/* Head Object */
-			GameObject headSel = (GameObject)Instantiate (Resources.Load ("DynamicData/Players/Players/Characters/Meshes/" + player.headObjectName));
-			if (headSel != null) {
-				headSel.transform.SetParent (currentAvatar.transform,false);
-				headSel.transform.localPosition = Vector3.zero;
+			GameObject headObject = (GameObject)Instantiate (Resources.Load ("DynamicData/Players/Players/Characters/Meshes/" + player.headObjectName));
+			if (headObject != null) {
+				headObject.transform.SetParent (currentAvatar.transform,false);
+				headObject.transform.localPosition = Vector3.zero;
 
 				SkinnedMeshRenderer skinRenderer;
-				skinRenderer = headSel.GetComponentInChildren<SkinnedMeshRenderer> ();
+				skinRenderer = headObject.GetComponentInChildren<SkinnedMeshRenderer> ();
 				if (skinRenderer != null) {
 					// The head's skinned mesh is copied onto the avatar's own bones by name, so
 					// the temporary head object can be destroyed afterwards.
@@ -1433,26 +1433,26 @@ public class PlayerSelectionManager : MonoBehaviour {
 						
 					}
 				}
-				Destroy (headSel);
+				Destroy (headObject);
 			}
 			
-			Transform child_test = currentAvatar.transform.FindChild("Player_bn_head002");
-			if(child_test!=null){
-				child_test.gameObject.SetActive(true);
+			Transform headBone = currentAvatar.transform.FindChild("Player_bn_head002");
+			if(headBone!=null){
+				headBone.gameObject.SetActive(true);
 			}
 			
 			// The first child of the avatar is removed. Code below that looks up named children
 			// depends on this order.
-			Transform go_tr = currentAvatar.transform.GetChild(0);
-			if(go_tr!=null){
-				DestroyImmediate(go_tr.gameObject);
+			Transform firstChild = currentAvatar.transform.GetChild(0);
+			if(firstChild!=null){
+				DestroyImmediate(firstChild.gameObject);
 			}
 			
 			Transform currentBodyMesh = currentAvatar.transform.FindChild(player.gabarit.bodyMeshName);
-			Material mat = Resources.Load("DynamicData/Players/Players/Shared/"+ player.gabarit.bodyMaterialName) as Material;
+			Material bodyMaterial = Resources.Load("DynamicData/Players/Players/Shared/"+ player.gabarit.bodyMaterialName) as Material;
 			
 			// Throws if the gabarit names a body mesh that is not a child of the prefab.
-			currentBodyMesh.GetComponent<Renderer>().material = mat;
+			currentBodyMesh.GetComponent<Renderer>().material = bodyMaterial;
 			
 			
 			SetLayerRecursive(currentAvatar.transform, LayerMask.NameToLayer("3D-UI"),LayerMask.NameToLayer("Default") );

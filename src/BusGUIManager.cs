@@ -221,12 +221,12 @@ public class BusGUIManager : MonoBehaviour
     {
         // The gold buttons are only ever switched on here, never back off. The balls buttons are
         // set both ways.
-        if (playerDataManager.HasEnoughCredits(MoneyType.GOLD, CalculatePriceToRetrivePlayer(true)))
+        if (playerDataManager.HasEnoughCredits(MoneyType.GOLD, CalculatePriceToRetrievePlayer(true)))
         {
             recupGoldPanel.GetComponent<Button>().interactable = true;
             recupGoldBigButton.GetComponent<Button>().interactable = true;
         }
-        if (playerDataManager.HasEnoughCredits(MoneyType.BALLS, CalculatePriceToRetrivePlayer(false)))
+        if (playerDataManager.HasEnoughCredits(MoneyType.BALLS, CalculatePriceToRetrievePlayer(false)))
         {
             recupBallsPanel.GetComponent<Button>().interactable = true;
             recupBallsBigButton.GetComponent<Button>().interactable = true;
@@ -440,13 +440,13 @@ public class BusGUIManager : MonoBehaviour
         if (currentSelectedCharacter.playerCharacterData.CheckIfHurt(timeManager.GetUnbiasedTime()))
         {
             // currentTimeLeft must be set before the buttons and the price labels below, because
-            // CalculatePriceToRetrivePlayer reads it.
-            currentTimeLeft = (System.TimeSpan)currentSelectedCharacter.playerCharacterData.GetRemainingHurtTime(timeManager.GetUnbiasedTime());
+            // CalculatePriceToRetrievePlayer reads it.
+            currentTimeLeft = currentSelectedCharacter.playerCharacterData.GetRemainingHurtTime(timeManager.GetUnbiasedTime());
             DisplayButtons();
             timeLeft.text = StaticMath.FormatTimeInHoursMinutesSeconds(currentTimeLeft);
             chosenCharacter_timer.text = StaticMath.FormatTimeInHoursMinutesSecondsShort(currentTimeLeft);
-            recupGoldPanelText.text = CalculatePriceToRetrivePlayer(true).ToString();
-            recupBallsPanelText.text = CalculatePriceToRetrivePlayer(false).ToString(); ;
+            recupGoldPanelText.text = CalculatePriceToRetrievePlayer(true).ToString();
+            recupBallsPanelText.text = CalculatePriceToRetrievePlayer(false).ToString();
 
             // The video option unlocks only in the last TIME_BEFORE_VIDEO minutes. Until then its
             // buttons are disabled, and the label shows how long remains before unlocking. For
@@ -479,7 +479,7 @@ public class BusGUIManager : MonoBehaviour
     /// minutes, and balls cost a hundred times that. For example, 7.5 minutes left gives
     /// Ceiling(3.75) = 4 gold or 400 balls.
     /// </summary>
-    int CalculatePriceToRetrivePlayer(bool hardCurrency)
+    int CalculatePriceToRetrievePlayer(bool hardCurrency)
     {
 
         // Ceiling rounds a partial two-minute block up, so any remaining time above zero costs at
@@ -676,7 +676,7 @@ public class BusGUIManager : MonoBehaviour
 
     void OnPlayerRetrieved()
     {
-        playerDataManager.BuyRetrievePlayer(currentSelectedCharacter, CalculatePriceToRetrivePlayer(isUsingHardCurrency), GetCurrentMoneyType());
+        playerDataManager.BuyRetrievePlayer(currentSelectedCharacter, CalculatePriceToRetrievePlayer(isUsingHardCurrency), GetCurrentMoneyType());
     }
 
     public void OnCloseConfirmBox()
@@ -856,9 +856,9 @@ public class BusGUIManager : MonoBehaviour
     {
         isUsingHardCurrency = hardCurrency;
 
-        if (playerDataManager.HasEnoughCredits(GetCurrentMoneyType(), CalculatePriceToRetrivePlayer(hardCurrency)))
+        if (playerDataManager.HasEnoughCredits(GetCurrentMoneyType(), CalculatePriceToRetrievePlayer(hardCurrency)))
         {
-            playerDataManager.BuyRetrievePlayer(currentSelectedCharacter, CalculatePriceToRetrivePlayer(hardCurrency), GetCurrentMoneyType());
+            playerDataManager.BuyRetrievePlayer(currentSelectedCharacter, CalculatePriceToRetrievePlayer(hardCurrency), GetCurrentMoneyType());
             // Redraws the board so it reflects the character's state after the purchase.
             SelectPlayer();
             topHud.Refresh();

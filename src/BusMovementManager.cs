@@ -285,7 +285,7 @@ public class BusMovementManager : MonoBehaviour {
 		{
 			// Checkpoints before the current index are faded; the current one and those after it
 			// are shown.
-			checkpoints[i].Fade(i < currentIndexPosition ? true : false);
+			checkpoints[i].Fade(i < currentIndexPosition);
 		}
 
 		currentCheckpoint = checkpoints[currentIndexPosition];
@@ -359,7 +359,7 @@ public class BusMovementManager : MonoBehaviour {
 		}
 		for (int i = 0; i < checkpoints.Length; i++)
 		{
-			checkpoints[i].Fade(i < currentIndexPosition ? true : false);
+			checkpoints[i].Fade(i < currentIndexPosition);
 		}
 
 		currentCheckpoint = checkpoints[currentIndexPosition];

@@ -33,9 +33,7 @@ public class CameraMap : UnityEngine.MonoBehaviour {
 		
 		UnityEngine.Vector3 goalPosition = GetGoalPosition ();
 
-		UnityEngine.Vector3 playerUpCheckPosition = new UnityEngine.Vector3(goalPosition.x, goalPosition.y, goalPosition.z);
-
-		this.transform.position = UnityEngine.Vector3.Lerp(this.transform.position, playerUpCheckPosition, UnityEngine.Time.deltaTime * springiness);
+		this.transform.position = UnityEngine.Vector3.Lerp(this.transform.position, goalPosition, UnityEngine.Time.deltaTime * springiness);
 	}
 
 	/// <summary>

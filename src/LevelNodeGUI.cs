@@ -64,7 +64,7 @@ public class LevelNodeGUI : MonoBehaviour
 	/// <summary>
 	/// Does nothing before InitLevelNode has run, since playerLevelData is still null.
 	/// </summary>
-	public void SetSelected(bool b)
+	public void SetSelected(bool selected)
 	{
 		if (playerLevelData == null)
 			return;
@@ -72,7 +72,7 @@ public class LevelNodeGUI : MonoBehaviour
 		if (tweenScale != null)
 			tweenScale.cancel();
 		
-		if (b)
+		if (selected)
 		{
 			mSpriteRenderer.sprite = currentTexture;
 			halloTexture.SetActive(true);

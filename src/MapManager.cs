@@ -158,10 +158,10 @@ public class MapManager : MonoBehaviour
         confirmBoxLevelTitle.text = (currentDistrictData.id + 1) + "-" + (currentData.index +1) + ". " + currentDistrictData.districtName;
 
         // Stars clamped to 0..3 to fit the three star images.
-        int i1 = _playerData.nbStars;
-		i1 = Mathf.Clamp(i1, 0, 3);
+        int starCount = _playerData.nbStars;
+		starCount = Mathf.Clamp(starCount, 0, 3);
 		
-		for (int i = 0; i < i1; i++)
+		for (int i = 0; i < starCount; i++)
 		{
 			stars[i].sprite = unlockedStarSprite;
         }
@@ -171,9 +171,9 @@ public class MapManager : MonoBehaviour
 
 		// Title describes the next objective: 0 stars shows objective 0, 2 or 3 stars show
 		// objective 2.
-		i1 = Mathf.Clamp(i1, 0, 2);
+		starCount = Mathf.Clamp(starCount, 0, 2);
 
-        confirmBoxObjectiveTitle.text = localizationManager.GetText(currentData.objectives[i1].assetRef.name).Replace("%X%", "" + currentData.objectives[i1].value);
+        confirmBoxObjectiveTitle.text = localizationManager.GetText(currentData.objectives[starCount].assetRef.name).Replace("%X%", "" + currentData.objectives[starCount].value);
         confirmLevelBox.gameObject.SetActive(true);
 
         // Grows the box from zero scale and fades the backdrop to half alpha in 0.15 s.
@@ -204,13 +204,13 @@ public class MapManager : MonoBehaviour
 	/// </summary>
 	public void OnCloseConfirmBox()
 	{
-        LTDescr ldop = LeanTween.scale(confirmLevelBox, new Vector3(0f, 0f, 0f), 0.15f).setEase(LeanTweenType.easeInOutCirc).setOnComplete(OnScaleBackComplete);
+        LeanTween.scale(confirmLevelBox, new Vector3(0f, 0f, 0f), 0.15f).setEase(LeanTweenType.easeInOutCirc).setOnComplete(OnScaleBackComplete);
         LeanTween.alpha(blackBg, 0f, 0.15f).setEase(LeanTweenType.easeInOutCirc);
 	}
 
     public void OnConfirmPlayLevel()
     {
-        LTDescr ldop = LeanTween.scale(confirmLevelBox, new Vector3(0f, 0f, 0f), 0.15f).setEase(LeanTweenType.easeInOutCirc).setOnComplete(OnScaleBackCompleteAndConfirmPlay);
+        LeanTween.scale(confirmLevelBox, new Vector3(0f, 0f, 0f), 0.15f).setEase(LeanTweenType.easeInOutCirc).setOnComplete(OnScaleBackCompleteAndConfirmPlay);
         LeanTween.alpha(blackBg, 0f, 0.15f).setEase(LeanTweenType.easeInOutCirc);
     }
 

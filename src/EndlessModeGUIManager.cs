@@ -137,9 +137,9 @@ public class EndlessModeGUIManager : MonoBehaviour
 
         // The extra slot is the bonus run; with 3 possessed characters there are 4 slots and the
         // label reads "x / 4".
-        int amount = playerCharacters.Count + 1;
+        int slotCount = playerCharacters.Count + 1;
 
-        int currentHasbeenTries = 0;
+        int playedTries = 0;
 
         // Slots are numbered from 0; the last index, equal to the possessed count, is passed as
         // the bonus slot.
@@ -160,7 +160,7 @@ public class EndlessModeGUIManager : MonoBehaviour
                 data = collectionManager.GetCharacterDataById(resultTry.characterId);
                 // Counts only slots whose stored result names a character, meaning runs already
                 // played.
-                currentHasbeenTries++;
+                playedTries++;
             }
 
             gui.Refresh(i, playerData, i + 1 == playerCharacters.Count + 1, resultTry, data != null ? GetSpriteByName(data.spriteName) : null);
@@ -180,7 +180,7 @@ public class EndlessModeGUIManager : MonoBehaviour
             endlessModeTries.Add(gui);
         }
 
-        remainingPlayersText.text = localizationManager.GetText("[TIP-REMAINING-ENDLESS-TRIES]") + " " + currentHasbeenTries + " / " + amount;
+        remainingPlayersText.text = localizationManager.GetText("[TIP-REMAINING-ENDLESS-TRIES]") + " " + playedTries + " / " + slotCount;
 
         // District tiles and selection are reset only on a full reset, so the midnight refresh
         // keeps the chosen district.

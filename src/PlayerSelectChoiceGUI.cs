@@ -44,9 +44,9 @@ public class PlayerSelectChoiceGUI : MonoBehaviour
 		sprites = Resources.LoadAll<Sprite>("DynamicData/Players/Players/Characters/Sprites/");
 	}
 
-	public void SetBonus(bool b)
+	public void SetBonus(bool bonus)
 	{
-		isBonus = b;
+		isBonus = bonus;
 		if (isBonus)
 		{
 			if (characterData != null)

@@ -257,15 +257,15 @@ public class QuickPlayersSelectionManager : MonoBehaviour
 	
 	private void DisplayPopUp_freeRun(bool noMoreVideos)
 	{
-		string locale = string.Empty;
+		string message = string.Empty;
 		if (noMoreVideos) 
 		{
-			locale = localizationManager.GetText("[QUICK-SELECT-NO-MORE-VIDEOS]");
+			message = localizationManager.GetText("[QUICK-SELECT-NO-MORE-VIDEOS]");
 		}
 		// The "no more videos" text, when present, goes on the line above the price prompt.
 		// Otherwise the text starts with an empty line.
-		locale = locale + "\n" + localizationManager.GetText("[QUICK-SELECT-PAY-FOR-FREE-RUN]");
-		confirmBoxText_freeRun.text = locale;
+		message = message + "\n" + localizationManager.GetText("[QUICK-SELECT-PAY-FOR-FREE-RUN]");
+		confirmBoxText_freeRun.text = message;
 		
 		confirmBoxBlackBGImage_freeRun.enabled = true;
 		confirmBoxDisplayed_freeRun = true;

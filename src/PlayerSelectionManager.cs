@@ -437,12 +437,12 @@ public class PlayerSelectionManager : MonoBehaviour {
 						return c1.playerCharacterData.GetRemainingHurtTime(timeManager.GetUnbiasedTime()).CompareTo(c2.playerCharacterData.GetRemainingHurtTime(timeManager.GetUnbiasedTime()));
 					});
 					
-					CharacterData sel=sortedByRemainingTime[0];
-					switch(sel.playerType){
+					CharacterData soonestHealed=sortedByRemainingTime[0];
+					switch(soonestHealed.playerType){
 					case PlayerType.ATTACK:
 						currentTabIndex=0;               
 						for(int i=0;i<strickers.Count;i++){
-							if(strickers[i].id==sel.id){
+							if(strickers[i].id==soonestHealed.id){
 								currentPlayerSelectedIndex=i;
 								break;
 							}
@@ -451,7 +451,7 @@ public class PlayerSelectionManager : MonoBehaviour {
 					case PlayerType.MIDDLE:
 						currentTabIndex=1;			
 						for(int i=0;i<middles.Count;i++){
-							if(middles[i].id==sel.id){
+							if(middles[i].id==soonestHealed.id){
 								currentPlayerSelectedIndex=i;
 								break;
 							}
@@ -460,7 +460,7 @@ public class PlayerSelectionManager : MonoBehaviour {
 					case PlayerType.DEFENSE:
 						currentTabIndex=2;
 						for(int i=0;i<defensers.Count;i++){
-							if(defensers[i].id==sel.id){
+							if(defensers[i].id==soonestHealed.id){
 								currentPlayerSelectedIndex=i;
 								break;
 							}
@@ -469,7 +469,7 @@ public class PlayerSelectionManager : MonoBehaviour {
 					case PlayerType.GOAL_KEEPER:
 						currentTabIndex=3;
 						for(int i=0;i<goalKeepers.Count;i++){
-							if(goalKeepers[i].id==sel.id){
+							if(goalKeepers[i].id==soonestHealed.id){
 								currentPlayerSelectedIndex=i;
 								break;
 							}

@@ -54,7 +54,7 @@ public class LevelNodeGUI : MonoBehaviour
 	void OnMouseUpAsButton()
 	{
         if (hasAccess && map.playerSelectionBoard.shopPanelBoxGameObject.transform.localScale == Vector3.zero
-            && !map.playerSelectionBoard.IsPLayerPanelEnabled() && !this.map.confirmLevelBox.gameObject.activeInHierarchy)
+            && !map.playerSelectionBoard.IsPlayerPanelEnabled() && !this.map.confirmLevelBox.gameObject.activeInHierarchy)
         { 
 			mAudioSource.PlayOneShot(clicAudioClip);
 			map.TryToLoadLevel(levelData, playerLevelData, districtData);
@@ -64,7 +64,7 @@ public class LevelNodeGUI : MonoBehaviour
 	/// <summary>
 	/// Does nothing before InitLevelNode has run, since playerLevelData is still null.
 	/// </summary>
-	public void SetSelected(bool b)
+	public void SetSelected(bool selected)
 	{
 		if (playerLevelData == null)
 			return;
@@ -72,7 +72,7 @@ public class LevelNodeGUI : MonoBehaviour
 		if (tweenScale != null)
 			tweenScale.cancel();
 		
-		if (b)
+		if (selected)
 		{
 			mSpriteRenderer.sprite = currentTexture;
 			halloTexture.SetActive(true);

@@ -51,7 +51,7 @@ public class AnimTrigger : MonoBehaviour
 	/// </summary>
 	private void OnTriggerEnter(Collider coll)
 	{
-		if (!hasTriggered && coll.gameObject.tag.Equals("Player"))
+		if (!hasTriggered && coll.gameObject.tag.Equals(PLAYER_TAG))
 		{
 			hasTriggered = true;
 			if (!string.IsNullOrEmpty(animStateToTrigger))

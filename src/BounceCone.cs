@@ -27,7 +27,7 @@ public class BounceCone : MonoBehaviour
 	/// </summary>
 	private void OnTriggerEnter(Collider coll)
 	{
-		if (!collided && coll.gameObject.tag.Equals("Player"))
+		if (!collided && coll.gameObject.tag.Equals(PLAYER_TAG))
 		{
 			collided = true;
 			mAnimator.SetTrigger(triggerStateNames[Random.Range(0, triggerStateNames.Length)]);

@@ -10,7 +10,7 @@ public class FanTrigger : MonoBehaviour
 
 	private void OnTriggerEnter(Collider coll)
 	{
-		if (!collided && coll.gameObject.tag.Equals("Player"))
+		if (!collided && coll.gameObject.tag.Equals(PLAYER_TAG))
 		{
 			collided = true;
 			mAnimator.SetTrigger("Hurt");

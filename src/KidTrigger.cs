@@ -15,7 +15,7 @@ public class KidTrigger : MonoBehaviour
 
 	private void OnTriggerEnter(Collider coll)
 	{
-		if (!collided && coll.gameObject.tag.Equals("Player"))
+		if (!collided && coll.gameObject.tag.Equals(PLAYER_TAG))
 		{
 			collided = true;
 			mAnimator.SetTrigger("Hurt");

@@ -269,7 +269,7 @@ public class AvatarController : MonoBehaviour
 							{
 								GameObject prefabBall = Resources.Load<GameObject>("DynamicData/Players/Gabarits/Ball");
 								if(prefabBall != null) {
-									currentBall = (GameObject) Instantiate(prefabBall);
+									currentBall = Instantiate(prefabBall);
 									currentBall.transform.parent = transform;
 									currentBall.transform.localPosition = Vector3.zero;
 									currentBall.GetComponentInChildren<SkinnedMeshRenderer>().material = ballMaterial;

@@ -58,7 +58,7 @@ public class AvatarSlides : MonoBehaviour
 			yield return 0;
 		}
 		
-		SlideMinimumDuration = (float)dataManager.runnerData.SlideMinimumDuration;
+		SlideMinimumDuration = dataManager.runnerData.SlideMinimumDuration;
 		CurrentSlideMinimumDuration = SlideMinimumDuration;
 	}
 	

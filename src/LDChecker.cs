@@ -537,7 +537,7 @@ public class LDChecker : MonoBehaviour {
 		if(testManualLD){
 			// Test mode bypasses the pools. It needs lanesTestPattern and
 			// lanesObstaclesTestPattern to have an entry for every index reached.
-			newSplineData = Instantiate (lanesTestPattern[currentIndex]) as SplineLDData;
+			newSplineData = Instantiate (lanesTestPattern[currentIndex]);
 			if(!string.IsNullOrEmpty(lanesObstaclesTestPattern[currentIndex])){
 				Transform obstaclePattern = mPoolObstacles.Spawn(lanesObstaclesTestPattern[currentIndex]);
 				obstaclePattern.SetParent(newSplineData.transform);

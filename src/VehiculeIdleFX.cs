@@ -29,11 +29,11 @@ public class VehiculeIdleFX : MonoBehaviour
 
 	private void Start()
 	{
-		rotateTween = LeanTween.rotateAround(base.gameObject, Vector3.forward, Random.Range(forwardAxisMinAmount, forwardAxisMaxAmount) * (float)direction, forwardAxisRotationDuration).setEase(LeanTweenType.easeShake).setLoopClamp()
+		rotateTween = LeanTween.rotateAround(base.gameObject, Vector3.forward, Random.Range(forwardAxisMinAmount, forwardAxisMaxAmount) * direction, forwardAxisRotationDuration).setEase(LeanTweenType.easeShake).setLoopClamp()
 			.setRepeat(-1);
 		// Starts 0.25 s after the tilt. Both tweens repeat forever until OnDespawned cancels them
 		// by id.
-		moveTween = LeanTween.moveY(base.gameObject, base.transform.localPosition.y + Random.Range(yPosMinAmount, yPosMaxAmount) * (float)direction, verticalMoveDuration).setEase(LeanTweenType.easeShake).setLoopClamp()
+		moveTween = LeanTween.moveY(base.gameObject, base.transform.localPosition.y + Random.Range(yPosMinAmount, yPosMaxAmount) * direction, verticalMoveDuration).setEase(LeanTweenType.easeShake).setLoopClamp()
 			.setRepeat(-1)
 			.setDelay(0.25f);
 	}

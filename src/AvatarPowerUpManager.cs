@@ -121,13 +121,13 @@ public class AvatarPowerUpManager : MonoBehaviour {
 			for(int i = 0; i < boneNames.Length; i ++) {
 				Transform curBone = curModel.transform.FindChild(boneNames[i]);
 				if(curBone != null) {
-					GameObject tmpFX = (GameObject)GameObject.Instantiate(magnetFxPrefab);
-					if(tmpFX != null) {
+					GameObject boneFX = GameObject.Instantiate(magnetFxPrefab);
+					if(boneFX != null) {
 						// Parented without keeping world position, so the FX sits at the bone's
 						// local origin.
-						tmpFX.transform.SetParent(curBone, false);
-						tmpFX.SetActive(false);
-						magnetFXS[i] = tmpFX;
+						boneFX.transform.SetParent(curBone, false);
+						boneFX.SetActive(false);
+						magnetFXS[i] = boneFX;
 					}
 				}
 			}
@@ -167,19 +167,18 @@ public class AvatarPowerUpManager : MonoBehaviour {
 			case BonusType.FAST_FORWARD:
 			case BonusType.SUPER_START:
 			
-				// Despite its name this flag is true only for INVULNERABILITY; a true value with
-				// neither flag set means FAST_FORWARD.
-				bool bIsInvFF = (CurrentPowerUp.type == BonusType.INVULNERABILITY);
-				bool bIsInvSS = (CurrentPowerUp.type == BonusType.SUPER_START);
+				// With neither flag set the type is FAST_FORWARD.
+				bool isInvulnerability = (CurrentPowerUp.type == BonusType.INVULNERABILITY);
+				bool isSuperStart = (CurrentPowerUp.type == BonusType.SUPER_START);
 				
 				// Taking invulnerability ends the fast-forward run bonus GUI so the two never show
 				// at once.
-				if (b && bIsInvFF)
+				if (b && isInvulnerability)
 					avatarBonusRunManager.StopFastForward();
 				
-				if (b && !bIsInvFF && !bIsInvSS) {
+				if (b && !isInvulnerability && !isSuperStart) {
 					fastForwardFX.SetActive(true);
-				} else if (b && !bIsInvFF && bIsInvSS) {
+				} else if (b && !isInvulnerability && isSuperStart) {
 					superStartFX.SetActive(true);
 				} else if (!b) {
 					fastForwardFX.SetActive(false);
@@ -187,9 +186,9 @@ public class AvatarPowerUpManager : MonoBehaviour {
 				}
 				
 				if (b) {
-					if (bIsInvFF) {
+					if (isInvulnerability) {
 						avatarController.ChangeAvatarAppearance(invincibleMaterial, invincibleMaterial);
-					} else if (bIsInvSS) {
+					} else if (isSuperStart) {
 						avatarController.ChangeAvatarAppearance(invincibleMaterial_SS, invincibleMaterial_SS);
 					} else {
 						avatarController.ChangeAvatarAppearance(invincibleMaterial_FF, invincibleMaterial_FF);

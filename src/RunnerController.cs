@@ -331,15 +331,15 @@ public class RunnerController : MonoBehaviour
             // a lane switch in this frame has already put it on another spline.
             if (direction != 1 && Spline == splineMovedOn)
             {
-                float checkForFollowingSplinResult;
+                float followingSplineTF;
                 CurvySpline checkForFollowingSplineResult = null;
                 // A downward ray finds a spline under the runner first; the level checker is asked
                 // only when none is hit.
-                RayCastObstacleResult rayCastResultFollow = RaycastForFollowUpSplineSimple(Vector3.down, out checkForFollowingSplineResult, out checkForFollowingSplinResult, MAX_RAYCAST_DISTANCE_DOWN, false,true);
+                RayCastObstacleResult rayCastResultFollow = RaycastForFollowUpSplineSimple(Vector3.down, out checkForFollowingSplineResult, out followingSplineTF, MAX_RAYCAST_DISTANCE_DOWN, false,true);
                 if (rayCastResultFollow == RayCastObstacleResult.NONE)
                 {
                     Spline = checkForFollowingSplineResult;
-                    TF = checkForFollowingSplinResult;
+                    TF = followingSplineTF;
                 }
 
                 if (checkForFollowingSplineResult == null)
@@ -348,8 +348,7 @@ public class RunnerController : MonoBehaviour
                 if (checkForFollowingSplineResult != null)
                 {
                     Spline = checkForFollowingSplineResult;
-                    float newTF = checkForFollowingSplineResult.GetNearestPointTF(mTransform.position);
-                    TF = newTF;
+                    TF = checkForFollowingSplineResult.GetNearestPointTF(mTransform.position);
                     newPosOnSpline = Spline.Interpolate(TF);
 					// Counts as airborne when the new spline is more than 0.1 units above or below
 					// the runner.
@@ -380,8 +379,7 @@ public class RunnerController : MonoBehaviour
                         {
                             // Falls toward the spline at a fixed rate of Gravity units per second,
                             // e.g. 6 * 0.016 s is about 0.1 units per frame.
-                            Vector3 newPos = mTransform.position - (offset.normalized * Gravity * Time.deltaTime);
-                            mTransform.position = newPos;
+                            mTransform.position = mTransform.position - (offset.normalized * Gravity * Time.deltaTime);
 
                             if (!avatarController.IsFalling())
                             {
@@ -487,13 +485,13 @@ public class RunnerController : MonoBehaviour
     /// </summary>
     private RayCastObstacleResult TrySwitchLane(Vector3 dir)
     {
-        CurvySpline checkForFollowingSplinResult;
+        CurvySpline checkForFollowingSplineResult;
         float rayCastFollowResult;
-        RayCastObstacleResult rayCastResultFollow = RaycastForFollowUpSplineSimple(dir, out checkForFollowingSplinResult, out rayCastFollowResult, MAX_RAYCAST_DISTANCE_SIDES, true, false);
+        RayCastObstacleResult rayCastResultFollow = RaycastForFollowUpSplineSimple(dir, out checkForFollowingSplineResult, out rayCastFollowResult, MAX_RAYCAST_DISTANCE_SIDES, true, false);
 
         if (rayCastResultFollow == RayCastObstacleResult.NONE)
         {
-            Spline = checkForFollowingSplinResult;
+            Spline = checkForFollowingSplineResult;
             TF = rayCastFollowResult;
         }
 

@@ -669,7 +669,7 @@ public class AvatarController : MonoBehaviour
 		}
 	}
 	
-	public void TriggerPhotFlash()
+	public void TriggerPhotoFlash()
 	{
 		if(!IsDead) flashTrigger.Trigger();
 	}
@@ -800,23 +800,23 @@ public class AvatarController : MonoBehaviour
 
 			// Obstacle tag picks the hurt animation; any tag other than the two fall tags plays
 			// the normal one.
-			CollisionAnimationType collAnimT = CollisionAnimationType.NORMAL; 
+			CollisionAnimationType collisionAnimType = CollisionAnimationType.NORMAL; 
 			switch (tagName) {
 
 			case TAG_FORWARD_ANIM:
-				collAnimT = CollisionAnimationType.FORWARD;
+				collisionAnimType = CollisionAnimationType.FORWARD;
 					break;
 				case TAG_BACKWARD_ANIM:
-					collAnimT = CollisionAnimationType.BACKWARD;
+					collisionAnimType = CollisionAnimationType.BACKWARD;
 					break;
 				default :
-					collAnimT = CollisionAnimationType.NORMAL;
+					collisionAnimType = CollisionAnimationType.NORMAL;
 					break;
 			}
 
 			StartCoroutine("WaitForEndOfShake");
 
-			animPool.SetInteger("HurtAnimType", (int) collAnimT);
+			animPool.SetInteger("HurtAnimType", (int) collisionAnimType);
 			animPool.SetBool("IsDead", true);
 
 			if(runBonusManager.HasContinue)

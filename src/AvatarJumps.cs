@@ -161,15 +161,11 @@ public class AvatarJumps : MonoBehaviour
 		
 		SetInAir(true);
 
-        float startTime = Time.time;
-        
         // The target height is read once, so later spline changes do not move it.
         float yWhereShouldAvatarBe = avatarController.runnerController.mLastPosOnSpline.y;
         float startPos = mTransform.position.y;
 		while(mTransform.position.y > yWhereShouldAvatarBe) {
-			float f = (Time.time - startTime)/FallTime*10;
-			float y = startPos - Mathf.Lerp(mTransform.position.y, yWhereShouldAvatarBe, Time.deltaTime);							
-			jumpStatus.mFallDelta = y;
+			jumpStatus.mFallDelta = startPos - Mathf.Lerp(mTransform.position.y, yWhereShouldAvatarBe, Time.deltaTime);
             yield return 0;
         }
         jumpStatus.mFallDelta = 0f;

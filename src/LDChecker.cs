@@ -341,7 +341,6 @@ public class LDChecker : MonoBehaviour {
 		bool createObstacles = false;
 
 		if(!ReachedEndOfLevel){
-			bool isTrick = currentSplineLDData.laneData.laneName.Contains("TricksZone");
 			sectionRandomValue = GetRandomSectionPos(randomValue);
 			sectionName = zoneLanesData[randomValue][sectionRandomValue].laneName;
 
@@ -457,9 +456,7 @@ public class LDChecker : MonoBehaviour {
 			CurvySpline newSpline = runnerController.Spline;
 
 			if(newSpline != null){
-				Transform end = newSpline.tag.Equals("LeftCurve") ? data.leftEnd : data.rightEnd;
-
-				return end;				
+				return newSpline.tag.Equals("LeftCurve") ? data.leftEnd : data.rightEnd;
 			}
 		}
 
@@ -499,7 +496,7 @@ public class LDChecker : MonoBehaviour {
 	/// <returns>The random LD part.</returns>
 	private int GetRandomLDPart(bool startWithCurve){
 		int randomValue = 0;
-		bool isOnTCurve = currentSplineLDData.laneData.laneType == LaneType.T_CURVE
+		bool isOnCurve = currentSplineLDData.laneData.laneType == LaneType.T_CURVE
 			|| currentSplineLDData.laneData.laneType == LaneType.RIGHT_CURVE
 			|| currentSplineLDData.laneData.laneType == LaneType.LEFT_CURVE;
 		if(startWithCurve){
@@ -508,7 +505,7 @@ public class LDChecker : MonoBehaviour {
 			randomValue = Random.Range(0, System.Enum.GetValues(typeof(LaneType)).Length);
 		}
 
-		if(isOnTCurve){
+		if(isOnCurve){
 			if(randomValue == 1 || randomValue == 3 || randomValue == 2){
 				return GetRandomLDPart(startWithCurve);
 			}			
@@ -584,22 +581,17 @@ public class LDChecker : MonoBehaviour {
 			currentGlobalLaneRotation += newSpline.tag.Equals("LeftCurve") ? -90 : 90;
 
 			if(newSpline.gameObject.tag.Equals("LeftCurve")){
-				CurvySplineSegment left = newSplineData.leftStartSegment;
-
-				left.ConnectTo(newSpline.LastVisibleControlPoint, CurvyConnection.HeadingMode.Sharp);
+				newSplineData.leftStartSegment.ConnectTo(newSpline.LastVisibleControlPoint, CurvyConnection.HeadingMode.Sharp);
 
 				currentSplineLDData.centerEndSegment.ConnectTo(newSplineData.centerStartSegment, CurvyConnection.HeadingMode.Sharp);
 				currentSplineLDData.rightEndSegment.ConnectTo(newSplineData.rightStartSegment, CurvyConnection.HeadingMode.Sharp);
 			}else{
-				CurvySplineSegment right = newSplineData.rightStartSegment;
-
-				right.ConnectTo(newSpline.LastVisibleControlPoint, CurvyConnection.HeadingMode.Sharp);
+				newSplineData.rightStartSegment.ConnectTo(newSpline.LastVisibleControlPoint, CurvyConnection.HeadingMode.Sharp);
 
 				currentSplineLDData.centerSecondaryEndSegment.ConnectTo(newSplineData.centerStartSegment, CurvyConnection.HeadingMode.Sharp);
 				currentSplineLDData.leftSecondaryEndSegment.ConnectTo(newSplineData.leftStartSegment, CurvyConnection.HeadingMode.Sharp);
 			}			
 		}else if(currentSplineLDData.laneData.laneType == LaneType.LEFT_CURVE){
-			CurvySpline newSpline = runnerController.Spline;
 			currentGlobalLaneRotation -= 90;
 
 			currentSplineLDData.leftEndSegment.ConnectTo(newSplineData.leftStartSegment, CurvyConnection.HeadingMode.Sharp);
@@ -607,7 +599,6 @@ public class LDChecker : MonoBehaviour {
 			currentSplineLDData.rightEndSegment.ConnectTo(newSplineData.rightStartSegment, CurvyConnection.HeadingMode.Sharp);
 
 		}else if(currentSplineLDData.laneData.laneType == LaneType.RIGHT_CURVE){
-			CurvySpline newSpline = runnerController.Spline;
 			currentGlobalLaneRotation += 90;
 
 			currentSplineLDData.leftEndSegment.ConnectTo(newSplineData.leftStartSegment, CurvyConnection.HeadingMode.Sharp);

@@ -438,9 +438,9 @@ public class RunnerController : MonoBehaviour
 
         // The lane direction is taken from the runner's right, so a positive value moves right and
         // a negative one left.
-        RayCastObstacleResult ray = TrySwitchLane(directionToSwitch * mTransform.right);
+        RayCastObstacleResult switchResult = TrySwitchLane(directionToSwitch * mTransform.right);
 
-        if (ray == RayCastObstacleResult.NONE)
+        if (switchResult == RayCastObstacleResult.NONE)
         {
             if (!avatarController.IsSliding() && !avatarController.IsInTheAir())
                 avatarController.ChangeAnimStateTrigger(directionToSwitch > 0 ? "R-switch" : "L-switch");
@@ -451,7 +451,7 @@ public class RunnerController : MonoBehaviour
             // Picks a random clip; the array must not be empty.
             actionAudioSource.PlayOneShot(switchLaneSounds[Random.Range(0,switchLaneSounds.Length)]);
         }
-        else if (ray == RayCastObstacleResult.OBSTACLE)
+        else if (switchResult == RayCastObstacleResult.OBSTACLE)
         {
             if (!avatarController.IsInTheAir() && !avatarController.IsSliding())
             {
@@ -486,13 +486,13 @@ public class RunnerController : MonoBehaviour
     private RayCastObstacleResult TrySwitchLane(Vector3 dir)
     {
         CurvySpline checkForFollowingSplineResult;
-        float rayCastFollowResult;
-        RayCastObstacleResult rayCastResultFollow = RaycastForFollowUpSplineSimple(dir, out checkForFollowingSplineResult, out rayCastFollowResult, MAX_RAYCAST_DISTANCE_SIDES, true, false);
+        float followingSplineTF;
+        RayCastObstacleResult rayCastResultFollow = RaycastForFollowUpSplineSimple(dir, out checkForFollowingSplineResult, out followingSplineTF, MAX_RAYCAST_DISTANCE_SIDES, true, false);
 
         if (rayCastResultFollow == RayCastObstacleResult.NONE)
         {
             Spline = checkForFollowingSplineResult;
-            TF = rayCastFollowResult;
+            TF = followingSplineTF;
         }
 
         return rayCastResultFollow;

@@ -26,9 +26,9 @@ public class DistanceManager : MonoBehaviour
 	/// <summary>
 	/// Adds the value as a delta rather than setting an absolute distance.
 	/// </summary>
-	public void UpdateDistance(int newDistance)
+	public void UpdateDistance(int distanceToAdd)
 	{
-		currentDistance += newDistance;
+		currentDistance += distanceToAdd;
 		
 		if (OnDistanceUpdate != null)
 			OnDistanceUpdate(currentDistance);

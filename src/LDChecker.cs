@@ -506,7 +506,7 @@ public class LDChecker : MonoBehaviour {
 		}
 
 		if(isOnCurve){
-			if(randomValue == 1 || randomValue == 3 || randomValue == 2){
+			if(randomValue == (int)LaneType.T_CURVE || randomValue == (int)LaneType.RIGHT_CURVE || randomValue == (int)LaneType.LEFT_CURVE){
 				return GetRandomLDPart(startWithCurve);
 			}			
 		}

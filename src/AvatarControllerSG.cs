@@ -362,10 +362,10 @@ public class AvatarControllerSG : MonoBehaviour {
 		return null;
 	}
 
-	private void SetGamePlayEnabled(SpecialGamePlay gamePlay, bool b)
+	private void SetGamePlayEnabled(SpecialGamePlay gamePlay, bool isEnabled)
 	{
 		if (gamePlay != null)
-			gamePlay.enabled = b;
+			gamePlay.enabled = isEnabled;
 	}
 
 	//===========================================================

@@ -35,7 +35,7 @@ public class AvatarDefenderControllerSG : SpecialGamePlay
         
 		_isActivated = true;
 		
-		SlideMinimumDuration = (float)dataManager.runnerData.SlideMinimumDuration;
+		SlideMinimumDuration = dataManager.runnerData.SlideMinimumDuration;
 	}
 	
 	/// <summary>
@@ -43,9 +43,7 @@ public class AvatarDefenderControllerSG : SpecialGamePlay
 	/// obstacle or while slide input is held.
 	/// </summary>
 	IEnumerator DoSlide() {
-		AudioClip slideSound;
-		slideSound = slideSounds[Random.Range(0, slideSounds.Length)];
-		slideAudioSource.clip = slideSound;
+		slideAudioSource.clip = slideSounds[Random.Range(0, slideSounds.Length)];
 		slideAudioSource.Play();
 		
 		slideStatus.sliding = true;

@@ -150,7 +150,6 @@ public class AvatarSpecialGamePlayManager : MonoBehaviour {
 		float baseDur = CalculateBaseDuration (data);
 		// Character bonus is a percentage of the upgraded duration: 12 with timeBonusSG 25 gives
 		// 15.
-		float realDur = baseDur + ((baseDur * avatarControllerSG.GetCharacter().timeBonusSG) / 100f);
-        currentSpecialGamePlayDataDuration = realDur;
+		currentSpecialGamePlayDataDuration = baseDur + ((baseDur * avatarControllerSG.GetCharacter().timeBonusSG) / 100f);
 	}
 }

@@ -15,7 +15,7 @@ public class AvatarStrikerControllerSG : SpecialGamePlay
 	
 	private bool _isActivated = false;
 	private Transform mTransform;
-	private AudioSource strickerAudioSource;
+	private AudioSource strikerAudioSource;
 	private bool isStricking;
 	private GameObject currentTarget;
 	private bool isStopped = false;
@@ -23,10 +23,10 @@ public class AvatarStrikerControllerSG : SpecialGamePlay
 	void Awake() {
 		mTransform = transform;
 		
-		strickerAudioSource = gameObject.AddComponent<AudioSource> ();			
-        strickerAudioSource.playOnAwake = false;
-        strickerAudioSource.loop = false;
-		strickerAudioSource.spatialBlend = 0.0f; 
+		strikerAudioSource = gameObject.AddComponent<AudioSource> ();			
+        strikerAudioSource.playOnAwake = false;
+        strikerAudioSource.loop = false;
+		strikerAudioSource.spatialBlend = 0.0f; 
 	}
 	
 	public override void StartGamePlay() {
@@ -89,14 +89,14 @@ public class AvatarStrikerControllerSG : SpecialGamePlay
 
 	private void ProcessStrike() {
 		if(currentTarget == null) {
-			strickerAudioSource.PlayOneShot(bad);
+			strikerAudioSource.PlayOneShot(bad);
 			avatarController.ChangeAnimStateTrigger("Reprise-Fail");
 			StopCoroutine("WaitForEndOfStrike");
 			StartCoroutine("WaitForEndOfStrike");
 			avatarController.ChangeAnimStateTriggerOnBall("Reprise-Fail");
 			avatarController.PlaySpecialGamePlayFx(SpecialGamePlayFxType.RED_CONFETTI);
 		} else {
-			strickerAudioSource.PlayOneShot(good);
+			strikerAudioSource.PlayOneShot(good);
 			StartCoroutine("WaitAndGoalSound");
 			StartCoroutine("WaitAnndShootSound");
 			avatarController.ChangeAnimStateTrigger("Reprise");
@@ -121,12 +121,12 @@ public class AvatarStrikerControllerSG : SpecialGamePlay
 
 	private IEnumerator WaitAndGoalSound(){
 		yield return new WaitForSeconds(1);
-		strickerAudioSource.PlayOneShot (goal);
+		strikerAudioSource.PlayOneShot (goal);
 	}
 
 	private IEnumerator WaitAnndShootSound(){
 		yield return new WaitForSeconds(.3f);
-		strickerAudioSource.PlayOneShot (shoot);
+		strikerAudioSource.PlayOneShot (shoot);
 	}
 	
 	void Update() {

@@ -152,8 +152,7 @@ public class BonusGUIManager : MonoBehaviour
 			{
 				// Fraction of the time used, from 0 to 1. For example, 3 s into a 10 s bonus gives
 				// 0.3.
-				float num = (Time.time - startTime) / currentDuration;
-				fillBackground.fillAmount = num;
+				fillBackground.fillAmount = (Time.time - startTime) / currentDuration;
 				// Adds one second to the time left, so 2.4 s remaining is passed to formatTime as
 				// 3.4.
 				bonusTimerText.text = StaticMath.formatTime(currentDuration - (Time.time - startTime) + 1f);

@@ -11,7 +11,7 @@ public class BonusRunGUIManager : MonoBehaviour
 
 	public GameObject finalPos;
 
-	private Vector3 intialPos;
+	private Vector3 initialPos;
 
 	private RunBonusData currentRunBonusData;
 
@@ -53,7 +53,7 @@ public class BonusRunGUIManager : MonoBehaviour
 
 	private void Awake()
 	{
-		intialPos = resultBonus.transform.position;
+		initialPos = resultBonus.transform.position;
 		dataManager = DataManager.GetInstance();
 		staticRunBonusData = dataManager.runBonuses;
 		randomList = new List<RunBonusData>();
@@ -108,7 +108,7 @@ public class BonusRunGUIManager : MonoBehaviour
 			LeanTween.scale(bonusIcon.GetComponent<RectTransform>(), new Vector3(1f, 1f, 1f), 0.2f).setFrom(Vector3.zero);
 			// Icons change every 0.1 s until rouletteTotalDuration passes, so 1.5 s shows about 15
 			// icons.
-			while ((float)(Time.time - timer) <= rouletteTotalDuration)
+			while (Time.time - timer <= rouletteTotalDuration)
 			{
 				bonusIcon.sprite = randomList[currentIndex].icon;
 				yield return new WaitForSeconds(0.1f);
@@ -147,7 +147,7 @@ public class BonusRunGUIManager : MonoBehaviour
 			{
 				resultBonus.text = localizationManager.GetText(currentRunBonusData.localeIdentifier);
 			}
-			resultBonus.transform.position = intialPos;
+			resultBonus.transform.position = initialPos;
 			LeanTween.move(resultBonus.gameObject, finalPos.transform.position, 0.7f).setEase(LeanTweenType.easeOutSine);
 			LeanTween.textAlpha(resultBonus.rectTransform, 1f, 0.2f);
 			yield return new WaitForSeconds(1.5f);
@@ -167,7 +167,7 @@ public class BonusRunGUIManager : MonoBehaviour
 			{
 				resultBonus.text = localizationManager.GetText(currentRunBonusData.localeIdentifier);
 			}
-			resultBonus.transform.position = intialPos;
+			resultBonus.transform.position = initialPos;
 			LeanTween.move(resultBonus.gameObject, finalPos.transform.position, 0.7f).setEase(LeanTweenType.easeOutSine);
 			LeanTween.textAlpha(resultBonus.rectTransform, 1f, 0.2f);
 			yield return new WaitForSeconds(1.5f);
@@ -203,15 +203,15 @@ public class BonusRunGUIManager : MonoBehaviour
 		LeanTween.scale(bonusIcon.GetComponent<RectTransform>(), new Vector3(1f, 1f, 1f), 0.2f).setFrom(Vector3.zero);
 	}
 
-	private void Shuffle(List<RunBonusData> a)
+	private void Shuffle(List<RunBonusData> list)
 	{
-		for (int i = a.Count - 1; i > 0; i--)
+		for (int i = list.Count - 1; i > 0; i--)
 		{
 			// The integer Random.Range excludes its upper bound, so i + 1 lets index be i itself.
 			int index = Random.Range(0, i + 1);
-			RunBonusData value = a[i];
-			a[i] = a[index];
-			a[index] = value;
+			RunBonusData value = list[i];
+			list[i] = list[index];
+			list[index] = value;
 		}
 	}
 }

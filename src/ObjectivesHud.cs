@@ -123,8 +123,8 @@ public class ObjectivesHud : MonoBehaviour {
 
         superStartTextQty.text = "x" + playerDataManager.playerData.nbSuperStarts;
 
-		((Button)superStartButton.GetComponent<Button>()).interactable = playerDataManager.playerData.nbSuperStarts > 0;
-		((Button)superStartButton2.GetComponent<Button>()).interactable = playerDataManager.playerData.nbSuperStarts > 0;
+		superStartButton.GetComponent<Button>().interactable = playerDataManager.playerData.nbSuperStarts > 0;
+		superStartButton2.GetComponent<Button>().interactable = playerDataManager.playerData.nbSuperStarts > 0;
     }
 
     public void RefreshNbSuperStarts()

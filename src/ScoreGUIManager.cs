@@ -171,11 +171,11 @@ public class ScoreGUIManager : MonoBehaviour
 	{
 		// Points are added one at a time, 0.15 s apart. Adding 5 takes 0.75 s, counting the wait
 		// after the last point.
-		StartCoroutine(AddMutlipleScoreInARow(scoreToAdd,playerTransform));
+		StartCoroutine(AddMultipleScoreInARow(scoreToAdd,playerTransform));
 		StartCoroutine(WaitForMessageCooldown(scoreToAdd));
 	}
 	
-	IEnumerator AddMutlipleScoreInARow(int scoreToAdd,Transform playerTransform)
+	IEnumerator AddMultipleScoreInARow(int scoreToAdd,Transform playerTransform)
 	{
 		for(int i=0; i<scoreToAdd;i++)
 		{

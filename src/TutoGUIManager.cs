@@ -136,14 +136,14 @@ public class TutoGUIManager : MonoBehaviour
 			break;
 		}
 		displayTuto = true;
-		StartCoroutine(ProcesSwipe());
+		StartCoroutine(ProcessSwipe());
 	}
 	
 	/// <summary>
 	/// This hides the hint but leaves the time scale slowed; only the StopDisplay methods restore
 	/// it.
 	/// </summary>
-	IEnumerator ProcesSwipe()
+	IEnumerator ProcessSwipe()
 	{
 		Time.timeScale = slowScale;
 		tutoGUI.SetActive(true);

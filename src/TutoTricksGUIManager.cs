@@ -42,7 +42,7 @@ public class TutoTricksGUIManager : MonoBehaviour
 		hand.transform.rotation = originalHandRotation;
 	
 		displayTuto = true;
-		StartCoroutine(ProcesSwipe());
+		StartCoroutine(ProcessSwipe());
 	}
 	
 	private void SetNextMovement()
@@ -78,7 +78,7 @@ public class TutoTricksGUIManager : MonoBehaviour
 	}
 	
 	
-	IEnumerator ProcesSwipe()
+	IEnumerator ProcessSwipe()
 	{
 		tutoGUI.SetActive(true);
 		arrow.SetActive(true);

@@ -347,64 +347,64 @@ public class FieldManager : MonoBehaviour {
 	
 	private void AddNewDummies()
 	{
-		Transform goalTransformDummies = mSpawnPool.Spawn("[OBS]-Dummy");
+		Transform dummy = mSpawnPool.Spawn("[OBS]-Dummy");
 		float random = Random.value;
 		float randomAngleOffset = Random.Range (dummiesAngleOffsetMin, dummiesAngleOffsetMax);
 		// The x scale sign mirrors the dummy to face the side it sits on; 295 degrees is the base
 		// angle every dummy is offset from.
 		if(currentSpecialGamePlay.type == BonusType.TACLE_PHASE){
 			if (random > 0.5f) {
-				goalTransformDummies.transform.localPosition = new Vector3 (1.75f, ZERO, ZERO);
-				goalTransformDummies.localScale = new Vector3 (1f, 1f, 1f);
+				dummy.transform.localPosition = new Vector3 (1.75f, ZERO, ZERO);
+				dummy.localScale = new Vector3 (1f, 1f, 1f);
 			} else {
-				goalTransformDummies.transform.localPosition = new Vector3 (-1.75f, ZERO, ZERO);
-				goalTransformDummies.localScale = new Vector3 (-1f, 1f, 1f);
+				dummy.transform.localPosition = new Vector3 (-1.75f, ZERO, ZERO);
+				dummy.localScale = new Vector3 (-1f, 1f, 1f);
 			}
-			goalTransformDummies.localEulerAngles = new Vector3(295f + totalAngleDummies + randomAngleOffset ,ZERO ,ZERO);
+			dummy.localEulerAngles = new Vector3(295f + totalAngleDummies + randomAngleOffset ,ZERO ,ZERO);
 		}
 		else if(currentSpecialGamePlay.type == BonusType.DRIBBLE_PHASE || currentSpecialGamePlay.type == BonusType.SHOOT_PHASE){
-			goalTransformDummies.transform.localPosition = Vector3.zero;
+			dummy.transform.localPosition = Vector3.zero;
 			if (random > 0.5f) {
-				goalTransformDummies.transform.localPosition = new Vector3 (1.25f, ZERO, ZERO);
-				goalTransformDummies.localScale = new Vector3 (1f, 1f, 1f);
+				dummy.transform.localPosition = new Vector3 (1.25f, ZERO, ZERO);
+				dummy.localScale = new Vector3 (1f, 1f, 1f);
 			} else {
-				goalTransformDummies.transform.localPosition = new Vector3 (-1.25f, ZERO, ZERO);
-				goalTransformDummies.localScale = new Vector3 (-1f, 1f, 1f);
+				dummy.transform.localPosition = new Vector3 (-1.25f, ZERO, ZERO);
+				dummy.localScale = new Vector3 (-1f, 1f, 1f);
 			}
-			goalTransformDummies.localEulerAngles = new Vector3(295f + totalAngleDummies + randomAngleOffset ,ZERO ,ZERO);
+			dummy.localEulerAngles = new Vector3(295f + totalAngleDummies + randomAngleOffset ,ZERO ,ZERO);
 		}
-		goalTransformDummies.SendMessage("Init", currentSpecialGamePlay.type);
+		dummy.SendMessage("Init", currentSpecialGamePlay.type);
 		
 		// The offset accumulates, so each new dummy sits one random step beyond the previous one.
 		totalAngleDummies += randomAngleOffset;
 		
-		dummies.AddLast(goalTransformDummies);
+		dummies.AddLast(dummy);
 	
 	}
 	
 	private void AddNewTarget()
 	{
-		Transform goalTransformDummies = mSpawnPool.Spawn("[OBS]-Target");
+		Transform target = mSpawnPool.Spawn("[OBS]-Target");
 		float random = Random.value;
 		float randomAngleOffset = Random.Range (targetsAngleOffsetMin, targetsAngleOffsetMax);
 		// Only the shoot phase places targets, spread evenly over three lanes; other phases keep
 		// the spawned transform as it comes from the pool.
 		if(currentSpecialGamePlay.type == BonusType.SHOOT_PHASE){
-			goalTransformDummies.transform.localPosition = Vector3.zero;
+			target.transform.localPosition = Vector3.zero;
 			if (random > 0.66f) {
-				goalTransformDummies.transform.localPosition = new Vector3 (2.5f, ZERO, ZERO);
+				target.transform.localPosition = new Vector3 (2.5f, ZERO, ZERO);
 			} else if (random > 0.33f && random <= 0.66f) {
-				goalTransformDummies.transform.localPosition = new Vector3 (ZERO, ZERO, ZERO);
+				target.transform.localPosition = new Vector3 (ZERO, ZERO, ZERO);
 			} else {
-				goalTransformDummies.transform.localPosition = new Vector3 (-2.5f, ZERO, ZERO);			
+				target.transform.localPosition = new Vector3 (-2.5f, ZERO, ZERO);			
 			}
-			goalTransformDummies.localEulerAngles = new Vector3(15f + totalAngleTargets + randomAngleOffset , ZERO, 180f);
+			target.localEulerAngles = new Vector3(15f + totalAngleTargets + randomAngleOffset , ZERO, 180f);
 		}
 	
 		// The angle still advances in other phases, so the spacing stays consistent.
 		totalAngleTargets+= randomAngleOffset;
 		
-		targets.AddLast(goalTransformDummies);
+		targets.AddLast(target);
 	}
 	
 	#endregion

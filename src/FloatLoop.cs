@@ -12,7 +12,7 @@ public class FloatLoop : MonoBehaviour
 
 	private Renderer itemRenderer;
 
-	private float refe;
+	private float startHeight;
 
 	private float lastTime;
 
@@ -30,7 +30,7 @@ public class FloatLoop : MonoBehaviour
 	{
 		// Random phase so nearby floaters do not move in unison.
 		lastTime = Random.Range(0f, 3f);
-		refe = base.transform.position.y;
+		startHeight = base.transform.position.y;
 		// Visibility is read from the first child renderer only.
 		itemRenderer = base.GetComponentsInChildren<Renderer>()[0];
 	}
@@ -49,13 +49,13 @@ public class FloatLoop : MonoBehaviour
 		}
 		else if (isVisible)
 		{
-			// num is in [0,1]; e.g. a sine of 0 gives 0.5.
-			float num = StaticMath.FastSineAndWrapPosNegPI((Time.time - lastTime) * floatFactor * 2f * Mathf.PI) * 0.5f + 0.5f;
-			vectorToApply.x = myTransform.position.x * num + myTransform.position.x * (1f - num);
-			// Works out to refe + oscillationOffset*(1 - 2num), so y swings between refe - offset
-			// and refe + offset.
-			vectorToApply.y = (refe - oscillationOffset) * num + (refe + oscillationOffset) * (1f - num);
-			vectorToApply.z = myTransform.position.z * num + myTransform.position.z * (1f - num);
+			// blend is in [0,1]; e.g. a sine of 0 gives 0.5.
+			float blend = StaticMath.FastSineAndWrapPosNegPI((Time.time - lastTime) * floatFactor * 2f * Mathf.PI) * 0.5f + 0.5f;
+			vectorToApply.x = myTransform.position.x * blend + myTransform.position.x * (1f - blend);
+			// Works out to startHeight + oscillationOffset*(1 - 2blend), so y swings between startHeight - offset
+			// and startHeight + offset.
+			vectorToApply.y = (startHeight - oscillationOffset) * blend + (startHeight + oscillationOffset) * (1f - blend);
+			vectorToApply.z = myTransform.position.z * blend + myTransform.position.z * (1f - blend);
 			mRigidbody.MovePosition(vectorToApply);
 		}
 		if (!isVisible && itemRenderer.isVisible)

@@ -147,12 +147,12 @@ public class QteManager : MonoBehaviour {
 	}
 
 	private void SetCurrentQTE(){
-		CharacterData device = avatarController.GetCharacter();
-		if ((!testParticularQTE) && device != null && device.uniqueQTE != null){
+		CharacterData character = avatarController.GetCharacter();
+		if ((!testParticularQTE) && character != null && character.uniqueQTE != null){
 			// Roll of 1..100; a chance of 50 picks the character's unique sign about half the
 			// time.
 			if(Random.Range(1, 101) <= chanceOfUniqueQte){
-				currentQTE = device.uniqueQTE;
+				currentQTE = character.uniqueQTE;
 			}
 			else{
 			currentQTE = totalQteDatas[endingQTESignNumber - 1];

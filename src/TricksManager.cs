@@ -40,8 +40,7 @@ public class TricksManager : MonoBehaviour {
     /// </summary>
     private void ResetScreen()
     {
-        GameObject tempScreen = screens[0];
-        screens.Remove(tempScreen);
+        screens.Remove(screens[0]);
     }
 
     private void ResetPanels()
@@ -214,9 +213,9 @@ public class TricksManager : MonoBehaviour {
             }
         }
 
-        float BonusDuration = duration * totalTimePercent / 100f;
+        float bonusDuration = duration * totalTimePercent / 100f;
 
-        return duration + BonusDuration;
+        return duration + bonusDuration;
     }
 
     /// <summary>
@@ -234,7 +233,7 @@ public class TricksManager : MonoBehaviour {
     /// <summary>
     /// Launch the next trick and play the corresponding animation
     /// </summary>
-    private void LaunchTrick(bool b)
+    private void LaunchTrick(bool success)
     {
         // The previous trick's animation int is set to -1 so that trick stops being selected.
         if (oldTrick != null)
@@ -243,7 +242,7 @@ public class TricksManager : MonoBehaviour {
             avatarController.ChangeBallAnimStateInt(oldTrick.animStateName, -1);
         }
 
-        if (b)
+        if (success)
         {
             // A leftover fail trigger is cleared so it cannot fire after the succeed trigger.
             avatarController.ResetAnimStateTrigger("Tricks-Fail");
@@ -253,37 +252,37 @@ public class TricksManager : MonoBehaviour {
             tricksGUI.DisplayName( currentTrick);
         }
 
-        avatarController.ChangeAnimStateTrigger((b) ? "Tricks-Succeed" : "Tricks-Fail");
+        avatarController.ChangeAnimStateTrigger((success) ? "Tricks-Succeed" : "Tricks-Fail");
         avatarController.ChangeAnimStateInt(currentTrick.animStateName, currentTrick.id);
-        avatarController.ChangeAnimBallStateTrigger((b) ? "Tricks-Succeed" : "Tricks-Fail");
+        avatarController.ChangeAnimBallStateTrigger((success) ? "Tricks-Succeed" : "Tricks-Fail");
         avatarController.ChangeBallAnimStateInt(currentTrick.animStateName, currentTrick.id);
 
         oldTrick = currentTrick;
         // Only successes are counted. The bonus counter is kept separately because
         // ActivateBallBonus resets it and leaves totalNbTricksDone alone.
-        if (b)
+        if (success)
         {
             totalNbTricksDone++;
             totalNbTricksDoneForBonus++;
         }
 
-        if (b && OnTricksUpdate != null)
+        if (success && OnTricksUpdate != null)
         {
             OnTricksUpdate(totalNbTricksDone);
         }
 
-        StartCoroutine(WaitForNextTrick(b));
+        StartCoroutine(WaitForNextTrick(success));
     }
 
     /// <summary>
     /// Recognition is paused and isWaitingNextTrick is set so that Update tests no gestures while
     /// the result animation plays.
     /// </summary>
-    private IEnumerator WaitForNextTrick(bool b)
+    private IEnumerator WaitForNextTrick(bool success)
     {
         StopDisplayingTuto();
         StopDisplayingNewTricksOnPanels();
-        DisplayOnScreen(b);
+        DisplayOnScreen(success);
         gestureRecognitionManager.Pause();
         isWaitingNextTrick = true;
         yield return new WaitForSeconds(avatarController.animPool.GetCurrentAnimatorStateInfo(0).length);
@@ -297,7 +296,7 @@ public class TricksManager : MonoBehaviour {
         }
         else
         {
-            SetCurrentTrick(b);
+            SetCurrentTrick(success);
             DisplayNewTricksOnPanels();
             // The per-trick clock restarts only when a new trick is shown.
             // GetCurrentTrickTimeRemaining uses it.
@@ -549,9 +548,9 @@ public class TricksManager : MonoBehaviour {
     /// <summary>
     /// Select a random trick, checking if needs meet the special trick : depending on new array of trick / time set for the special trick / if the trick is not alreay done
     /// </summary>
-    private void SetCurrentTrick(bool b)
+    private void SetCurrentTrick(bool followCurrentTrick)
     {
-        if(b)
+        if(followCurrentTrick)
         {
             currentTrick = GetRandomTrick();
         }

@@ -61,9 +61,9 @@ public class GestureRecognitionManager : MonoBehaviour {
 	
 	public GREngine Load(string gestureDataText)
 	{
-		GREngine tempEngine  = new GREngine();
-		tempEngine.LoadLibraryFromString( gestureDataText );
-		return tempEngine;
+		GREngine engine  = new GREngine();
+		engine.LoadLibraryFromString( gestureDataText );
+		return engine;
 	}
 	
 	public void Init( GREngine grEngine )

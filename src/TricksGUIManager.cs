@@ -69,7 +69,6 @@ public class TricksGUIManager : MonoBehaviour
 		// box. It goes up to 1.3 over 0.25 s, then back over 0.25 s.
 		scoreBox.transform.localScale= new Vector3(1.0f,1.0f,1.0f);
 		
-		float time = Time.time;
 		scoreBox.transform.localScale= new Vector3(1.0f,1.0f,1.0f);
 
 		

@@ -631,7 +631,6 @@ public class TricksManager : MonoBehaviour {
     public TrickData GetRandomTrickFromList(TrickData[] list)
     {
         // The upper bound is exclusive, so any index can come up. An empty list throws.
-        int randomNumber = Random.Range(0, list.Length);
-        return list[randomNumber];
+        return list[Random.Range(0, list.Length)];
     }
 }

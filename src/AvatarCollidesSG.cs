@@ -8,8 +8,8 @@ public class AvatarCollidesSG : MonoBehaviour {
 	void OnTriggerEnter(Collider coll) 
 	{
 		// hit an obstacle in the mask
-        int coll_layer_value = 1 << coll.gameObject.layer;
-        if ((obstacleLayerMask.value & coll_layer_value) > 0 ) 
+        int colliderMask = 1 << coll.gameObject.layer;
+        if ((obstacleLayerMask.value & colliderMask) > 0 ) 
 		{
 			avatarController.StopsRunningAndMeetObstacle(coll.gameObject.tag,coll.gameObject);
             return;

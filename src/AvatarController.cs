@@ -368,9 +368,9 @@ public class AvatarController : MonoBehaviour
 	/// fast-forward values. In fast forward, the in-air lane speed uses the same fast-forward value
 	/// as the ground lane speed.
 	/// </summary>
-	public void SetFastForwardSpeed(bool b)
+	public void SetFastForwardSpeed(bool fastForward)
 	{
-		if(!b)
+		if(!fastForward)
 		{
 			LeanTween.value(this.gameObject, Speed, dataManager.runnerData.Speed, 2.0f).setOnUpdate((float val) => 
 			{
@@ -470,9 +470,9 @@ public class AvatarController : MonoBehaviour
 			bodyMeshRenderer.material = bodyMaterial;
 	}
 
-	public void EnableBallMesh(bool b)
+	public void EnableBallMesh(bool enabled)
 	{
-		ballMeshRenderer.enabled = b;
+		ballMeshRenderer.enabled = enabled;
 	}
 
 	/// <summary>
@@ -531,9 +531,9 @@ public class AvatarController : MonoBehaviour
 		animPoolBall.SetInteger(state, value);
 	}
 	
-	public void ChangeAnimStateBool(string state, bool b)
+	public void ChangeAnimStateBool(string state, bool value)
 	{
-		animPool.SetBool(state, b);
+		animPool.SetBool(state, value);
 	}
 	
 	public void PlayAnimOverride(string state)
@@ -1114,9 +1114,9 @@ public class AvatarController : MonoBehaviour
 		IsRunnerInPause = false;
 	}
 
-	public void SetInAir(bool b)
+	public void SetInAir(bool inAir)
 	{
-		avatarJumps.SetInAir(b);
+		avatarJumps.SetInAir(inAir);
 	}
 
 	public void Land ()

@@ -261,9 +261,9 @@ public class AvatarJumps : MonoBehaviour
 		return !jumpStatus.jumpCycleComplete && !avatarController.IsDead && !avatarController.MoveStop;	
 	}
 	
-	public void SetInAir(bool b)
+	public void SetInAir(bool inAir)
 	{
-		jumpStatus.mInAir = b;
+		jumpStatus.mInAir = inAir;
 	}
 	
 	/// <summary>

@@ -146,7 +146,7 @@ public class AvatarPowerUpManager : MonoBehaviour {
 		playerDataManager = PlayerDataManager.GetInstance();
 	}
 	
-	private void EnablePowerUpFx(bool b)
+	private void EnablePowerUpFx(bool enable)
 	{
 		if (CurrentPowerUp == null)
 		{
@@ -160,7 +160,7 @@ public class AvatarPowerUpManager : MonoBehaviour {
 		switch (CurrentPowerUp.type)
 		{
 			case BonusType.TIME_SLOW:
-				slowTimeFx.SetActive(b);
+				slowTimeFx.SetActive(enable);
 			break;
 			
 			case BonusType.INVULNERABILITY:
@@ -173,19 +173,19 @@ public class AvatarPowerUpManager : MonoBehaviour {
 				
 				// Taking invulnerability ends the fast-forward run bonus GUI so the two never show
 				// at once.
-				if (b && isInvulnerability)
+				if (enable && isInvulnerability)
 					avatarBonusRunManager.StopFastForward();
 				
-				if (b && !isInvulnerability && !isSuperStart) {
+				if (enable && !isInvulnerability && !isSuperStart) {
 					fastForwardFX.SetActive(true);
-				} else if (b && !isInvulnerability && isSuperStart) {
+				} else if (enable && !isInvulnerability && isSuperStart) {
 					superStartFX.SetActive(true);
-				} else if (!b) {
+				} else if (!enable) {
 					fastForwardFX.SetActive(false);
 					superStartFX.SetActive(false);
 				}
 				
-				if (b) {
+				if (enable) {
 					if (isInvulnerability) {
 						avatarController.ChangeAvatarAppearance(invincibleMaterial, invincibleMaterial);
 					} else if (isSuperStart) {
@@ -199,13 +199,13 @@ public class AvatarPowerUpManager : MonoBehaviour {
 				break;
 			
 			case BonusType.SHIELD:
-				shieldFx.SetActive(b);
+				shieldFx.SetActive(enable);
 			break;
 			
 			case BonusType.MAGNET:
-				magnetFx.SetActive(b);
+				magnetFx.SetActive(enable);
 				for(int i = 0; magnetFXS != null && i < magnetFXS.Length; i ++) 
-					if(magnetFXS[i] != null) magnetFXS[i].SetActive(b);
+					if(magnetFXS[i] != null) magnetFXS[i].SetActive(enable);
 			break;
 		}
 	}
@@ -659,7 +659,7 @@ public class AvatarPowerUpManager : MonoBehaviour {
 	 * Activate or desactivate the half effect of the Super Start
 	 * when Ladder Mode is activated !
 	 */
-	public void EnableHalfSuperStartEffect(bool b) {
-		superStartFX_Half.SetActive(b);
+	public void EnableHalfSuperStartEffect(bool enable) {
+		superStartFX_Half.SetActive(enable);
 	}
 }

@@ -84,8 +84,8 @@ public class AvatarRunBonusManager : MonoBehaviour
 	}
 	
 	private bool bonusToComeCanceled;
-	public void CancelBonus(bool b) {
-		bonusToComeCanceled = b;
+	public void CancelBonus(bool canceled) {
+		bonusToComeCanceled = canceled;
 	}
 	
 	public void OnNewKilometerReached()
@@ -226,7 +226,7 @@ public class AvatarRunBonusManager : MonoBehaviour
 		StartCoroutine(StopGUI ());
 	}
 	
-	private void EnableBonus(bool b)
+	private void EnableBonus(bool enable)
 	{
 		if (currentRunBonus == null)
 		{
@@ -236,7 +236,7 @@ public class AvatarRunBonusManager : MonoBehaviour
 		switch(currentRunBonus.bonusType)
 		{
 			case RunBonusType.BALL_MULTIPLY:	
-				if (b)
+				if (enable)
 				{
 					scoreManager.SetBallMultiplyBonusFactor(2);
 				}
@@ -247,7 +247,7 @@ public class AvatarRunBonusManager : MonoBehaviour
 			break;
 			
 			case RunBonusType.BALLS_PACK:
-				if (b) {
+				if (enable) {
 					scoreManager.AddScore(currentRunBonus.qty);
 					
 					scoreGUIManager.AddScore(currentRunBonus.qty, transform);
@@ -255,21 +255,21 @@ public class AvatarRunBonusManager : MonoBehaviour
 			break;
 			
 			case RunBonusType.GOLDEN_BALL:
-				if (b) {
+				if (enable) {
 					scoreManager.AddGoldBall(transform.position);
 				}
 			break;
 			
 			case RunBonusType.ARBITRE:
-				IsImmuneToJudge = b;
+				IsImmuneToJudge = enable;
 			break;
 			
 			case RunBonusType.CONTINUE:
-				HasContinue = b;
+				HasContinue = enable;
 			break;
 			
 			case RunBonusType.FAST_FORWARD:
-				if (b) {
+				if (enable) {
 					powerUpManager.OnGetFastForward();
 				} else {
 					powerUpManager.StopFF();

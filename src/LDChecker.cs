@@ -110,13 +110,13 @@ public class LDChecker : MonoBehaviour {
 		return instance;
 	}
 
-	public void DeactivateMovingObjects(bool b){
+	public void DeactivateMovingObjects(bool disable){
 		if(oldSplineLDData != null){
-			oldSplineLDData.BroadcastMessage("DeactivateMovingObjects", b, SendMessageOptions.DontRequireReceiver);
+			oldSplineLDData.BroadcastMessage("DeactivateMovingObjects", disable, SendMessageOptions.DontRequireReceiver);
 		}
 
 		if(currentSplineLDData != null){
-			currentSplineLDData.BroadcastMessage("DeactivateMovingObjects", b, SendMessageOptions.DontRequireReceiver);
+			currentSplineLDData.BroadcastMessage("DeactivateMovingObjects", disable, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

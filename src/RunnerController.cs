@@ -130,12 +130,12 @@ public class RunnerController : MonoBehaviour
 		panelStart.enabled = true;
 	}
 
-	public void OnClickOnStart(bool b)
+	public void OnClickOnStart(bool clicked)
 	{
 		if(!objectivesManager.hud.CanRunAfterObjectivesDisplayed())
 			return;
 
-		clickedOnStart = b;
+		clickedOnStart = clicked;
 	}
 
     public Image panelStart;

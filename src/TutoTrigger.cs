@@ -109,7 +109,7 @@ public class TutoTrigger : MonoBehaviour
 		StopAllCoroutines();
 	}
 
-	IEnumerator SetMoveStop(bool b)
+	IEnumerator SetMoveStop(bool moveStop)
 	{
 		// Waits at least one frame, so this frame's Update does not yet see the new direction.
 		yield return new WaitForSeconds(0);
@@ -121,7 +121,7 @@ public class TutoTrigger : MonoBehaviour
 		{
 			tutoGUIManager.CurrentTutoDirection = SwipeDirection.NONE;
 		}
-		avatarController.MoveStop = b;
+		avatarController.MoveStop = moveStop;
 		tutoGUIManager.CanSkipTuto = true;
 	}
 }

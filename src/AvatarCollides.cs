@@ -22,15 +22,15 @@ public class AvatarCollides : MonoBehaviour {
 	void OnTriggerEnter (Collider coll) {
 		
 		// Turns the layer number into a single bit so it can be tested against the masks.
-		int layerBit = 1 << coll.gameObject.layer;
+		int colliderMask = 1 << coll.gameObject.layer;
 		
-		if( (photographLayerMask.value & layerBit) > 0 ){
+		if( (photographLayerMask.value & colliderMask) > 0 ){
 			avatarController.TriggerPhotoFlash();
 		}
 		
 		// An obstacle hit takes priority over a fault. Fault zones only count when the avatar is
 		// neither shielded nor immune to the judge.
-		if(((obstacleLayerMask.value & layerBit)>0)){
+		if(((obstacleLayerMask.value & colliderMask)>0)){
 			
 			if(  !avatarController.isShielded ){
 				avatarController.StopsRunningAndMeetObstacle(coll.gameObject.tag);
@@ -41,7 +41,7 @@ public class AvatarCollides : MonoBehaviour {
 			}
 		}else if(!avatarController.isShielded 
 		         && !runBonusManager.IsImmuneToJudge
-		         && (faultObstacleLayerMask.value & layerBit)>0
+		         && (faultObstacleLayerMask.value & colliderMask)>0
 		         ){
 			avatarController.SetRunningFault(coll.gameObject.tag);
 		}

@@ -8,10 +8,6 @@ public class RotateAlongAxis : MonoBehaviour
 
 	private Rigidbody mRigidbody;
 
-	private Vector3 upVector;
-
-	private Vector3 forwardVector;
-
 	private Quaternion deltaRotation;
 
 	private Vector3 eulerAngleVelocity;
@@ -19,9 +15,7 @@ public class RotateAlongAxis : MonoBehaviour
 	private void Awake()
 	{
 		mRigidbody = GetComponent<Rigidbody>();
-		// Axes are read once in Awake, so later changes to rotation or speed are not picked up.
-		upVector = mRigidbody.transform.up;
-		forwardVector = mRigidbody.transform.forward;
+		// The velocity is set once in Awake, so later changes to the axis or speed are not picked up.
 		switch (currentRotation)
 		{
 		case RotationType.X:
